@@ -1,0 +1,8 @@
+namespace Cyvidex.DeviceHealth;
+
+public enum HealthStoreKind
+{
+    None,
+    HealthConnect,
+    HealthKit,
+}

@@ -1,0 +1,9 @@
+namespace Cyvidex.App.Components
+{
+    public class _Imports
+    {
+        protected void Execute()
+        {
+        }
+    }
+}

@@ -1,0 +1,3 @@
+namespace Cyvidex.App.Shared.Components.Platform;
+
+public partial class _Imports;

@@ -1,0 +1,30 @@
+using Microsoft.AspNetCore.Components;
+using Cyvidex.App.Shared.Components;
+using Cyvidex.App.Shared.Components.Admin;
+
+namespace Cyvidex.App.Shared.Pages.Gym;
+
+/// <summary>
+/// Per-member billing page on /gym shell. Wraps the existing
+/// OrgMemberBilling component for the active org.
+/// </summary>
+[Route("/gym/members-billing")]
+public class GymMembersBillingPage : ComponentBase
+{
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    {
+        __builder.OpenComponent<global::Cyvidex.App.Shared.Components.GymGuard>(0);
+        __builder.AddAttribute(1, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
+            __builder2.OpenComponent<global::Cyvidex.App.Shared.Components.ActiveOrgScope>(2);
+            __builder2.AddAttribute(3, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment<global::System.Guid>)((orgId) => ((__builder3) => {
+                __builder3.OpenComponent<global::Cyvidex.App.Shared.Components.Admin.OrgMemberBilling>(4);
+                __builder3.AddComponentParameter(5, "OrgId", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Guid>(orgId));
+                __builder3.CloseComponent();
+            })
+            ));
+            __builder2.CloseComponent();
+        }
+        ));
+        __builder.CloseComponent();
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Cyvidex.App.Shared.Components;
+using Cyvidex.App.Shared.Components.Admin;
+
+namespace Cyvidex.App.Shared.Pages.Practice;
+
+/// <summary>
+/// Praxis-Mitgliederabrechnung: <see cref="OrgMemberBilling"/> mit der Praxis-org als Scope
+/// (aus <see cref="ActiveOrgScope"/>), hinter PracticeGuard.
+/// </summary>
+[Route("/practice/members-billing")]
+public class PracticeMembersBillingPage : ComponentBase
+{
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        builder.OpenComponent<PracticeGuard>(0);
+        builder.AddAttribute(1, "ChildContent", (RenderFragment)(guard =>
+        {
+            guard.OpenComponent<ActiveOrgScope>(2);
+            guard.AddAttribute(3, "ChildContent", (RenderFragment<Guid>)(orgId => content =>
+            {
+                content.OpenComponent<OrgMemberBilling>(4);
+                content.AddComponentParameter(5, "OrgId", orgId);
+                content.CloseComponent();
+            }));
+            guard.CloseComponent();
+        }));
+        builder.CloseComponent();
+    }
+}

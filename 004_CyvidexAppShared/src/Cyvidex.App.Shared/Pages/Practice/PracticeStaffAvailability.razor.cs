@@ -1,0 +1,30 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Cyvidex.App.Shared.Components;
+
+namespace Cyvidex.App.Shared.Pages.Practice;
+
+/// <summary>
+/// Practice-side capacity page: each clinician's recurring weekly hours + per-day session ceiling.
+/// Org resolved from the active scope.
+/// </summary>
+[Route("/practice/appointments/availability")]
+public class PracticeStaffAvailability : ComponentBase
+{
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        builder.OpenComponent<PracticeGuard>(0);
+        builder.AddAttribute(1, "ChildContent", (RenderFragment)(guard =>
+        {
+            guard.OpenComponent<ActiveOrgScope>(2);
+            guard.AddAttribute(3, "ChildContent", (RenderFragment<Guid>)(orgId => scope =>
+            {
+                scope.OpenComponent<StaffAvailabilityView>(4);
+                scope.AddComponentParameter(5, "OrgId", orgId);
+                scope.CloseComponent();
+            }));
+            guard.CloseComponent();
+        }));
+        builder.CloseComponent();
+    }
+}

@@ -1,0 +1,3 @@
+namespace Cyvidex.App.Shared;
+
+public partial class Routes { }

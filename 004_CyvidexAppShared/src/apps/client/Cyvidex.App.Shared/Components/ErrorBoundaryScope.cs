@@ -1,0 +1,7 @@
+namespace Cyvidex.App.Shared.Components;
+
+public enum ErrorBoundaryScope
+{
+    App,
+    Page,
+}

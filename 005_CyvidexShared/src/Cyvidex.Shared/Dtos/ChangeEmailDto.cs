@@ -1,0 +1,3 @@
+namespace Cyvidex.Shared.Dtos;
+
+public sealed record ChangeEmailDto(string NewEmail);

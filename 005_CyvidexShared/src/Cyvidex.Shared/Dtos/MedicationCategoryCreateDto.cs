@@ -1,0 +1,3 @@
+namespace Cyvidex.Shared.Dtos;
+
+public record MedicationCategoryCreateDto(string Name, string? ColorHex, string? IconKey, int Order);

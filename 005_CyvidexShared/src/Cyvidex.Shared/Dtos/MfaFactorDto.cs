@@ -1,0 +1,8 @@
+namespace Cyvidex.Shared.Dtos;
+
+public sealed record MfaFactorDto(
+    string Id,
+    string Type,
+    string Name,
+    bool Confirmed,
+    DateTimeOffset? CreatedAt);

@@ -1,0 +1,10 @@
+using Cyvidex.Domain.Enums;
+
+namespace Cyvidex.Shared.Dtos;
+
+public record CycleEntryDto(
+    string ExternalId,
+    CycleEntryType Type,
+    DateTimeOffset StartAt,
+    DateTimeOffset? EndAt,
+    int CategoryCode);

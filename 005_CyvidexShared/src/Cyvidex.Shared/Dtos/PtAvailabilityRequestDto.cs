@@ -1,0 +1,5 @@
+using System;
+
+namespace Cyvidex.Shared.Dtos;
+
+public record PtAvailabilityRequestDto(Guid TrainerUserId, DateOnly Date, int DurationMinutes, int GranularityMinutes);

@@ -1,0 +1,15 @@
+using Cyvidex.Domain.Enums;
+
+namespace Cyvidex.Shared.Dtos;
+
+public record PtFitnessProfileUpsertDto(
+    DateOnly? DateOfBirth,
+    FitnessGoal? Goal,
+    ExperienceLevel? ExperienceLevel,
+    int? WeeklyTrainingDays,
+    decimal? HeightCm,
+    decimal? BaselineWeightKg,
+    decimal? BaselineBodyFatPct,
+    string? MedicalConditionsNote,
+    string? EmergencyContactName,
+    string? EmergencyContactPhone);

@@ -1,0 +1,6 @@
+namespace Cyvidex.Shared.Dtos;
+
+public record PtIntakeDto(
+    PtFitnessProfileDto Profile,
+    bool ConsentGranted,
+    Guid? PreferredTrainerUserId);

@@ -1,0 +1,6 @@
+namespace Cyvidex.Shared.Dtos;
+
+public record PtIntakeUpsertDto(
+    PtFitnessProfileUpsertDto Profile,
+    bool ConsentGranted,
+    Guid? PreferredTrainerUserId);

@@ -1,0 +1,3 @@
+namespace Cyvidex.Shared.Dtos;
+
+public record PublicOrgPlanFeeDto(string Name, int AmountCents, bool Recurring);

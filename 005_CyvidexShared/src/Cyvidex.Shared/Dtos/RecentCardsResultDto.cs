@@ -1,0 +1,5 @@
+namespace Cyvidex.Shared.Dtos;
+
+public sealed record RecentCardsResultDto(
+    bool ConnectorOnline,
+    IReadOnlyList<RecentCardDto> Cards);

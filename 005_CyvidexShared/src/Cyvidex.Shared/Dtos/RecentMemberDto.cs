@@ -1,0 +1,5 @@
+using Cyvidex.Domain.Enums;
+
+namespace Cyvidex.Shared.Dtos;
+
+public record RecentMemberDto(Guid UserId, string DisplayName, DateTimeOffset JoinedAt, OrgRole RoleInOrg, MembershipStatus Status);

@@ -1,0 +1,5 @@
+using System;
+
+namespace Cyvidex.Shared.Dtos;
+
+public record RecentPatientDto(Guid UserId, string DisplayName, DateTimeOffset JoinedAt);

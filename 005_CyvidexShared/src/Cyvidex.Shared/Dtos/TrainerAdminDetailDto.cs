@@ -1,0 +1,7 @@
+namespace Cyvidex.Shared.Dtos;
+
+public record TrainerAdminDetailDto(
+    UserDto User,
+    IReadOnlyList<GymDto> SharedGyms,
+    IReadOnlyList<TrainingPlanDto> OwnedTrainingPlans,
+    IReadOnlyList<NutritionPlanDto> OwnedNutritionPlans);

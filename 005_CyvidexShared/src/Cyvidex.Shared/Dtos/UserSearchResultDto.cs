@@ -1,0 +1,3 @@
+namespace Cyvidex.Shared.Dtos;
+
+public record UserSearchResultDto(Guid Id, string DisplayName, string Email);

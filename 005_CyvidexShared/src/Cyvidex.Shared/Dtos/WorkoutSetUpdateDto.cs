@@ -1,0 +1,8 @@
+namespace Cyvidex.Shared.Dtos;
+
+public record WorkoutSetUpdateDto(
+    int? ActualReps,
+    decimal? ActualWeightKg,
+    int? RestSeconds,
+    DateTimeOffset? CompletedAt
+);

@@ -1,0 +1,3 @@
+namespace Cyvidex.Shared.Dtos;
+
+public record ClaimAccountDto(string Password, string DisplayName);

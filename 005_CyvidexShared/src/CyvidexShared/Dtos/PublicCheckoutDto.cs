@@ -1,0 +1,5 @@
+using Cyvidex.Domain.Enums;
+
+namespace Cyvidex.Shared.Dtos;
+
+public record PublicCheckoutDto(Guid PlanId, string Email, PaymentMethod PaymentMethod);

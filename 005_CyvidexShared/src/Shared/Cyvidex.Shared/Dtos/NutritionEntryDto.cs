@@ -1,0 +1,42 @@
+using Cyvidex.Domain.Enums;
+
+namespace Cyvidex.Shared.Dtos;
+
+public record NutritionEntryDto(
+    DateTimeOffset StartAt,
+    DateTimeOffset EndAt,
+    MealType MealType,
+    string Name,
+    double? EnergyKcal,
+    double? Protein,
+    double? TotalFat,
+    double? SaturatedFat,
+    double? TransFat,
+    double? MonounsaturatedFat,
+    double? PolyunsaturatedFat,
+    double? Carbohydrates,
+    double? Sugar,
+    double? Fiber,
+    double? Cholesterol,
+    double? Sodium,
+    double? Potassium,
+    double? Calcium,
+    double? Iron,
+    double? Magnesium,
+    double? Zinc,
+    double? Phosphorus,
+    double? VitaminA,
+    double? VitaminC,
+    double? VitaminD,
+    double? VitaminE,
+    double? VitaminK,
+    double? Thiamin,
+    double? Riboflavin,
+    double? Niacin,
+    double? VitaminB6,
+    double? VitaminB12,
+    double? Folate,
+    double? Biotin,
+    double? PantothenicAcid,
+    string ExternalId
+);

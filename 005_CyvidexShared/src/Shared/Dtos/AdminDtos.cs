@@ -1,0 +1,5 @@
+using Cyvidex.Domain.Enums;
+
+namespace Cyvidex.Shared.Dtos;
+
+public record OrgAffiliationDto(Guid Id, string Name, OrganizationKind Kind, OrgRole RoleInOrg);

@@ -1,0 +1,5 @@
+namespace Cyvidex.Shared.Dtos;
+
+public record PlanAdoptionReportDto(
+    IReadOnlyList<PlanAdoptionEntryDto> TrainingPlans,
+    IReadOnlyList<PlanAdoptionEntryDto> NutritionPlans);

@@ -1,0 +1,3 @@
+namespace Cyvidex.Shared.Dtos;
+
+public record GymIntakeDto(GymFitnessProfileDto Profile, bool ConsentGranted);

@@ -1,0 +1,3 @@
+namespace Cyvidex.Shared.Dtos;
+
+public record GymIntakeUpsertDto(GymFitnessProfileUpsertDto Profile, bool ConsentGranted);

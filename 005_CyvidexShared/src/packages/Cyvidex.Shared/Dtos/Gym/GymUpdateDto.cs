@@ -1,0 +1,3 @@
+namespace Cyvidex.Shared.Dtos;
+
+public record GymUpdateDto(string? Name, string? Description, byte[] RowVersion);

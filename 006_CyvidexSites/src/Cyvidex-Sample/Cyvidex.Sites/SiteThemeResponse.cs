@@ -1,0 +1,5 @@
+using Cyvidex.Sites.Theme;
+
+namespace Cyvidex.Sites.Content;
+
+public sealed record SiteThemeResponse(bool IsThemed, SiteTheme Theme);

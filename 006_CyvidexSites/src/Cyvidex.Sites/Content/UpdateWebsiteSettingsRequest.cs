@@ -1,0 +1,3 @@
+namespace Cyvidex.Sites.Content;
+
+public record UpdateWebsiteSettingsRequest(bool CheckoutEnabled);

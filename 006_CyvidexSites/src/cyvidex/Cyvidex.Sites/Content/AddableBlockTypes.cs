@@ -1,0 +1,22 @@
+using Cyvidex.Domain.Entities;
+
+namespace Cyvidex.Sites.Content;
+
+public static class AddableBlockTypes
+{
+    public static readonly IReadOnlyList<SiteBlockType> Canonical = new[]
+    {
+        SiteBlockType.Hero,
+        SiteBlockType.Gallery,
+        SiteBlockType.Testimonials,
+        SiteBlockType.VideoEmbed,
+        SiteBlockType.ContactForm,
+        SiteBlockType.Countdown,
+        SiteBlockType.LeadForm,
+        SiteBlockType.BrochureDownload,
+        SiteBlockType.RichText,
+        SiteBlockType.MediaGrid,
+        SiteBlockType.Faq,
+        SiteBlockType.Banner,
+    };
+}

@@ -1,0 +1,7 @@
+namespace Cyvidex.Sites.Forms;
+
+public enum CrmRecordKind
+{
+    Enquiry,
+    Registration,
+}

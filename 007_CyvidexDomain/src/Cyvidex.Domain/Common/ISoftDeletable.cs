@@ -1,0 +1,6 @@
+namespace Cyvidex.Domain.Common;
+
+public interface ISoftDeletable
+{
+    DateTimeOffset? DeletedAt { get; set; }
+}

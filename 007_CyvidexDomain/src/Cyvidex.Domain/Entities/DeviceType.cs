@@ -1,0 +1,9 @@
+namespace Cyvidex.Domain.Entities;
+
+public enum DeviceType
+{
+    Unknown,
+    Desktop,
+    Mobile,
+    Tablet,
+}

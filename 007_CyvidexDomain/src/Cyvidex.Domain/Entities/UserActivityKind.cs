@@ -1,0 +1,10 @@
+namespace Cyvidex.Domain.Entities;
+
+public enum UserActivityKind
+{
+    AppHeartbeat,
+    WorkoutCompleted,
+    AppointmentAttended,
+    PtSession,
+    TreatmentSession,
+}

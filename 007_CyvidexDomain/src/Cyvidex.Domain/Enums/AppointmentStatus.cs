@@ -1,0 +1,10 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum AppointmentStatus
+{
+    Scheduled,
+    CheckedIn,
+    Completed,
+    Cancelled,
+    NoShow,
+}

@@ -1,0 +1,10 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum BloodPressureBodyPosition
+{
+    Unknown,
+    Standing,
+    SittingDown,
+    LyingDown,
+    RecliningDown,
+}

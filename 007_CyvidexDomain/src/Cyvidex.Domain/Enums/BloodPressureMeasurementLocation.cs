@@ -1,0 +1,10 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum BloodPressureMeasurementLocation
+{
+    Unknown,
+    LeftWrist,
+    RightWrist,
+    LeftUpperArm,
+    RightUpperArm,
+}

@@ -1,0 +1,8 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum BmpSection
+{
+    Dauer,
+    Bedarf,
+    Temporaer,
+}

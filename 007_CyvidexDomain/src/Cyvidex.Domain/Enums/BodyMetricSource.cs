@@ -1,0 +1,10 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum BodyMetricSource
+{
+    Manual,
+    GoogleHealthConnect,
+    AppleHealthKit,
+    GoogleHealth,
+    Withings,
+}

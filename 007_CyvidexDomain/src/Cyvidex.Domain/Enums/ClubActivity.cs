@@ -1,0 +1,14 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum ClubActivity
+{
+    Football,
+    Tennis,
+    Running,
+    Swimming,
+    Cycling,
+    Basketball,
+    Volleyball,
+    Fitness,
+    MartialArts,
+}

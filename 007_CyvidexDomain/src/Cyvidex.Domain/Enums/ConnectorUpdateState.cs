@@ -1,0 +1,9 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum ConnectorUpdateState
+{
+    Idle,
+    Pushed,
+    Updating,
+    Failed,
+}

@@ -1,0 +1,10 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum DataExportStatus
+{
+    Queued,
+    Building,
+    Ready,
+    Failed,
+    Expired,
+}

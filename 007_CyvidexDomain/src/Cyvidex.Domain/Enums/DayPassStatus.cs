@@ -1,0 +1,10 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum DayPassStatus
+{
+    PendingPayment,
+    Active,
+    Voided,
+    Refunded,
+    Expired,
+}

@@ -1,0 +1,13 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum ElectrocardiogramClassification
+{
+    NotSet,
+    SinusRhythm,
+    AtrialFibrillation,
+    InconclusiveLowHeartRate,
+    InconclusiveHighHeartRate,
+    InconclusivePoorReading,
+    InconclusiveOther,
+    Unrecognized,
+}

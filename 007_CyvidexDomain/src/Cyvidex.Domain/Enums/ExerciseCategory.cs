@@ -1,0 +1,11 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum ExerciseCategory
+{
+    Strength,
+    Cardio,
+    Mobility,
+    HIIT,
+    Yoga,
+    Plyometric,
+}

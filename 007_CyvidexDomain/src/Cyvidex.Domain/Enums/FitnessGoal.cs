@@ -1,0 +1,11 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum FitnessGoal
+{
+    WeightLoss,
+    MuscleGain,
+    GeneralFitness,
+    Endurance,
+    Strength,
+    Flexibility,
+}

@@ -1,0 +1,11 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum HairService
+{
+    Cut,
+    Colour,
+    Styling,
+    Treatment,
+    Extensions,
+    Blowout,
+}

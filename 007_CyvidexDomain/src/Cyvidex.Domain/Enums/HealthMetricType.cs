@@ -1,0 +1,10 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum HealthMetricType
+{
+    Weight,
+    BodyFat,
+    RestingHeartRate,
+    Sleep,
+    Hydration,
+}

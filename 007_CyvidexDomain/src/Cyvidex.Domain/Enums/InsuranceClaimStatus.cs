@@ -1,0 +1,11 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum InsuranceClaimStatus
+{
+    Draft,
+    Submitted,
+    Approved,
+    Paid,
+    Rejected,
+    Cancelled,
+}

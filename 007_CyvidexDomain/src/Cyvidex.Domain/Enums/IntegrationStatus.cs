@@ -1,0 +1,9 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum IntegrationStatus
+{
+    Disconnected,
+    Connected,
+    NeedsReauth,
+    Error,
+}

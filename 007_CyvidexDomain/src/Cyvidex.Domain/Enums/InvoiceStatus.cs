@@ -1,0 +1,10 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum InvoiceStatus
+{
+    Draft,
+    Open,
+    Paid,
+    Void,
+    Uncollectible,
+}

@@ -1,0 +1,7 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum MarketplaceProvider
+{
+    Unknown = 0,
+    Infinigate = 1,
+}

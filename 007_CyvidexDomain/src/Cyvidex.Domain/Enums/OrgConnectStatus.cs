@@ -1,0 +1,9 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum OrgConnectStatus
+{
+    None,
+    Onboarding,
+    Active,
+    Restricted,
+}

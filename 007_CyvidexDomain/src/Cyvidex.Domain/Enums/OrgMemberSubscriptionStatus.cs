@@ -1,0 +1,10 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum OrgMemberSubscriptionStatus
+{
+    Trialing,
+    Active,
+    PastDue,
+    Canceled,
+    Incomplete,
+}

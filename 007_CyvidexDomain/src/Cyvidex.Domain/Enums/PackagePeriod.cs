@@ -1,0 +1,6 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum PackagePeriod
+{
+    Monthly,
+}

@@ -1,0 +1,9 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum PaymentMethod
+{
+    Card,
+    SepaDirectDebit,
+    PayPal,
+    Invoice,
+}

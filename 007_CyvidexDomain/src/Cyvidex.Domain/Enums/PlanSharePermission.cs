@@ -1,0 +1,8 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum PlanSharePermission
+{
+    Read,
+    Fork,
+    Collaborate,
+}

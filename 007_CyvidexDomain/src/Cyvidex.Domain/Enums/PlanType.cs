@@ -1,0 +1,7 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum PlanType
+{
+    Training,
+    Nutrition,
+}

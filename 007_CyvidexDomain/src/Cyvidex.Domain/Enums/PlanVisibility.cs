@@ -1,0 +1,8 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum PlanVisibility
+{
+    Private,
+    GymInternal,
+    SharedExplicit,
+}

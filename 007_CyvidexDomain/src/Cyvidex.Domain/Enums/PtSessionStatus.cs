@@ -1,0 +1,9 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum PtSessionStatus
+{
+    Scheduled,
+    Completed,
+    Cancelled,
+    NoShow,
+}

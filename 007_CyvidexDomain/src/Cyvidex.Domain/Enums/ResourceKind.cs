@@ -1,0 +1,9 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum ResourceKind
+{
+    Room,
+    Chair,
+    Equipment,
+    Other,
+}

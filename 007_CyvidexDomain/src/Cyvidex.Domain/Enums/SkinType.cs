@@ -1,0 +1,10 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum SkinType
+{
+    Normal,
+    Dry,
+    Oily,
+    Combination,
+    Sensitive,
+}

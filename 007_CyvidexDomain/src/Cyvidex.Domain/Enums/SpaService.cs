@@ -1,0 +1,11 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum SpaService
+{
+    Massage,
+    Facial,
+    BodyTreatment,
+    Sauna,
+    Manicure,
+    Pedicure,
+}

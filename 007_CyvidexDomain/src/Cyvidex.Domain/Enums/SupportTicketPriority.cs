@@ -1,0 +1,9 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum SupportTicketPriority
+{
+    Low,
+    Normal,
+    High,
+    Urgent,
+}

@@ -1,0 +1,10 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum SupportTicketStatus
+{
+    Open,
+    InProgress,
+    Resolved,
+    Closed,
+    WaitingForCustomer,
+}

@@ -1,0 +1,9 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum TreatmentPlanStatus
+{
+    Active,
+    Paused,
+    Completed,
+    Cancelled,
+}

@@ -1,0 +1,9 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum WorkoutStatus
+{
+    Planned,
+    InProgress,
+    Completed,
+    Abandoned,
+}

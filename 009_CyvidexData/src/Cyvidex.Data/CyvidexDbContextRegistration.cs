@@ -1,0 +1,24 @@
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.EntityFrameworkCore;
+using Cyvidex.Data.Interceptors;
+using Cyvidex.Data.Services;
+using Cyvidex.Data.Services.FeatureFlags;
+
+namespace Cyvidex.Data;
+
+public static class CyvidexDbContextRegistration
+{
+    public static IServiceCollection AddCyvidexDataServices(this IServiceCollection services)
+    {
+        services.TryAddSingleton(TimeProvider.System);
+        services.TryAddScoped<ICurrentUserService, NullCurrentUserService>();
+        services.AddScoped<AuditingInterceptor>();
+        services.TryAddScoped<ITranslationLookup, TranslationLookup>();
+        services.AddMemoryCache();
+        services.TryAddScoped<IFeatureFlagService, FeatureFlagService>();
+        services.TryAddSingleton<IUserDataWiper, UserDataWiper>();
+        return services;
+    }
+}

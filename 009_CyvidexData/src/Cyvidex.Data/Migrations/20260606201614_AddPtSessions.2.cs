@@ -1,0 +1,10 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace Cyvidex.Data.Migrations
+{
+    public partial class AddPtSessions : Migration
+    {
+    }
+}

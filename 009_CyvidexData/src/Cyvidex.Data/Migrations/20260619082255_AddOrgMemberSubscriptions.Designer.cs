@@ -1,0 +1,26 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+using Cyvidex.Data;
+
+#nullable disable
+
+namespace Cyvidex.Data.Migrations
+{
+    public partial class AddOrgMemberSubscriptions : Migration
+    {
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropTable(
+                name: "OrgMemberInvoices");
+
+            migrationBuilder.DropTable(
+                name: "OrgMemberSubscriptions");
+
+            migrationBuilder.DropColumn(
+                name: "ApplicationFeePercent",
+                table: "Organizations");
+        }
+    }
+}

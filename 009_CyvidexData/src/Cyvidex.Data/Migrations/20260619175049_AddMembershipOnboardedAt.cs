@@ -1,0 +1,11 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace Cyvidex.Data.Migrations
+{
+    /// <inheritdoc />
+    public partial class AddMembershipOnboardedAt : Migration
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+using Cyvidex.Data;
+
+#nullable disable
+
+namespace Cyvidex.Data.Migrations
+{
+    [DbContext(typeof(CyvidexDbContext))]
+    [Migration("20260621165822_AddWebsiteCheckoutEnabled")]
+    public partial class AddWebsiteCheckoutEnabled : Migration
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Cyvidex.Data.Migrations
+{
+    public partial class AddUserPersonalDetails : Microsoft.EntityFrameworkCore.Migrations.Migration
+    {
+
+    }
+}

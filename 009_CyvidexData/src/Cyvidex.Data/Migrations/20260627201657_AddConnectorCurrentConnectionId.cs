@@ -1,0 +1,9 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace Cyvidex.Data.Migrations
+{
+    /// <inheritdoc />
+    public partial class AddConnectorCurrentConnectionId : Migration
+    {
+    }
+}

@@ -1,0 +1,5 @@
+namespace Cyvidex.Data.Migrations;
+
+using Microsoft.EntityFrameworkCore.Migrations;
+
+public partial class AddGlucoseIntegration : Migration {}

@@ -1,0 +1,7 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace Cyvidex.Data.Migrations;
+
+public partial class AddAppleHealthExclusive : Migration { }
