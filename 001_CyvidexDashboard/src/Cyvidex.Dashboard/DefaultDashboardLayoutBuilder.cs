@@ -46,12 +46,12 @@ public sealed class DefaultDashboardLayoutBuilder
       ("StaffCount", null, 3, 2), ("BookingVolume", null, 3, 2),
       ("RecentMembers", null, 6, 3),
     },
-    OrganizationKind.PhysioPractice => new()
+    OrganizationKind.Practice => new()
     {
       ("PracticeClaims", null, 3, 2), ("OrgHeadcount", null, 3, 2), ("StaffCount", null, 3, 2),
       ("BookingVolume", null, 3, 2), ("RecentMembers", null, 6, 3), ("RevenueTrend", null, 6, 3),
     },
-    OrganizationKind.Coach => new()
+    OrganizationKind.PersonalTrainer => new()
     {
       ("OrgHeadcount", null, 3, 2), ("ActiveMembers", null, 3, 2), ("StaffCount", null, 3, 2),
       ("RecentMembers", null, 6, 3), ("RevenueTrend", null, 6, 3),
@@ -66,7 +66,7 @@ public sealed class DefaultDashboardLayoutBuilder
       ("RevenueTrend", null, 6, 3), ("OrgHeadcount", null, 3, 2), ("StaffCount", null, 3, 2),
       ("BookingVolume", null, 3, 2), ("RecentMembers", null, 6, 3),
     },
-    OrganizationKind.Wellness => new()
+    OrganizationKind.Spa => new()
     {
       ("RevenueTrend", null, 6, 3), ("OrgHeadcount", null, 3, 2), ("StaffCount", null, 3, 2),
       ("BookingVolume", null, 3, 2), ("ActiveMembers", null, 3, 2), ("RecentMembers", null, 6, 3),

@@ -8,8 +8,8 @@ public static class ProvisioningMap
   public static (string Type, JsonElement? Config)? HeadlineWidget(IntegrationProvider provider) => provider switch
   {
     IntegrationProvider.Dexcom => ("Glucose", null),
-    IntegrationProvider.WithingsBodyMetrics => ("BodyMetric", JsonSerializer.SerializeToElement(new { key = "Weight" })),
-    IntegrationProvider.GoogleFit or IntegrationProvider.AppleHealth => ("Metric", JsonSerializer.SerializeToElement(new { series = "Steps" })),
+    IntegrationProvider.Withings => ("BodyMetric", JsonSerializer.SerializeToElement(new { key = "Weight" })),
+    IntegrationProvider.GoogleHealth or IntegrationProvider.AppleHealth => ("Metric", JsonSerializer.SerializeToElement(new { series = "Steps" })),
     _ => null,
   };
 }

@@ -26,12 +26,3 @@ public sealed record WidgetCatalogEntry(
 {
     public IReadOnlyList<WidgetConfigField> ConfigFields { get; init; } = Array.Empty<WidgetConfigField>();
 }
-
-/// <summary>Which member signals are present, for widget availability checks.</summary>
-public sealed record DashboardAvailability(
-    bool GlucoseConnected,
-    bool GoogleHealthConnected,
-    bool HealthConnectConnected,
-    bool WithingsConnected,
-    bool CycleConsentGranted,
-    bool EcgConsentGranted);

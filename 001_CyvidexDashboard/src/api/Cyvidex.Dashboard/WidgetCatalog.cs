@@ -32,10 +32,8 @@ public sealed class WidgetCatalog : IWidgetCatalog
     private static readonly IReadOnlyList<DashboardScopeKind> OrgOnly = [DashboardScopeKind.Org];
     private static readonly IReadOnlyList<DashboardScopeKind> PlatformOnly = [DashboardScopeKind.Platform];
     private static readonly IReadOnlyList<DashboardScopeKind> AllOrgsOnly = [DashboardScopeKind.AllOrgs];
-    private static readonly OrganizationKind[] AppointmentKinds = [OrganizationKind.Physiotherapy, OrganizationKind.Psychology,
-        OrganizationKind.Nutrition, OrganizationKind.SpeechTherapy, OrganizationKind.Chiropractic,
-        OrganizationKind.MassageTherapy];
-    private static readonly OrganizationKind[] FitnessKinds = [OrganizationKind.Fitness, OrganizationKind.PersonalTraining];
+    private static readonly OrganizationKind[] AppointmentKinds = [OrganizationKind.Practice, OrganizationKind.Spa];
+    private static readonly OrganizationKind[] FitnessKinds = [OrganizationKind.Gym, OrganizationKind.PersonalTrainer];
 
     private static IReadOnlyList<WidgetCatalogEntry> Build()
     {
@@ -108,7 +106,7 @@ public sealed class WidgetCatalog : IWidgetCatalog
         list.Add(new WidgetCatalogEntry("AuditLog", null, null, WidgetCategory.Analytics, 6, 3, 4, 3,
             OrgOnly, None, Always));
         list.Add(new WidgetCatalogEntry("PracticeClaims", null, null, WidgetCategory.Money, 3, 2, 2, 2,
-            OrgOnly, [OrganizationKind.Physiotherapy], Always));
+            OrgOnly, [OrganizationKind.Practice], Always));
 
         // --- Platform admin widgets.
         list.Add(new WidgetCatalogEntry("PlatformTotals", null, null, WidgetCategory.Platform, 3, 2, 2, 2,

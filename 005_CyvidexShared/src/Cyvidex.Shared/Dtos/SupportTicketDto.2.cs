@@ -24,7 +24,7 @@ public record SupportTicketCreateDto(
     string Subject,
     string Description,
     SupportTicketPriority Priority,
-    SupportTicketHandler Target = SupportTicketHandler.Organization);
+    SupportTicketHandler Target = SupportTicketHandler.Org);
 
 public record TicketMessageCreateDto(string Body, bool IsInternal);
 

@@ -5,4 +5,4 @@ namespace Cyvidex.Shared.Dtos;
 public record WellnessServiceShareCreateDto(
     Guid? SharedWithUserId,
     Guid? SharedWithOrganizationId,
-    PlanSharePermission Permission = PlanSharePermission.View);
+    PlanSharePermission Permission = PlanSharePermission.Read);

@@ -38,6 +38,15 @@ public enum SiteBlockType
     DayPassCancel,
     PurchaseComplete,
     PurchaseCancel,
+    CtaSection,
+    NewsletterSignup,
+    Hero,
+    Countdown,
+    LeadForm,
+    BrochureDownload,
+    RichText,
+    MediaGrid,
+    Faq,
 }
 
 public static class SitePageKeys

@@ -5,4 +5,5 @@ public enum BmpSection
     Dauer,
     Bedarf,
     Temporaer,
+    Unspecified,
 }

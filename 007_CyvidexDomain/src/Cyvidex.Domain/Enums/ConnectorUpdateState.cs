@@ -6,4 +6,5 @@ public enum ConnectorUpdateState
     Pushed,
     Updating,
     Failed,
+    Unknown,
 }

@@ -6,4 +6,6 @@ public enum IntegrationProvider
     GoogleHealthConnect,
     GoogleHealth,
     Withings,
+    Dexcom,
+    AppleHealth,
 }

@@ -5,4 +5,5 @@ public enum MedicationEntryKind
     Prescription,
     SelfMedication,
     DietarySupplement,
+    Unknown,
 }

@@ -9,4 +9,6 @@ public enum OrganizationKind
     Spa = 4,
     HairSalon = 5,
     BeautySalon = 6,
+    Standalone = 7,
+    Staffing = 8,
 }

@@ -4,4 +4,5 @@ public enum SupportTicketHandler
 {
     Org,
     Platform,
+    Human,
 }

@@ -139,7 +139,7 @@ public static class BmpUkfParser
             t.Contains("Bedarf", StringComparison.OrdinalIgnoreCase) ||
             t.Equals("PRN", StringComparison.OrdinalIgnoreCase))
         {
-            return BmpSection.AsNeeded;
+            return BmpSection.Bedarf;
         }
 
         if (t.Equals("Temporär", StringComparison.OrdinalIgnoreCase) ||
@@ -147,7 +147,7 @@ public static class BmpUkfParser
             t.Equals("Temporärmedikation", StringComparison.OrdinalIgnoreCase) ||
             t.Equals("Temporaermedikation", StringComparison.OrdinalIgnoreCase))
         {
-            return BmpSection.Temporary;
+            return BmpSection.Temporaer;
         }
 
         return BmpSection.Unspecified;
@@ -180,19 +180,19 @@ public static class BmpUkfParser
         return new BmpScanEntryDto(
             Section: section,
             Kind: MedicationEntryKind.Unknown,
-            ProductName: product,
+            TradeName: product,
             ActiveIngredient: ingredient,
-            Strength: strength,
+            StrengthText: strength,
             FormCode: formCode,
-            FormFreeText: formFreeText,
-            DoseMorning: m.Attribute(AttrDoseMorning)?.Value?.Trim(),
-            DoseNoon: m.Attribute(AttrDoseNoon)?.Value?.Trim(),
-            DoseEvening: m.Attribute(AttrDoseEvening)?.Value?.Trim(),
-            DoseNight: m.Attribute(AttrDoseNight)?.Value?.Trim(),
-            DoseFreeText: m.Attribute(AttrDoseFreeText)?.Value?.Trim(),
-            DoseUnit: m.Attribute(AttrUnit)?.Value?.Trim(),
+            FormLabel: formFreeText,
+            DosageMorning: m.Attribute(AttrDoseMorning)?.Value?.Trim(),
+            DosageNoon: m.Attribute(AttrDoseNoon)?.Value?.Trim(),
+            DosageEvening: m.Attribute(AttrDoseEvening)?.Value?.Trim(),
+            DosageNight: m.Attribute(AttrDoseNight)?.Value?.Trim(),
+            DosageFreeText: m.Attribute(AttrDoseFreeText)?.Value?.Trim(),
+            UnitCode: m.Attribute(AttrUnit)?.Value?.Trim(),
             Hinweis: hinweis,
-            Reason: grund,
+            Grund: grund,
             Pzn: NormalizePzn(pzn));
     }
 

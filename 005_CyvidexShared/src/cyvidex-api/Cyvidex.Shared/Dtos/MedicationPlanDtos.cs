@@ -5,5 +5,5 @@ namespace Cyvidex.Shared.Dtos;
 public record MedicationPlanShareCreateDto(
     Guid? SharedWithUserId,
     Guid? SharedWithOrganizationId,
-    PlanSharePermission Permission = PlanSharePermission.View
+    PlanSharePermission Permission = PlanSharePermission.Read
 );

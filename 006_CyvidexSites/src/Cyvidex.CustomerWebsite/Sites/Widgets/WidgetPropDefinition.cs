@@ -12,4 +12,4 @@ public record WidgetPropDefinition(
     string Name,
     WidgetPropType Type,
     bool Required,
-    object? Default = null);
+    object? DefaultValue = null);

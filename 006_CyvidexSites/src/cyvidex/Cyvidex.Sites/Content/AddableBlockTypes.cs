@@ -8,8 +8,8 @@ public static class AddableBlockTypes
     {
         SiteBlockType.Hero,
         SiteBlockType.Gallery,
-        SiteBlockType.Testimonials,
-        SiteBlockType.VideoEmbed,
+        SiteBlockType.CustomerQuote,
+        SiteBlockType.Video,
         SiteBlockType.ContactForm,
         SiteBlockType.Countdown,
         SiteBlockType.LeadForm,

@@ -40,63 +40,63 @@ public static partial class SiteBlueprints
     {
         PageKey = "team",
         Route = "/Team",
-        Blocks = [SiteBlockType.TeamGrid],
+        Blocks = [SiteBlockType.Team],
     };
 
     private static SiteBlueprintPage TeamMemberPage() => new()
     {
         PageKey = "team-member",
         Route = "/Team/{id}",
-        Blocks = [SiteBlockType.DynamicTeamMemberProfile, SiteBlockType.CtaSection],
+        Blocks = [SiteBlockType.TeamMemberDetails, SiteBlockType.CtaSection],
     };
 
     private static SiteBlueprintPage BlogPage() => new()
     {
         PageKey = "blog",
         Route = "/Blog",
-        Blocks = [SiteBlockType.DynamicBlogList, SiteBlockType.NewsletterSignup],
+        Blocks = [SiteBlockType.BlogList, SiteBlockType.NewsletterSignup],
     };
 
     private static SiteBlueprintPage BlogPostPage() => new()
     {
         PageKey = "blog-post",
         Route = "/Blog/{id}",
-        Blocks = [SiteBlockType.DynamicBlogPost, SiteBlockType.NewsletterSignup],
+        Blocks = [SiteBlockType.BlogPost, SiteBlockType.NewsletterSignup],
     };
 
     private static SiteBlueprintPage CourseDetailPage() => new()
     {
         PageKey = "course-detail",
         Route = "/Courses/{id}",
-        Blocks = [SiteBlockType.DynamicCourseDetail],
+        Blocks = [SiteBlockType.CourseDetail],
     };
 
     private static SiteBlueprintPage LegalImprint() => new()
     {
         PageKey = "legal-imprint",
         Route = "/Imprint",
-        Blocks = [SiteBlockType.LegalDocument],
+        Blocks = [SiteBlockType.LegalText],
     };
 
     private static SiteBlueprintPage LegalPrivacy() => new()
     {
         PageKey = "legal-privacy",
         Route = "/Privacy",
-        Blocks = [SiteBlockType.LegalDocument],
+        Blocks = [SiteBlockType.LegalText],
     };
 
     private static SiteBlueprintPage LegalTerms() => new()
     {
         PageKey = "legal-terms",
         Route = "/TermsOfService",
-        Blocks = [SiteBlockType.LegalDocument],
+        Blocks = [SiteBlockType.LegalText],
     };
 
     private static SiteBlueprintPage DayPassStartPage() => new()
     {
         PageKey = "day-pass-start",
         Route = "/day-pass/start",
-        Blocks = [SiteBlockType.DayPassStart],
+        Blocks = [SiteBlockType.DayPassCheckout],
     };
 
     private static SiteBlueprintPage DayPassCompletePage() => new()

@@ -1,0 +1,10 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum WellnessAppointmentStatus
+{
+    Booked,
+    CheckedIn,
+    Completed,
+    Cancelled,
+    NoShow,
+}

@@ -1,0 +1,11 @@
+namespace Cyvidex.Domain.Enums;
+
+public enum WellnessServiceCategory
+{
+    Massage,
+    Facial,
+    BodyTreatment,
+    Hair,
+    Nails,
+    Other,
+}
