@@ -5,6 +5,7 @@ using Microsoft.EntityFrameworkCore;
 using Cyvidex.Data.Interceptors;
 using Cyvidex.Data.Services;
 using Cyvidex.Data.Services.FeatureFlags;
+using Cyvidex.Domain.Requests;
 
 namespace Cyvidex.Data;
 
@@ -18,7 +19,7 @@ public static class CyvidexDbContextRegistration
         services.TryAddScoped<ITranslationLookup, TranslationLookup>();
         services.AddMemoryCache();
         services.TryAddScoped<IFeatureFlagService, FeatureFlagService>();
-        services.TryAddSingleton<IUserDataWiper, UserDataWiper>();
+        services.TryAddScoped<IUserDataWiper, UserDataWiper>();
         return services;
     }
 }

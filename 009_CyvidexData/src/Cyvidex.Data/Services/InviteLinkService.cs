@@ -93,7 +93,7 @@ public sealed class InviteLinkService : IInviteLinkService
                 {
                     UserId = userId,
                     OrganizationId = neutralOrgId,
-                    RoleInOrg = row.DefaultRole ?? OrgRole.PartOfSociety,
+                    RoleInOrg = row.DefaultRole ?? OrgRole.Member,
                     JoinedAt = DateTimeOffset.UtcNow,
                     Status = MembershipStatus.Active,
                     CreatedAt = DateTimeOffset.UtcNow,

@@ -125,7 +125,7 @@ public sealed partial class UserProvisioningService : IUserProvisioningService
 
     private UserRole DeriveRoles(IReadOnlyCollection<string> claimValues)
     {
-        var roles = UserRole.Viewer;
+        var roles = UserRole.Member;
         var parsed = 0;
         List<string>? unparseable = null;
 

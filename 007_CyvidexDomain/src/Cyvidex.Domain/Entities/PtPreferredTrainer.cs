@@ -1,0 +1,17 @@
+using Cyvidex.Domain.Common;
+
+namespace Cyvidex.Domain.Entities;
+
+/// <summary>The trainer a member prefers at a PT studio.</summary>
+public class PtPreferredTrainer : IAuditable, ISoftDeletable
+{
+    public Guid Id { get; set; } = EntityIds.New();
+    public Guid OrganizationId { get; set; }
+    public Guid MemberUserId { get; set; }
+    public Guid TrainerUserId { get; set; }
+    public DateTimeOffset CreatedAt { get; set; }
+    public DateTimeOffset UpdatedAt { get; set; }
+    public Guid? CreatedBy { get; set; }
+    public Guid? UpdatedBy { get; set; }
+    public DateTimeOffset? DeletedAt { get; set; }
+}
