@@ -56,8 +56,11 @@ switch (args.FirstOrDefault())
             Console.WriteLine($"health connect: available {connect.IsAvailable}, samples {(await connect.ReadAsync(since, default)).Count}");
         }
         break;
+    case "data": // data <input.json> [Azurite blob connection string]
+        await Cyvidex.Examples.DataExample.RunAsync(args[1], args.ElementAtOrDefault(2));
+        break;
     default:
-        Console.WriteLine("usage: dashboard <scope> [kind] | sites <host> <baseDomain> <kind> <primary> <font> | shared <bmp.xml> | domain <flag> | devicehealth");
+        Console.WriteLine("usage: data <input.json> [blob connection] | dashboard <scope> [kind] | sites <host> <baseDomain> <kind> <primary> <font> | shared <bmp.xml> | domain <flag> | devicehealth");
         return 1;
 }
 return 0;
