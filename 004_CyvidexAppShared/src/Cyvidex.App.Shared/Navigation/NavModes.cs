@@ -22,11 +22,11 @@ public static class NavModes
 
     private static readonly Dictionary<NavMode, Rule> Rules = new()
     {
-        [NavMode.Admin] = new Rule(OrgRole.Admin, null),
+        [NavMode.Admin] = new Rule(OrgRole.Administrator, null),
 
         // Gym AND Pt: Pt orgs also use TrainerLead, so gating on kind Gym alone here
         // would strand every Pt org lead in Member mode.
-        [NavMode.Trainer] = new Rule(OrgRole.TrainerLead, [OrganizationKind.Gym, OrganizationKind.Pt]),
+        [NavMode.Trainer] = new Rule(OrgRole.Trainer, [OrganizationKind.Gym, OrganizationKind.PersonalTrainer]),
 
         // Fail-closed gates. Do not loosen them.
         [NavMode.Therapist] = new Rule(OrgRole.Therapist, [OrganizationKind.Practice]),
@@ -45,8 +45,8 @@ public static class NavModes
     /// </summary>
     private static readonly Dictionary<NavMode, UserRole> GlobalFallback = new()
     {
-        [NavMode.Trainer] = UserRole.Trainer | UserRole.PlatformTrainer | UserRole.ApplicationOwner,
-        [NavMode.Therapist] = UserRole.Therapist | UserRole.ApplicationOwner,
+        [NavMode.Trainer] = UserRole.Trainer | UserRole.PlatformAdmin,
+        [NavMode.Therapist] = UserRole.Therapist | UserRole.PlatformAdmin,
     };
 
     /// <summary>
@@ -101,7 +101,7 @@ public static class NavModes
             NavMode.Therapist => "/therapist",
             NavMode.Stylist => "/stylist",
             NavMode.Practitioner => "/practitioner",
-            NavMode.Platform => "/platform",
+            NavMode.Platform => AppRoutes.Platform.Analytics,
             _ => "/", // member
         };
     }
@@ -188,7 +188,7 @@ public static class NavModes
 
         // A platform operator is also an org member in practice, so Member already renders. But
         // the seat exists even without that row — offer it rather than hide it.
-        if (globalRoles.HasFlag(UserRole.ApplicationOwner)) modes.Add(NavMode.Platform);
+        if (globalRoles.HasFlag(UserRole.PlatformAdmin)) modes.Add(NavMode.Platform);
 
         return modes.OrderBy(m => m).ToList();
     }
@@ -208,7 +208,7 @@ public readonly record struct RouteContext(Tier Tier, OrganizationKind? Kind)
     {
         // Kind is null for the contexts that carry no organization kind.
         ["gym"] = new(Tier.Gym, OrganizationKind.Gym),
-        ["pt"] = new(Tier.Pt, OrganizationKind.Pt),
+        ["pt"] = new(Tier.Pt, OrganizationKind.PersonalTrainer),
         ["practice"] = new(Tier.Practice, OrganizationKind.Practice),
         ["club"] = new(Tier.Club, OrganizationKind.Club),
         ["spa"] = new(Tier.Spa, OrganizationKind.Spa),

@@ -172,7 +172,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         // never surfaced as an error (the claim form already validates inline).
         if (string.IsNullOrEmpty(dto.Password) || dto.Password.Length < 8)
         {
-            return ClaimAccountResult.BadRequest;
+            return ClaimAccountResult.InvalidInput;
         }
 
         using var response = await _http.PostAsJsonAsync($"/api/v1/public/claim/{Uri.EscapeDataString(token)}", dto, ct).ConfigureAwait(false);
@@ -180,12 +180,12 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         // NotFound ("not found or already used"); expired (or past retention) → Expired; email taken → EmailExists.
         return response.StatusCode switch
         {
-            System.Net.HttpStatusCode.OK => ClaimAccountResult.Ok,
-            System.Net.HttpStatusCode.NotFound => ClaimAccountResult.NotFound,
+            System.Net.HttpStatusCode.OK => ClaimAccountResult.Success,
+            System.Net.HttpStatusCode.NotFound => ClaimAccountResult.BadToken,
             System.Net.HttpStatusCode.Gone => ClaimAccountResult.Expired,
             System.Net.HttpStatusCode.Conflict => ClaimAccountResult.EmailExists,
-            System.Net.HttpStatusCode.BadRequest => ClaimAccountResult.BadRequest,
-            _ => ClaimAccountResult.NotFound,
+            System.Net.HttpStatusCode.BadRequest => ClaimAccountResult.InvalidInput,
+            _ => ClaimAccountResult.BadToken,
         };
     }
 
@@ -316,11 +316,11 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         using var response = await _http.PostAsync($"/api/v1/profile/memberships/{organizationId}/leave", content: null, ct).ConfigureAwait(false);
         if (response.StatusCode == System.Net.HttpStatusCode.NoContent)
         {
-            return LeaveOrgOutcome.Left;
+            return LeaveOrgOutcome.Success;
         }
         if (response.StatusCode == System.Net.HttpStatusCode.NotFound)
         {
-            return LeaveOrgOutcome.NotFound;
+            return LeaveOrgOutcome.NotMember;
         }
         if (response.StatusCode == System.Net.HttpStatusCode.Conflict)
         {
@@ -329,10 +329,10 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             var conflict = await response.Content.ReadAsStringAsync(ct).ConfigureAwait(false);
             return conflict.Contains("last_admin", StringComparison.Ordinal)
                 ? LeaveOrgOutcome.LastAdmin
-                : LeaveOrgOutcome.ConflictsScheduleInstead;
+                : LeaveOrgOutcome.ActiveSubscription;
         }
         response.EnsureSuccessStatusCode(); // any other non-2xx surfaces for the caller's catch to label
-        return LeaveOrgOutcome.Left;
+        return LeaveOrgOutcome.Success;
     }
 
     public async Task<bool> ScheduleLeaveAsync(Guid organizationId, CancellationToken ct = default)

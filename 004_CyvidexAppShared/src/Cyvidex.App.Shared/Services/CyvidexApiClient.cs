@@ -26,6 +26,12 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     private readonly IAuthState? _authState;
     private readonly AuthenticationStateProvider? _authenticationStateProvider;
 
+    // Other parts of this class name the same two fields so.
+    private HttpClient _httpClient => _http;
+    private HttpClient cje => _http;
+    private ILogger<CyvidexApiClient> _log => _logger;
+    private ILogger<CyvidexApiClient> cjf => _logger;
+
     public CyvidexApiClient(
         HttpClient http,
         ILogger<CyvidexApiClient> logger,
@@ -108,7 +114,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             qs.Append($"&search={Uri.EscapeDataString(search.Trim())}");
         }
 
-        if (role.HasValue && role.Value != UserRole.Unspecified)
+        if (role.HasValue && role.Value != UserRole.None)
         {
             qs.Append($"&role={(int)role.Value}");
         }

@@ -58,7 +58,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     }
 
     public Task<HealthDataConsentDto?> GetHealthConsentAsync(CancellationToken ct = default)
-        => GetHealthConsentAsync(HealthDataConsentType.Experimental, ct);
+        => GetHealthConsentAsync(HealthDataConsentType.SensitiveCycleData, ct);
 
     public async Task<HealthDataConsentDto?> GetHealthConsentAsync(HealthDataConsentType consentType, CancellationToken ct = default)
     {

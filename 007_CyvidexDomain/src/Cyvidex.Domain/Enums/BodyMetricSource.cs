@@ -7,4 +7,5 @@ public enum BodyMetricSource
     AppleHealthKit,
     GoogleHealth,
     Withings,
+    Native,
 }

@@ -11,4 +11,11 @@ public enum OrganizationKind
     BeautySalon = 6,
     Standalone = 7,
     Staffing = 8,
+    CampCassowary = 9,
+    Investments = 10,
+    Main = 11,
+    Mih = 12,
+    Schools = 13,
+    Training = 14,
+    Turismo = 15,
 }

@@ -6,4 +6,5 @@ public enum PaymentMethod
     SepaDirectDebit,
     PayPal,
     Invoice,
+    PayAtOffice,
 }

@@ -98,12 +98,12 @@ public partial class OnboardingGate
     private static string KindToRoute(OrganizationKind kind)
         => kind switch
         {
-            OrganizationKind.FitnessStudio => "/onboarding/gym",
-            OrganizationKind.MedicalPractice => "/onboarding/practice",
-            OrganizationKind.SportsClub => "/onboarding/club",
+            OrganizationKind.Gym => "/onboarding/gym",
+            OrganizationKind.Practice => "/onboarding/practice",
+            OrganizationKind.Club => "/onboarding/club",
             OrganizationKind.PersonalTrainer => "/onboarding/pt",
-            OrganizationKind.SpaTreatment => "/onboarding/spa",
-            OrganizationKind.HaircareSalon => "/onboarding/hair",
+            OrganizationKind.Spa => "/onboarding/spa",
+            OrganizationKind.HairSalon => "/onboarding/hair",
             OrganizationKind.BeautySalon => "/onboarding/beauty",
             _ => "/onboarding/gym",
         };

@@ -221,7 +221,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             {
                 return new MarketplaceSyncOutcomeDto(
                     Result: null,
-                    FailureReason: MarketplaceSyncFailureReason.NotConfigured);
+                    FailureReason: MarketplaceSyncFailureReason.Unconfigured);
             }
 
             // 502: the body carries a reason code. Unknown or missing
@@ -236,7 +236,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
             return new MarketplaceSyncOutcomeDto(
                 Result: null,
-                FailureReason: MarketplaceSyncFailureReason.Unreachable);
+                FailureReason: MarketplaceSyncFailureReason.Unknown);
         }
 
         var body = await response.Content
@@ -258,7 +258,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
                 => MarketplaceSyncFailureReason.CredentialRejected,
             "entitlement-rejected"
                 => MarketplaceSyncFailureReason.EntitlementRejected,
-            _ => MarketplaceSyncFailureReason.Unreachable,
+            _ => MarketplaceSyncFailureReason.Unknown,
         };
     }
 

@@ -2,10 +2,8 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using Microsoft.AspNetCore.Components.Forms;
 using Cyvidex.Domain.Enums;
-using Cyvidex.Shared.Api;
 using Cyvidex.Shared.Dtos;
 using Cyvidex.Shared.Dtos.Privacy;
-using Cyvidex.Shared.Routes;
 
 namespace Cyvidex.App.Shared.Services;
 
@@ -286,7 +284,7 @@ public interface ICyvidexApiClient
         IReadOnlyList<CycleEntryDto> cycle,
         IReadOnlyList<AppleActivitySummaryDto> appleActivity,
         IReadOnlyList<ElectrocardiogramDto> ecg,
-        BodyMetricSource source = BodyMetricSource.HealthConnect,
+        BodyMetricSource source = BodyMetricSource.GoogleHealthConnect,
         CancellationToken ct = default);
     Task<HealthMetricSeriesDto?> GetHealthSeriesAsync(
         HealthSeriesType type, DateTimeOffset from, DateTimeOffset to,
@@ -734,7 +732,7 @@ public interface ICyvidexApiClient
     /// OrganizationMember row + close any active member-package assignment. Returns the
     /// <c>personalSitePromoted</c> / <c>spilloverRedirectedTo</c> facts the confirm flow reads for
     /// its optional "your site is now live" sentence.</summary>
-    Task<LeaveOrgOutcome?> LeaveOrganizationAsync(Guid organizationId, CancellationToken ct = default);
+    Task<LeaveOrgOutcome> LeaveOrganizationAsync(Guid organizationId, CancellationToken ct = default);
 
     /// <summary>Stamp the caller's own membership to leave at period end (§5.5.5).</summary>
     Task<bool> ScheduleLeaveAsync(Guid organizationId, CancellationToken ct = default);

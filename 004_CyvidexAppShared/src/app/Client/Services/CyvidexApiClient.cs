@@ -120,7 +120,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     // comes from DegradeErrorLevel, judged against whether this process believes
     // itself signed in; when that cannot be read, whether the request itself
     // carried a credential stands in for it.
-    private T LogEmptyOnError<T>(HttpResponseMessage resp, string resource, T fallback,
+    private T LogEmptyOnError<T>(HttpResponseMessage resp, string resource, T fallback = default!,
         LogLevel level = LogLevel.Warning)
     {
         if (!resp.IsSuccessStatusCode)

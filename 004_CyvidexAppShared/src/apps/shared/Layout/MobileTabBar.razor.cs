@@ -25,7 +25,7 @@ public class MobileTabBar : ComponentBase
     public EventCallback OnMore { get; set; }
 
     [Inject]
-    private IStringLocalizer<MainLayout> L { get; set; } = default!;
+    private IStringLocalizer<Resources.Layout.MainLayout> L { get; set; } = default!;
 
     private Task OnMoreClicked() => OnMore.InvokeAsync();
 

@@ -106,7 +106,7 @@ public sealed class HealthSyncService : IHealthSyncService
             // ECG readings are high-sensitivity biometric artifacts: read ONLY with
             // the explicit Cardiac-ECG consent granted (same privacy-first gate as
             // the cycle track).
-            var ecgConsent = await _api.GetHealthConsentAsync(HealthDataConsentType.CardiacEcg, ct).ConfigureAwait(false);
+            var ecgConsent = await _api.GetHealthConsentAsync(HealthDataConsentType.SensitiveCardiacData, ct).ConfigureAwait(false);
             if (ecgConsent?.Granted == true)
                 ecg = await apple.ReadElectrocardiogramAsync(LowerIndex(now, TimeSpan.FromDays(FullWindowDays), since), ct).ConfigureAwait(false);
         }
@@ -149,7 +149,7 @@ public sealed class HealthSyncService : IHealthSyncService
                 cycle,
                 appleActivity,
                 ecg,
-                source: BodyMetricSource.Synced,
+                source: BodyMetricSource.Native,
                 ct: ct).ConfigureAwait(false);
         }
         catch (Exception ex)
@@ -157,7 +157,7 @@ public sealed class HealthSyncService : IHealthSyncService
             _log.LogError(
                 ex,
                 "HealthSync.Push: failed source={Source} samples={Samples} hours={Hours} bp={Bp} sessions={Sessions} nutrition={Nutrition} cycle={Cycle} appleActivity={AppleActivity} ecg={Ecg}",
-                BodyMetricSource.Synced,
+                BodyMetricSource.Native,
                 samples.Count,
                 hours.Count,
                 bloodPressure.Count,

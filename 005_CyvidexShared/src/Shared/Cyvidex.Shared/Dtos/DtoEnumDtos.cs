@@ -11,6 +11,7 @@ public enum ClaimAccountResult
     AlreadyClaimed = 3,
     EmailExists = 4,
     WeakPassword = 5,
+    InvalidInput = 6,
 }
 
 /// <summary>

@@ -394,4 +394,7 @@ public enum Tier
     Practitioner = 11,
     Platform = 12,
     Onboarding = 13,
+    Business = 14,
+    Studio = 15,
+    Location = 16,
 }
