@@ -41,7 +41,7 @@ services.AddScoped<IPendingInviteService, PendingInviteService>();
 services.AddScoped<IPendingNavigationService, PendingNavigationService>();
 services.AddScoped<IPendingBookingService, PendingBookingService>();
 services.AddScoped<ICameraPermissionRequest, NoOpCameraPermissionRequest>();
-services.AddScoped<IBarcodeScanner, NoOpBarcodeScanner>();
+services.AddScoped<IBarcodeScanner, BlazorBarcodeScanner>();
 services.AddSingleton<IWindowsReleaseService, NoOpWindowsReleaseService>();
 services.AddSingleton<IConnectorReleaseService, NoOpConnectorReleaseService>();
 

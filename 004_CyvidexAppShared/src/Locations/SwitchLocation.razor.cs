@@ -173,7 +173,7 @@ public class SwitchLocation : ComponentBase
             }
 
             _locations = me.Locations is null ? [] : [.. me.Locations];
-            _adminOrgCount = (me.Memberships ?? []).Count(m => m.Status == MembershipStatus.Active && m.RoleInOrg.HasFlag(OrgRole.OrgAdmin));
+            _adminOrgCount = (me.Memberships ?? []).Count(m => m.Status == MembershipStatus.Active && m.RoleInOrg.HasFlag(OrgRole.Administrator));
         }
         catch
         {

@@ -146,7 +146,7 @@ public class GlucoseWidget : ComponentBase, IAsyncDisposable
 
     private void OnZoneChanged()
     {
-        _ = InvokeAsync(StateHasChanged).ObserveRenderTask(Logger, $"{nameof(GlucoseWidget)}.{nameof(OnZoneChanged)}");
+        InvokeAsync(StateHasChanged).ObserveRenderTask(Logger, $"{nameof(GlucoseWidget)}.{nameof(OnZoneChanged)}");
     }
 
     private async Task PollLoopAsync(CancellationToken ct)
@@ -203,11 +203,11 @@ public class GlucoseWidget : ComponentBase, IAsyncDisposable
 
     private static string TrendIcon(GlucoseTrend t) => t switch
     {
-        GlucoseTrend.DoubleUp => Icons.Material.Filled.KeyboardDoubleArrowUp,
-        GlucoseTrend.SingleUp => Icons.Material.Filled.KeyboardArrowUp,
-        GlucoseTrend.Flat => Icons.Material.Filled.ArrowRightAlt,
-        GlucoseTrend.SingleDown => Icons.Material.Filled.KeyboardArrowDown,
-        GlucoseTrend.DoubleDown => Icons.Material.Filled.KeyboardDoubleArrowDown,
+        GlucoseTrend.RisingQuickly => Icons.Material.Filled.KeyboardDoubleArrowUp,
+        GlucoseTrend.Rising => Icons.Material.Filled.KeyboardArrowUp,
+        GlucoseTrend.Stable => Icons.Material.Filled.ArrowRightAlt,
+        GlucoseTrend.Falling => Icons.Material.Filled.KeyboardArrowDown,
+        GlucoseTrend.FallingQuickly => Icons.Material.Filled.KeyboardDoubleArrowDown,
         _ => Icons.Material.Filled.Remove
     };
 

@@ -204,8 +204,8 @@ public class GoogleHealthCard : ComponentBase
         {
             if (await HealthConnect.RequestPermissionsAsync(CancellationToken.None).ConfigureAwait(false))
             {
-                _ = await Api.ConnectHealthAsync().ConfigureAwait(false);
-                _ = await HealthSync.SyncNowAsync().ConfigureAwait(false);
+                await Api.ConnectHealthAsync().ConfigureAwait(false);
+                await HealthSync.SyncNowAsync().ConfigureAwait(false);
                 await LoadAsync().ConfigureAwait(false);
             }
         }
@@ -222,7 +222,7 @@ public class GoogleHealthCard : ComponentBase
         _busy = true;
         try
         {
-            _ = await HealthSync.SyncNowAsync().ConfigureAwait(false);
+            await HealthSync.SyncNowAsync().ConfigureAwait(false);
             await LoadAsync().ConfigureAwait(false);
         }
         catch { /* next opportunistic attempt retries */ }

@@ -49,7 +49,7 @@ public class LocalTime : ComponentBase, IDisposable
     {
         // Recompute and re-render on the renderer's context; the returned task is observed
         // so a faulted render is handed to the logger.
-        _ = InvokeAsync(() =>
+        InvokeAsync(() =>
         {
             _text = Time.ToLocal(Value).ToString(Format);
             StateHasChanged();

@@ -43,7 +43,7 @@ public partial class Dashboard : ComponentBase, IBrowserViewportObserver, IAsync
                 _me = await Me.GetMeAsync().ConfigureAwait(false);
                 if (_me is not null)
                 {
-                    var sessions = await Api.GetMyWorkoutSessionsAsync(take: 30).ConfigureAwait(false);
+                    var sessions = await Api.GetMyWorkoutSessionsAsync(limit: 30).ConfigureAwait(false);
                     _inProgressSession = sessions.FirstOrDefault(s => s.Status == Domain.Enums.WorkoutStatus.InProgress);
                 }
             }

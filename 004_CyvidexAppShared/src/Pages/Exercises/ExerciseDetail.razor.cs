@@ -270,12 +270,12 @@ public class ExerciseDetail : ComponentBase
                 _exercise.Id,
                 _exercise.Name,
                 setOrder,
-                Reps: null,
-                WeightKg: null,
+                ActualReps: null, TargetReps: null,
+                ActualWeightKg: null, TargetWeightKg: null,
                 DistanceMeters: null,
                 DurationSeconds: null,
                 RestSeconds: _exercise.DefaultRestSeconds,
-                AchievedAt: null);
+                CompletedAt: null);
             await Api.AddWorkoutSetAsync(_activeSession.Id, dto).ConfigureAwait(false);
             Nav.NavigateTo("/workouts/active");
         }

@@ -33,7 +33,7 @@ public class HealthSeriesChart : ComponentBase
     [Parameter] public string ChartHeight { get; set; } = "clamp(200px, 26vh, 340px)";
 
     protected override void OnParametersSet()
-        => _chartOptions.ChartPalette = Palette ?? ChartPalette.Build();
+        => _chartOptions.ChartPalette = Palette ?? ChartPalette.Build(null, false);
 
     /// <summary>
     /// Renders nothing until the series has at least two hourly points.

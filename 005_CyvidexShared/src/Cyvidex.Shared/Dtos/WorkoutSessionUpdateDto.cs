@@ -10,4 +10,5 @@ public record WorkoutSessionUpdateDto(
     int? DurationSeconds,
     int? PerceivedExertion,
     string? Notes,
-    byte[]? RowVersion);
+    byte[]? RowVersion,
+    int? ReadinessAfter = null);

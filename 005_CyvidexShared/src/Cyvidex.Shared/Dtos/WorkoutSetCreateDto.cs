@@ -10,4 +10,6 @@ public record WorkoutSetCreateDto(
     decimal? TargetWeightKg,
     decimal? ActualWeightKg,
     int? RestSeconds,
-    DateTimeOffset? CompletedAt);
+    DateTimeOffset? CompletedAt,
+    decimal? DistanceMeters = null,
+    int? DurationSeconds = null);

@@ -7,4 +7,5 @@ public enum AppointmentStatus
     Completed,
     Cancelled,
     NoShow,
+    Pending,
 }

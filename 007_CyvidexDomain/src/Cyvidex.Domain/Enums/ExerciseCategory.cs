@@ -8,4 +8,7 @@ public enum ExerciseCategory
     HIIT,
     Yoga,
     Plyometric,
+    Flexibility,
+    Balance,
+    Medical,
 }

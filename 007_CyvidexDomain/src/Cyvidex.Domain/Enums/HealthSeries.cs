@@ -16,6 +16,7 @@ public enum HealthSeriesType
     Spo2 = 10,
     RespiratoryRate = 11,
     Vo2Max = 12,
+    OtherBodyMeasure = 13,
 }
 
 /// <summary>How a series' rows fold into one reading per time bucket.</summary>

@@ -265,7 +265,7 @@ public class EnrollCredentialDialog : ComponentBase
         _busy = true;
         try
         {
-            var request = new EnrollCredentialRequest(Member.UserId, AccessCredentialType.Card, card.CardId);
+            var request = new EnrollCredentialRequest(Member.UserId, AccessCredentialType.NfcCard, card.CardId);
             await Api.EnrollAccessCredentialAsync(OrgId, request);
             Snackbar.Add(L["AcxEnrolled"], Severity.Success);
             Dialog.Close(DialogResult.Ok(true));

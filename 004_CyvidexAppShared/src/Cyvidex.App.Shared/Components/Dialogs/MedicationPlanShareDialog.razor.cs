@@ -45,10 +45,10 @@ public partial class MedicationPlanShareDialog
     }
 
     private async Task<IEnumerable<UserSearchResultDto>> SearchUsersAsync(string value, CancellationToken ct)
-        => await Api.SearchUsersAsync(value, take: 20, cancellationToken: ct);
+        => await Api.SearchUsersAsync(value, limit: 20, ct: ct);
 
     private async Task<IEnumerable<OrgSearchResultDto>> SearchOrgsAsync(string value, CancellationToken ct)
-        => await Api.SearchOrgsAsync(value, take: 20, cancellationToken: ct);
+        => await Api.SearchOrgsAsync(value, limit: 20, ct: ct);
 
     private async Task AddShareAsync()
     {
@@ -59,7 +59,7 @@ public partial class MedicationPlanShareDialog
             dto = new MedicationPlanShareCreateDto(
                 SharedWithUserId: _selectedUser.Id,
                 SharedWithOrganizationId: null,
-                Permission: Domain.Enums.PlanSharePermission.View);
+                Permission: Domain.Enums.PlanSharePermission.Read);
         }
         else
         {
@@ -67,7 +67,7 @@ public partial class MedicationPlanShareDialog
             dto = new MedicationPlanShareCreateDto(
                 SharedWithUserId: null,
                 SharedWithOrganizationId: _selectedOrg.Id,
-                Permission: Domain.Enums.PlanSharePermission.View);
+                Permission: Domain.Enums.PlanSharePermission.Read);
         }
 
         _busy = true;

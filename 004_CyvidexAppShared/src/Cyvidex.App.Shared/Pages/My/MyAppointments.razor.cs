@@ -106,7 +106,7 @@ public class MyAppointments : ComponentBase, IDisposable
     }
 
     // The gym changed (the member picked a different gym, or cleared it) → the appointment list is per-gym.
-    private void OnGymChanged() => InvokeAsync(ReloadAsync).ObserveRenderTask(Logger, op: $"{nameof(MyAppointments)}.{nameof(OnGymChanged)}");
+    private void OnGymChanged() => InvokeAsync(ReloadAsync).ObserveRenderTask(Logger, origin: $"{nameof(MyAppointments)}.{nameof(OnGymChanged)}");
 
     private async Task ReloadAsync()
     {
@@ -117,7 +117,7 @@ public class MyAppointments : ComponentBase, IDisposable
             var all = (await Api.GetMyAppointmentsAsync(gymId)).OrderBy(a => a.StartsAt);
             // Upcoming = not started yet and still pending or confirmed; everything else is past.
             foreach (var a in all)
-                (a.StartsAt >= now && (a.Status is AppointmentStatus.Pending or AppointmentStatus.Confirmed) ? _upcoming : _past).Add(a);
+                (a.StartsAt >= now && (a.Status is AppointmentStatus.Pending or AppointmentStatus.Scheduled) ? _upcoming : _past).Add(a);
             _past.Reverse(); // most recent first
         }
 
@@ -191,7 +191,7 @@ public class MyAppointments : ComponentBase, IDisposable
     private static Color StatusColor(AppointmentStatus s) => s switch
     {
         AppointmentStatus.Pending => Color.Primary,
-        AppointmentStatus.Confirmed => Color.Info,
+        AppointmentStatus.Scheduled => Color.Info,
         AppointmentStatus.CheckedIn => Color.Success,
         AppointmentStatus.Completed => Color.Default,
         AppointmentStatus.Cancelled => Color.Error,

@@ -390,7 +390,7 @@ public class Nutrition : ComponentBase
                 _                     => null,
             };
             if (v.HasValue)
-                yield return (f.Label, f.Unit, v.Value);
+                yield return (f.Name, f.Unit, v.Value);
         }
     }
 }

@@ -65,7 +65,7 @@ public class BeautyOnboardingPage : ComponentBase
             if (!this._loaded) EnsureLoadedAsync(orgId);
             __builder2.OpenComponent<global::Cyvidex.App.Shared.Components.Onboarding.OnboardingWizardShell>(2);
             __builder2.AddComponentParameter(3, "OrgId", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Guid>(orgId));
-            __builder2.AddComponentParameter(4, "Kind", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Cyvidex.Domain.Enums.OrganizationKind>(OrganizationKind.BeautySpa));
+            __builder2.AddComponentParameter(4, "Kind", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Cyvidex.Domain.Enums.OrganizationKind>(OrganizationKind.BeautySalon));
             __builder2.AddComponentParameter(5, "StepCount", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(5));
             __builder2.AddComponentParameter(6, "OnCompleted", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleIntakeAsync(orgId))));
             __builder2.AddAttribute(7, "Steps", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {

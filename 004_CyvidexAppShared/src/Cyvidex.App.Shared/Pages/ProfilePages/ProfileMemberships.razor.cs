@@ -330,7 +330,7 @@ public class ProfileMemberships : ComponentBase
             var outcome = await Api.LeaveOrganizationAsync(m.OrganizationId).ConfigureAwait(false);
             switch (outcome)
             {
-                case LeaveOrgOutcome.Left:
+                case LeaveOrgOutcome.Success:
                     _rows.RemoveAll(r => r.OrganizationId == m.OrganizationId);
                     Snackbar.Add(string.Format(L["LeftSuccess"], m.OrgName), Severity.Success);
                     break;

@@ -50,7 +50,7 @@ public partial class ProfileNotifications
                 Toast: _form.Toast,
                 Push: _form.Push,
                 Sms: false,
-                Whatsapp: false)).ConfigureAwait(false);
+                WhatsApp: false)).ConfigureAwait(false);
 
             Snackbar.Add(L["Saved"], Severity.Success);
         }

@@ -238,7 +238,7 @@ public class TicketThread : ComponentBase
         try
         {
             var post = await Api.PostMyTicketMessageAsync(
-                TicketId, new TicketMessageCreateDto(_reply, IsInternalNote: false));
+                TicketId, new TicketMessageCreateDto(_reply, IsInternal: false));
             if (post is null)
             {
                 Snackbar.Add(L["SendError"], Severity.Error);
@@ -271,7 +271,7 @@ public class TicketThread : ComponentBase
         SupportTicketStatus.InProgress => L["StatusInProgress"],
         SupportTicketStatus.Resolved => L["StatusResolved"],
         SupportTicketStatus.Closed => L["StatusClosed"],
-        SupportTicketStatus.WaitingOnCustomer => L["StatusWaiting"],
+        SupportTicketStatus.WaitingForCustomer => L["StatusWaiting"],
         _ => status.ToString(),
     };
 
@@ -282,7 +282,7 @@ public class TicketThread : ComponentBase
         SupportTicketStatus.InProgress => Color.Info,
         SupportTicketStatus.Resolved => Color.Success,
         SupportTicketStatus.Closed => Color.Default,
-        SupportTicketStatus.WaitingOnCustomer => Color.Primary,
+        SupportTicketStatus.WaitingForCustomer => Color.Primary,
         _ => Color.Default,
     };
 }

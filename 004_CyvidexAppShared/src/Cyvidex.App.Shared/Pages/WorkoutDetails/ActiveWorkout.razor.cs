@@ -43,7 +43,7 @@ public partial class ActiveWorkout : ComponentBase, IDisposable
         try
         {
             // Find the InProgress session
-            var sessions = await Api.GetMyWorkoutSessionsAsync(WorkoutStatus.InProgress, pageNumber: 1).ConfigureAwait(false);
+            var sessions = await Api.GetMyWorkoutSessionsAsync(WorkoutStatus.InProgress).ConfigureAwait(false);
             _session = sessions.FirstOrDefault();
             if (_session?.StartedAt is not null)
             {
@@ -88,14 +88,14 @@ public partial class ActiveWorkout : ComponentBase, IDisposable
         {
             var nextSetNumber = _session.Sets.Count + 1;
             var dto = new WorkoutSetCreateDto(
-                ExerciseId: null,
+                ExerciseCatalogItemId: null,
                 ExerciseNameSnapshot: _exerciseName,
-                SetNumber: nextSetNumber,
+                Order: nextSetNumber,
                 ActualReps: _reps,
                 TargetReps: _reps,
                 ActualWeightKg: _weightKg > 0 ? _weightKg : null,
                 TargetWeightKg: _weightKg > 0 ? _weightKg : null,
-                RestAfterSeconds: null,
+                RestSeconds: null,
                 CompletedAt: DateTimeOffset.UtcNow);
 
             var result = await Api.AddWorkoutSetAsync(_session.Id, dto).ConfigureAwait(false);
@@ -137,7 +137,7 @@ public partial class ActiveWorkout : ComponentBase, IDisposable
                 CompletedAt: DateTimeOffset.UtcNow,
                 DurationSeconds: (int)_elapsed.TotalSeconds,
                 ReadinessAfter: null,
-                PerceivedEffort: null,
+                PerceivedExertion: null, Notes: null,
                 RowVersion: null);
 
             await Api.UpdateWorkoutSessionAsync(_session.Id, update).ConfigureAwait(false);

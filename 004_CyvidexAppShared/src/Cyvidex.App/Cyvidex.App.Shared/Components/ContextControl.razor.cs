@@ -96,7 +96,7 @@ public class ContextControl : ComponentBase, IDisposable
         _active = _locations.FirstOrDefault(l => l.Id == GymState.ActiveGymId) ?? _locations.FirstOrDefault();
     }
 
-    private Task OpenSwitcherAsync() => Dialog.ShowAsync<ContextSwitcherPanel>(null, new DialogOptions
+    private Task OpenSwitcherAsync() => Dialog.ShowAsync<ContextSwitcherPanel>((string?)null, new DialogOptions
     {
         MaxWidth = MaxWidth.ExtraSmall,
         FullWidth = true,

@@ -8,7 +8,6 @@ using Cyvidex.App.Shared.Components;
 using Cyvidex.App.Shared.Navigation;
 using Cyvidex.App.Shared.Resources;
 using Cyvidex.App.Shared.Resources.Pages;
-using Cyvidex.App.Shared.Runtime;
 using Cyvidex.App.Shared.Services;
 using Cyvidex.Shared.Dtos;
 
@@ -261,7 +260,7 @@ public class Gyms : ComponentBase, IDisposable
         finally { _loading = false; }
     }
 
-    private void OnActiveGymChanged() => _ = InvokeAsync(StateHasChanged).ObserveRenderTask(Logger, "Gyms.OnActiveGymChanged");
+    private void OnActiveGymChanged() => InvokeAsync(StateHasChanged).ObserveRenderTask(Logger, "Gyms.OnActiveGymChanged");
 
     public void Dispose() => ActiveGym.Changed -= OnActiveGymChanged;
 }

@@ -318,8 +318,8 @@ public class MedicationEntryEditDialog : ComponentBase
 
     private string SectionLabel(BmpSection s) => s switch
     {
-        BmpSection.Dauermedikation => L["SectionDauer"],
-        BmpSection.BedarfAkut => L["SectionBedarf"],
+        BmpSection.Dauer => L["SectionDauer"],
+        BmpSection.Bedarf => L["SectionBedarf"],
         BmpSection.Temporaer => L["SectionTemporaer"],
         _ => s.ToString()
     };

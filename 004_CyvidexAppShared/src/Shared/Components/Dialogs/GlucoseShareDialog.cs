@@ -220,10 +220,10 @@ public class GlucoseShareDialog : ComponentBase
     }
 
     private async Task<IEnumerable<UserSearchResultDto>> SearchUsersAsync(string value, CancellationToken ct)
-        => await Api.SearchUsersAsync(value, take: 20, kind: null, cancellationToken: ct);
+        => await Api.SearchUsersAsync(value, limit: 20, kind: null, ct: ct);
 
     private async Task<IEnumerable<OrgSearchResultDto>> SearchOrgsAsync(string value, CancellationToken ct)
-        => await Api.SearchOrgsAsync(value, take: 20, kind: null, cancellationToken: ct);
+        => await Api.SearchOrgsAsync(value, limit: 20, kind: null, ct: ct);
 
     private async Task AddShareAsync()
     {
@@ -235,7 +235,7 @@ public class GlucoseShareDialog : ComponentBase
             newShare = new GlucoseShareCreateDto(
                 SharedWithUserId: _selectedUser.Id,
                 SharedWithOrganizationId: null,
-                Permission: PlanSharePermission.ReadOnly);
+                Permission: PlanSharePermission.Read);
         }
         else
         {
@@ -243,7 +243,7 @@ public class GlucoseShareDialog : ComponentBase
             newShare = new GlucoseShareCreateDto(
                 SharedWithUserId: null,
                 SharedWithOrganizationId: _selectedOrg.Id,
-                Permission: PlanSharePermission.ReadOnly);
+                Permission: PlanSharePermission.Read);
         }
 
         _busy = true;

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using MudBlazor;
 using Cyvidex.App.Shared.Components;
-using Cyvidex.App.Shared.Components.Loading;
 using Cyvidex.App.Shared.Components.Navigation;
 using Cyvidex.App.Shared.Resources;
 using Cyvidex.App.Shared.Services;

@@ -12,7 +12,6 @@ using MudBlazor;
 using Cyvidex.Domain.Entities;
 using Cyvidex.Shared.Dtos;
 using Cyvidex.App.Shared;
-using Cyvidex.App.Shared.DeviceHealth;
 using L = Cyvidex.App.Shared.Resources.Components.StoreCard;
 using CL = Cyvidex.App.Shared.Resources.Common;
 

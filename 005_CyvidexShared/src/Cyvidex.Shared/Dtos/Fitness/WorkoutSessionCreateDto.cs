@@ -8,5 +8,5 @@ public record WorkoutSessionCreateDto(
     Guid? TrainingPlanId,
     WorkoutStatus Status,
     DateTimeOffset? StartedAt,
-    string? Notes
+    string? Notes = null
 );

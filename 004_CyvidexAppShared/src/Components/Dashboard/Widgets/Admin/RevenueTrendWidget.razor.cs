@@ -116,7 +116,7 @@ public class RevenueTrendWidget : ComponentBase, IDisposable
     private void OnThemeChanged()
     {
         _chartOptions.ChartPalette = ChartPalette.Build(Scope?.Kind, Theme.IsDarkMode);
-        _ = InvokeAsync(StateHasChanged).ObserveRenderTask(Logger, $"{nameof(RevenueTrendWidget)}.{nameof(OnThemeChanged)}");
+        InvokeAsync(StateHasChanged).ObserveRenderTask(Logger, $"{nameof(RevenueTrendWidget)}.{nameof(OnThemeChanged)}");
     }
 
     public void Dispose() => Theme.Changed -= OnThemeChanged;

@@ -51,7 +51,7 @@ public class PracticeOnboardingPage : ComponentBase
 
         builder.OpenComponent<OnboardingWizardShell>(0);
         builder.AddComponentParameter(1, "OrgId", orgId);
-        builder.AddComponentParameter(2, "Kind", OrganizationKind.PracticeMember);
+        builder.AddComponentParameter(2, "Kind", OrganizationKind.Practice);
         builder.AddComponentParameter(3, "StepCount", 5);
         builder.AddComponentParameter(4, "OnCompleted", EventCallback.Factory.Create(this, () => HandleIntakeAsync(orgId)));
         builder.AddAttribute(5, "Steps", (RenderFragment)BuildSteps);

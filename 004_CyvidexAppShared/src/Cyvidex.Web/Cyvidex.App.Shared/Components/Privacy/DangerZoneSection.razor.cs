@@ -100,7 +100,7 @@ public class DangerZoneSection : ComponentBase, IDisposable
     {
         // Hop back to the renderer before mutating _pending or calling
         // StateHasChanged — the event may be raised on another thread.
-        _ = InvokeAsync(() =>
+        InvokeAsync(() =>
         {
             _pending = State.Pending;
             StateHasChanged();
@@ -113,7 +113,7 @@ public class DangerZoneSection : ComponentBase, IDisposable
         try
         {
             var options = new DialogOptions { CloseOnEscapeKey = true, MaxWidth = MaxWidth.Small, FullWidth = true };
-            var dialogRef = await Dialogs.ShowAsync<AccountDeletionDialog>(null, options).ConfigureAwait(false);
+            var dialogRef = await Dialogs.ShowAsync<AccountDeletionDialog>((string?)null, options).ConfigureAwait(false);
             var closed = await dialogRef.Result.ConfigureAwait(false);
 
             // Dialog returned cancel — leave state untouched.

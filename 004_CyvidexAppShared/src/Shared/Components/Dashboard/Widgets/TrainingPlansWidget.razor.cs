@@ -15,7 +15,7 @@ public class TrainingPlansWidget : ComponentBase
 {
     [Parameter] public JsonElement? Config { get; set; }
 
-    [Inject] private Microsoft.Extensions.Localization.IStringLocalizer<Localization> L { get; set; } = default!;
+    [Inject] private Microsoft.Extensions.Localization.IStringLocalizer<Resources.Pages.Dashboard> L { get; set; } = default!;
     [Inject] private Microsoft.Extensions.Localization.IStringLocalizer<Resources.Common> CL { get; set; } = default!;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

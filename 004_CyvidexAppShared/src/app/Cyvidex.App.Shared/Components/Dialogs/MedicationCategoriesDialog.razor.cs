@@ -187,7 +187,7 @@ public class MedicationCategoriesDialog : ComponentBase
         {
             var nextOrder = _categories.Count == 0 ? 1 : _categories.Max(c => c.Order) + 1;
             var result = await Api.CreateMedicationCategoryAsync(
-                new MedicationCategoryCreateDto(_newName, _newColor, Icon: null, nextOrder));
+                new MedicationCategoryCreateDto(_newName, _newColor, IconKey: null, nextOrder));
             if (result is null)
             {
                 Snackbar.Add(CL["ErrorOccurred"], Severity.Error);

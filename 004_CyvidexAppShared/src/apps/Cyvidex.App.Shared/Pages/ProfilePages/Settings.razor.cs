@@ -35,7 +35,7 @@ namespace Cyvidex.App.Shared.Pages.ProfilePages
 
         private static readonly (OrganizationKind Kind, string LabelKey)[] ModeOptions =
         {
-            (OrganizationKind.GenericGym, "AppModeGym"),
+            (OrganizationKind.Gym, "AppModeGym"),
             (OrganizationKind.PersonalTrainer, "AppModePersonalTrainer"),
             (OrganizationKind.Practice, "AppModePractice"),
             (OrganizationKind.Club, "AppModeClub"),
@@ -197,7 +197,7 @@ namespace Cyvidex.App.Shared.Pages.ProfilePages
                 Logger.LogWarning(
                     ex,
                     "Settings.AppMode.UI: experience-mode hydration failed; defaulting to {FallbackMode}.",
-                    OrganizationKind.GenericGym);
+                    OrganizationKind.Gym);
             }
 
             _selectedMode = ExperienceMode.CurrentMode;
@@ -207,7 +207,7 @@ namespace Cyvidex.App.Shared.Pages.ProfilePages
         private void OnExperienceModeChanged()
         {
             _selectedMode = ExperienceMode.CurrentMode;
-            _ = InvokeAsync(StateHasChanged).ObserveRenderTask(Logger, "Settings.OnExperienceModeChanged");
+            InvokeAsync(StateHasChanged).ObserveRenderTask(Logger, "Settings.OnExperienceModeChanged");
         }
 
         private async Task OnModeChangedAsync(OrganizationKind kind)

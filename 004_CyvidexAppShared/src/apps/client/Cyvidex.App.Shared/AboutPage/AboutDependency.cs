@@ -6,14 +6,14 @@ namespace Cyvidex.App.Shared.AboutPage;
 /// One row in the "Open source software" table on the About page.
 /// </summary>
 /// <param name="Name">Display name of the library (e.g. "MudBlazor").</param>
-/// <param name="Purpose">One-line plain-language description of what it does in this app.</param>
-/// <param name="AssemblyName">Assembly name used at runtime to resolve the installed version.</param>
+/// <param name="Description">One-line plain-language description of what it does in this app.</param>
+/// <param name="Package">Assembly name used at runtime to resolve the installed version.</param>
 /// <param name="License">Human-readable license name (e.g. "MIT", "Apache 2.0"). The full text is reachable via <paramref name="Homepage"/>.</param>
 /// <param name="Homepage">Project or package landing page for the library.</param>
 public sealed record AboutDependency(
     string Name,
-    string Purpose,
-    string AssemblyName,
+    string Description,
+    string Package,
     string License,
     string Homepage)
 {
@@ -26,7 +26,7 @@ public sealed record AboutDependency(
     {
         try
         {
-            var assembly = System.Reflection.Assembly.Load(AssemblyName);
+            var assembly = System.Reflection.Assembly.Load(Package);
             var version = assembly
                 .GetCustomAttribute<System.Reflection.AssemblyInformationalVersionAttribute>()
                 ?.InformationalVersion;

@@ -29,7 +29,7 @@ public class SupportTicketWizard : ComponentBase
     [Inject] private ICyvidexApiClient Api { get; set; } = null!;
 
     private int _step;
-    private SupportTicketHandler _target = SupportTicketHandler.Cyvidex;
+    private SupportTicketHandler _target = SupportTicketHandler.Platform;
     private string _subject = string.Empty;
     private string _description = string.Empty;
     private SupportTicketPriority _priority = SupportTicketPriority.Normal;
@@ -43,7 +43,7 @@ public class SupportTicketWizard : ComponentBase
     private int LastStep => ForcedTarget.HasValue ? 1 : 2;
     private int SubjectStepIndex => ForcedTarget.HasValue ? 0 : 1;
 
-    private string SubjectPlaceholder => _target == SupportTicketHandler.Organization
+    private string SubjectPlaceholder => _target == SupportTicketHandler.Org
         ? L["SubjectPlaceholderOrg"]
         : L["SubjectPlaceholderPlatform"];
 
@@ -100,11 +100,11 @@ public class SupportTicketWizard : ComponentBase
         builder.AddComponentParameter(7, "SelectedValueChanged", EventCallback.Factory.Create<SupportTicketHandler>(this, value => _target = value));
         builder.AddComponentParameter(8, "ChildContent", (RenderFragment)(items =>
         {
-            AddCategory(items, 0, SupportTicketHandler.Cyvidex, Icons.Material.Filled.Apps,
+            AddCategory(items, 0, SupportTicketHandler.Platform, Icons.Material.Filled.Apps,
                 "ticket-wizard-category-platform", L["CatPlatformTitle"], L["CatPlatformDesc"]);
             if (ActiveGym.ActiveGymId.HasValue)
             {
-                AddCategory(items, 10, SupportTicketHandler.Organization, Icons.Material.Filled.Business,
+                AddCategory(items, 10, SupportTicketHandler.Org, Icons.Material.Filled.Business,
                     "ticket-wizard-category-org", L["CatOrgTitle", _orgName], L["CatOrgDesc"]);
             }
         }));

@@ -252,8 +252,8 @@ public class StartWorkout : ComponentBase
         try
         {
             var createDto = new WorkoutSessionCreateDto(
-                TrainingPlanId: null,
-                RoutineId: _mode == "plan" ? _selectedPlanId : null,
+                OrganizationId: null,
+                TrainingPlanId: _mode == "plan" ? _selectedPlanId : null,
                 Status: WorkoutStatus.InProgress,
                 StartedAt: DateTimeOffset.UtcNow);
 

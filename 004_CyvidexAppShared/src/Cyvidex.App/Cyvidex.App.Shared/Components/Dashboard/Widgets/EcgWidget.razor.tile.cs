@@ -67,7 +67,7 @@ public partial class EcgWidget
                             __builder3.AddComponentParameter(32, "Style", (object)"opacity:.6;");
                             __builder3.AddAttribute(33, "ChildContent", (RenderFragment)((__builder4) =>
                             {
-                                __builder4.OpenComponent<Cyvidex.App.Shared.Components.Common.LocalTime
+                                __builder4.OpenComponent<Cyvidex.App.Shared.Components.LocalTime
 >(34);
                                 __builder4.AddComponentParameter(35, "Value", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.DateTimeOffset>(reading.RecordedAt));
                                 __builder4.AddComponentParameter(36, "Format", (object)"g");
@@ -87,7 +87,7 @@ public partial class EcgWidget
         else
         {
             {
-                __builder.OpenComponent<Cyvidex.App.Shared.Components.Dashboard.Widgets.WidgetEmptyCard
+                __builder.OpenComponent<Cyvidex.App.Shared.Components.Dashboard.WidgetEmptyCard
 >(37);
                 __builder.AddComponentParameter(38, "Icon", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("<g><rect fill=\"none\" height=\"24\" width=\"24\"/></g><g><g><path d=\"M15.11,12.45L14,10.24l-3.11,6.21C10.73,16.79,10.38,17,10,17s-0.73-0.21-0.89-0.55L7.38,13H2v5c0,1.1,0.9,2,2,2h16 c1.1,0,2-0.9,2-2v-5h-6C15.62,13,15.27,12.79,15.11,12.45z\"/><path d=\"M20,4H4C2.9,4,2,4.9,2,6v5h6c0.38,0,0.73,0.21,0.89,0.55L10,13.76l3.11-6.21c0.34-0.68,1.45-0.68,1.79,0L16.62,11H22V6 C22,4.9,21.1,4,20,4z\"/></g></g>"));
                 __builder.AddComponentParameter(39, "Color", Color.Error);

@@ -61,9 +61,9 @@ public partial class MetricWidget : ComponentBase, IAsyncDisposable
             var rows = await Api.GetHealthTodayAsync().ConfigureAwait(false);
             if (rows is { Count: > 0 })
             {
-                var hit = rows.FirstOrDefault(r => r.MetricType == _series);
+                var hit = rows.FirstOrDefault(r => r.Type == _series);
                 if (hit is not null)
-                    _value = new BodyMetricLatestValueDto(MeasurementValue: (decimal)hit.Value!.Value, RecordedAt: hit.AsOf ?? DateTimeOffset.UtcNow);
+                    _value = new BodyMetricLatestValueDto(Value: (decimal)hit.Value!.Value, MeasuredAt: hit.AsOf ?? DateTimeOffset.UtcNow);
             }
             else if (_value is not null)
             {

@@ -13,7 +13,7 @@ public partial class MetricWidget
         __builder.AddAttribute(2, "class", "h-100");
         // Resolve tile metadata (label/unit/icon) from the series enum.
         var display = HealthSeriesRegistry.For(_series);
-        __builder.OpenComponent<Cyvidex.App.Shared.Components.Dashboard.Widgets.BodyMetricTile
+        __builder.OpenComponent<Cyvidex.App.Shared.Components.BodyMetricTile
 >(3);
         __builder.AddComponentParameter(4, "Label", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(display.Label));
         __builder.AddComponentParameter(5, "Unit", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(display.Unit));

@@ -176,7 +176,7 @@ public class MySupport : ComponentBase
         SupportTicketStatus.InProgress  => L["StatusInProgress"],
         SupportTicketStatus.Resolved    => L["StatusResolved"],
         SupportTicketStatus.Closed      => L["StatusClosed"],
-        SupportTicketStatus.WaitingUser => L["StatusWaiting"],
+        SupportTicketStatus.WaitingForCustomer => L["StatusWaiting"],
         _ => status.ToString()
     };
 
@@ -186,7 +186,7 @@ public class MySupport : ComponentBase
         SupportTicketStatus.InProgress  => Color.Info,
         SupportTicketStatus.Resolved    => Color.Success,
         SupportTicketStatus.Closed      => Color.Default,
-        SupportTicketStatus.WaitingUser => Color.Primary,
+        SupportTicketStatus.WaitingForCustomer => Color.Primary,
         _ => Color.Default
     };
 }

@@ -20,7 +20,7 @@ namespace Cyvidex.App.Shared.Pages.My
             var gymId = OrgId ?? ActiveGym.ActiveGymId ?? System.Guid.Empty;
             if (gymId != System.Guid.Empty)
             {
-                _summary = await Api.GetMembershipSummaryAsync(gymId);
+                _summary = await Api.GetMyMembershipAsync(gymId);
             };
             _loading = false;
         }

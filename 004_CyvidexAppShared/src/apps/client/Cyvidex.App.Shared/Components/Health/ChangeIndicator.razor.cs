@@ -8,4 +8,5 @@ public enum TrendDirection
     Flat,
     Up,
     Down,
+    Unknown,
 }

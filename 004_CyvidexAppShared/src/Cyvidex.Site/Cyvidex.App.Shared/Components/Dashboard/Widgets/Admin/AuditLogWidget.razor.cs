@@ -131,7 +131,7 @@ public class AuditLogWidget : ComponentBase
     {
         if (Scope?.OrgId is { } orgId)
         {
-            try { _feed = await Api.GetOrgAuditFeedAsync(orgId, limit: 10); }
+            try { _feed = await Api.GetOrgAuditFeedAsync(orgId, take: 10); }
             catch { }
         }
         Logger.LogDebug("Dashboard.Widget.AuditLog org={Org}", Scope?.OrgId);

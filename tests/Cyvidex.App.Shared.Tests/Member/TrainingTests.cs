@@ -1,0 +1,32 @@
+using Cyvidex.App.Shared.Pages.WorkoutDetails;
+using Cyvidex.Domain.Enums;
+using Cyvidex.Shared.Dtos;
+
+namespace Cyvidex.App.Shared.Tests.Member;
+
+public class TrainingTests
+{
+    private static WorkoutSessionDto Session(Guid id, params WorkoutSetDto[] sets) => new(
+        id, Guid.NewGuid(), null, null, WorkoutStatus.InProgress, DateTimeOffset.UtcNow.AddMinutes(-5), null, null, null, null, sets);
+
+    [Fact]
+    public async Task Logging_a_set_posts_it_to_the_running_workout_and_shows_the_reloaded_sets()
+    {
+        await using var ui = new UiContext();
+        var id = Guid.NewGuid();
+        var set = new WorkoutSetDto(Guid.NewGuid(), null, "Squat", 1, 10, 10, null, null, null, DateTimeOffset.UtcNow);
+        ui.Api.Json("GET /api/v1/me/workout-sessions", new[] { Session(id) });
+        ui.Api.Json($"POST /api/v1/workout-sessions/{id}/sets", set);
+        ui.Api.Json($"GET /api/v1/workout-sessions/{id}", Session(id, set));
+
+        var cut = ui.Render<ActiveWorkout>();
+        cut.WaitForAssertion(() => cut.Find("input[data-testid=workout-exercise-name]"));
+        cut.Find("input[data-testid=workout-exercise-name]").Input("Squat");
+        cut.Find("button[data-testid=workout-add-set]").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("Squat — 10 reps", cut.Markup));
+        var post = Assert.Single(ui.Api.Calls, c => c.Call.StartsWith("POST"));
+        Assert.Contains("\"exerciseNameSnapshot\":\"Squat\"", post.Body);
+        Assert.Contains("\"actualReps\":10", post.Body);
+    }
+}
