@@ -1,6 +1,8 @@
 using Cyvidex.App.Shared.Pages.WorkoutDetails;
 using Cyvidex.Domain.Enums;
 using Cyvidex.Shared.Dtos;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Cyvidex.App.Shared.Tests.Member;
 
@@ -28,5 +30,22 @@ public class TrainingTests
         var post = Assert.Single(ui.Api.Calls, c => c.Call.StartsWith("POST"));
         Assert.Contains("\"exerciseNameSnapshot\":\"Squat\"", post.Body);
         Assert.Contains("\"actualReps\":10", post.Body);
+    }
+
+    [Fact]
+    public async Task Starting_a_freeform_workout_creates_an_in_progress_session_and_opens_it()
+    {
+        await using var ui = new UiContext();
+        ui.Api.Json("GET /api/v1/training-plans", Array.Empty<TrainingPlanDto>());
+        ui.Api.Json("POST /api/v1/workout-sessions", Session(Guid.NewGuid()));
+
+        var cut = ui.Render<StartWorkout>();
+        cut.Find("[data-testid=workout-mode-free]").Click();
+        cut.Find("button[data-testid=workout-start]").Click();
+
+        cut.WaitForAssertion(() => Assert.EndsWith("/workouts/active", ui.Services.GetRequiredService<NavigationManager>().Uri));
+        var post = Assert.Single(ui.Api.Calls, c => c.Call == "POST /api/v1/workout-sessions");
+        Assert.Contains("\"trainingPlanId\":null", post.Body);
+        Assert.Contains($"\"status\":{(int)WorkoutStatus.InProgress}", post.Body);
     }
 }
