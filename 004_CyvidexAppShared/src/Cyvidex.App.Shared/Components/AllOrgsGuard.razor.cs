@@ -56,7 +56,7 @@ public class AllOrgsGuard : ComponentBase
                 return;
             }
             if (me.Memberships.Count(m => m.Status == MembershipStatus.Active
-                && m.RoleInOrg.HasFlag(MembershipRole.Admin)) < 1)
+                && m.RoleInOrg.HasFlag(OrgRole.Administrator)) < 1)
             {
                 Snackbar.Add(CL["AdminAccessOnly"], Severity.Warning);
                 Nav.NavigateTo("/", forceLoad: false, replace: false);

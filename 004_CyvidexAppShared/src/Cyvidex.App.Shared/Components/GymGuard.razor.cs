@@ -66,7 +66,7 @@ public partial class GymGuard : ComponentBase, IDisposable
                 return;
             }
 
-            const UserRole AdminMask = UserRole.PlatformAdmin | UserRole.SysAdmin;
+            const UserRole AdminMask = UserRole.PlatformAdmin | UserRole.GymManager;
             if ((me.User.Roles & AdminMask) == 0)
             {
                 Snackbar.Add(L["AdminAccessOnly"], Severity.Warning);

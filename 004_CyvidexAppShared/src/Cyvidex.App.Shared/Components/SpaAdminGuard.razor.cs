@@ -24,7 +24,7 @@ namespace Cyvidex.App.Shared.Components;
 /// </summary>
 public class SpaAdminGuard : ComponentBase, IDisposable
 {
-    private const OrganizationKind GuardedKind = OrganizationKind.Squash;
+    private const OrganizationKind GuardedKind = OrganizationKind.Spa;
 
     [Parameter] public RenderFragment? ChildContent { get; set; }
 

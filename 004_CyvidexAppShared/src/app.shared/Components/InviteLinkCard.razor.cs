@@ -25,10 +25,8 @@ public class InviteLinkCard : ComponentBase
     private static readonly OrgRole[] AvailableRoles =
     [
         OrgRole.Member,
-        OrgRole.Operator,
-        OrgRole.Compliance,
-        OrgRole.Auditor,
-        OrgRole.Readonly,
+        OrgRole.Trainer,
+        OrgRole.Administrator,
     ];
 
     [Parameter, EditorRequired]

@@ -9,5 +9,5 @@ public record BookPtSessionRequestDto(
     DateTimeOffset StartsAt,
     int DurationMinutes,
     int GranularityMinutes,
-    Guid? TrainingPlanId,
-    string? Notes);
+    Guid? TrainingPlanId = null,
+    string? Notes = null);

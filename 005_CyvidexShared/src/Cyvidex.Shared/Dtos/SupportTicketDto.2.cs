@@ -34,4 +34,4 @@ public record SupportTicketUpdateDto(
     SupportTicketStatus? Status,
     SupportTicketPriority? Priority,
     Guid? AssignedToUserId,
-    byte[]? RowVersion);
+    byte[]? RowVersion = null);

@@ -188,12 +188,7 @@ public class MemberAdminActions : ComponentBase
     /// <summary>Options de rôle disponibles selon la nature de l'orga (aligné F2).</summary>
     internal static OrgRole[] RoleOptionsFor(OrganizationKind kind) => kind switch
     {
-        OrganizationKind.Entreprise or OrganizationKind.BureauLocal => [OrgRole.Member, OrgRole.Admin, OrgRole.Owner],
-        OrganizationKind.Commune => [OrgRole.Member, OrgRole.ElectedMember, OrgRole.AssociationMember, OrgRole.Owner],
-        OrganizationKind.Association => [OrgRole.Member, OrgRole.AssociationMember, OrgRole.Owner],
-        // Informel ET Persona partagent FamilyMember.
-        OrganizationKind.Informel or OrganizationKind.Persona => [OrgRole.Member, OrgRole.FamilyMember, OrgRole.Owner],
-        _ => [OrgRole.Member, OrgRole.Owner],
+        _ => [OrgRole.Member, OrgRole.Administrator],
     };
 
     private static Color StatusColor(MembershipStatus status) => status switch

@@ -275,7 +275,7 @@ public class OrgPricing : ComponentBase
 
             AddPaymentMethodCheckBox(content, 141, Domain.Enums.PaymentMethod.Card, "PaymentMethodCard", "payment-method-card");
             content.AddMarkupContent(146, "\r\n        ");
-            AddPaymentMethodCheckBox(content, 147, Domain.Enums.PaymentMethod.Sepa, "PaymentMethodSepa", "payment-method-sepa");
+            AddPaymentMethodCheckBox(content, 147, Domain.Enums.PaymentMethod.SepaDirectDebit, "PaymentMethodSepa", "payment-method-sepa");
             content.AddMarkupContent(152, "\r\n        ");
             AddPaymentMethodCheckBox(content, 153, Domain.Enums.PaymentMethod.PayPal, "PaymentMethodPayPal", "payment-method-paypal");
             content.AddMarkupContent(158, "\r\n        ");

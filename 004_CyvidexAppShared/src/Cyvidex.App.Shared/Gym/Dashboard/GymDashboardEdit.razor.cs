@@ -20,7 +20,7 @@ public class GymDashboardEdit : ComponentBase
         __builder.AddAttribute(1, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
             __builder2.OpenComponent<global::Cyvidex.App.Shared.Components.ActiveOrgScope>(2);
             __builder2.AddAttribute(3, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment<global::System.Guid>)((orgId) => ((__builder3) => {
-                __builder3.OpenComponent<global::Cyvidex.App.Shared.Pages.Gym.DashboardEditor>(4);
+                __builder3.OpenComponent<global::Cyvidex.App.Shared.Pages.DashboardEditor>(4);
                 __builder3.AddComponentParameter(5, "Scope", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>($"org:{orgId}"));
                 __builder3.AddComponentParameter(6, "ReturnUrl", "/gym");
                 __builder3.CloseComponent();

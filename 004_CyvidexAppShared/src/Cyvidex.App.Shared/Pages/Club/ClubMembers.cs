@@ -199,5 +199,5 @@ public class ClubMembers : ComponentBase
 
     private Task RefreshAsync() => _grid?.RefreshAsync() ?? Task.CompletedTask;
     private static bool IsAdministrator(OrgMemberRowDto member) =>
-        member.RoleInOrg.HasFlag(OrgRole.Admin);
+        member.RoleInOrg.HasFlag(OrgRole.Administrator);
 }

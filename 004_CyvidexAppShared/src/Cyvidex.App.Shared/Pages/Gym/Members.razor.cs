@@ -84,7 +84,7 @@ public class Members : ComponentBase, IDisposable
         {
             AddRoleChip(chips, null, Color.Default, CL["FilterAll"]);
             AddRoleChip(chips, OrgRole.Trainer, Color.Primary, CL["Trainers"]);
-            AddRoleChip(chips, OrgRole.Manager, Color.Secondary, L["FilterManagers"]);
+            AddRoleChip(chips, OrgRole.Administrator, Color.Secondary, L["FilterManagers"]);
         }));
         builder.CloseComponent();
     }
@@ -239,7 +239,7 @@ public class Members : ComponentBase, IDisposable
     {
         OrgRole.Member => Color.Default,
         OrgRole.Trainer => Color.Primary,
-        OrgRole.Manager => Color.Secondary,
+        OrgRole.Administrator => Color.Secondary,
         _ => Color.Default,
     };
 

@@ -304,7 +304,7 @@ public class SupportTickets : ComponentBase, IDisposable
     {
         var parameters = new DialogParameters<SupportTicketWizard>
         {
-            { x => x.ForcedTarget, SupportTicketHandler.SuperAdmin },
+            { x => x.ForcedTarget, SupportTicketHandler.Platform },
         };
         var dialog = await Dialogs.ShowAsync<SupportTicketWizard>(L["ContactPlatform"], parameters);
         var result = await dialog.Result;

@@ -93,7 +93,7 @@ public class ClubGuard : ComponentBase, IDisposable
                 return;
             }
 
-            var clubRoles = UserRole.ClubOwner | UserRole.ClubMember;
+            var clubRoles = UserRole.ClubAdmin;
             if ((me.User.Roles & clubRoles) == 0)
             {
                 Snackbar.Add(L["ClubAccessOnly"], Severity.Warning);

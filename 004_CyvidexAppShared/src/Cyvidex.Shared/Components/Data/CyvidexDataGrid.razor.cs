@@ -16,6 +16,7 @@ namespace Cyvidex.App.Shared.Components.Data;
 /// Loading is a delegate rather than an injected client so the component stays transport-agnostic
 /// and trivially testable.
 /// </summary>
+[CascadingTypeParameter(nameof(T))]
 public class CyvidexDataGrid<T> : ComponentBase
 {
     [Inject] private IStringLocalizer<Common> CL { get; set; } = null!;
@@ -223,7 +224,7 @@ public class CyvidexDataGrid<T> : ComponentBase
 		StateHasChanged();
 		try
 		{
-			var request = new PagedRequest(page, PageSize, SortBy, SortDirection.Ascending, _search).Normalised();
+			var request = new PagedRequest(page, PageSize, SortBy, Cyvidex.Shared.Dtos.SortDirection.Ascending, _search).Normalised();
 			var result = await Load(request, token);
 			if (!token.IsCancellationRequested)
 			{

@@ -33,7 +33,7 @@ public class PracticeGuard : ComponentBase, IDisposable
     /// <summary>
     /// Kind this surface requires the active gym to have.
     /// </summary>
-    private const OrganizationKind GuardedKind = OrganizationKind.FitnessGym;
+    private const OrganizationKind GuardedKind = OrganizationKind.Practice;
 
     /// <summary>
     /// Grace window for a transient mismatch between the user's locations

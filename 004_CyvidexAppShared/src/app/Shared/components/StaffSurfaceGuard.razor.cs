@@ -16,7 +16,6 @@ using MudBlazor;
 using Cyvidex.Domain.Entities;
 using Cyvidex.Shared.Dtos;
 using Cyvidex.App.Shared;
-using Cyvidex.App.Shared.DeviceHealth;
 using L = Cyvidex.App.Shared.Resources.Components.StaffSurfaceGuard;
 using CL = Cyvidex.App.Shared.Resources.Common;
 
@@ -24,7 +23,7 @@ namespace Cyvidex.App.Shared.Components
 {
     /// <summary>
     /// Gates the in-gym staff surface (front desk / therapist) to staff whose
-    /// roles include the surface's roles, and resolves the <see cref="Navigation.StaffContext"/>
+    /// roles include the surface's roles, and resolves the <see cref="global::Cyvidex.App.Shared.Navigation.StaffContext"/>
     /// from their Me.Locations.
     ///
     /// Cascading note: this component does NOT use [CascadingParameter] for the
@@ -44,9 +43,9 @@ namespace Cyvidex.App.Shared.Components
         [Parameter] public RenderFragment? ChildContent { get; set; }
 
         private bool _loading = true;
-        private Navigation.StaffContext? _context;
+        private global::Cyvidex.App.Shared.Navigation.StaffContext? _context;
         private MeDto? _me;
-        private Navigation.NavMode? _mode;
+        private global::Cyvidex.App.Shared.Navigation.NavMode? _mode;
         private bool _disposed;
 
         protected override async Task OnInitializedAsync()
@@ -62,8 +61,8 @@ namespace Cyvidex.App.Shared.Components
                     return;
                 }
 
-                var route = Navigation.RouteContext.Resolve(Nav.ToBaseRelativePath(Nav.Uri));
-                if (Navigation.NavModes.FromTier(route.Tier) is not { } mode)
+                var route = global::Cyvidex.App.Shared.Navigation.RouteContext.Resolve(Nav.ToBaseRelativePath(Nav.Uri));
+                if (global::Cyvidex.App.Shared.Navigation.NavModes.FromTier(route.Tier) is not { } mode)
                 {
                     Nav.NavigateTo("/");
                     return;
@@ -92,7 +91,7 @@ namespace Cyvidex.App.Shared.Components
                 return;
             }
 
-            _context = Navigation.StaffContext.Resolve(mode, _me.Locations, GymState.ActiveGymId);
+            _context = global::Cyvidex.App.Shared.Navigation.StaffContext.Resolve(mode, _me.Locations, GymState.ActiveGymId);
         }
 
         private void OnActiveGymChanged()
@@ -136,7 +135,7 @@ __builder.AddComponentParameter(3, "Class", (object)(
 __builder.CloseComponent();
 }
 else if (_context is not null) {
-__builder.OpenComponent<global::Microsoft.AspNetCore.Components.CascadingValue<Navigation.StaffContext>>(4);
+__builder.OpenComponent<global::Microsoft.AspNetCore.Components.CascadingValue<global::Cyvidex.App.Shared.Navigation.StaffContext>>(4);
 __builder.AddComponentParameter(5, "Value", (object)(_context));
 __builder.AddComponentParameter(6, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)(
 (__builder2) => {

@@ -16,7 +16,6 @@ using Cyvidex.Domain.Entities;
 using Cyvidex.Domain.Enums;
 using Cyvidex.Shared.Dtos;
 using Cyvidex.App.Shared;
-using Cyvidex.App.Shared.DeviceHealth;
 using L = Cyvidex.App.Shared.Resources.Components.TherapistGuard;
 using CL = Cyvidex.App.Shared.Resources.Common;
 
@@ -51,7 +50,7 @@ namespace Cyvidex.App.Shared.Components
                     return;
                 }
 
-                var allowedRoles = UserRole.Owner | UserRole.Therapist;
+                var allowedRoles = UserRole.PracticeAdmin | UserRole.Therapist;
                 if ((me.User.Roles & allowedRoles) == 0)
                 {
                     Snackbar.Add(L["TherapistAccessOnly"], Severity.Warning);

@@ -16,7 +16,6 @@ using Cyvidex.Domain.Entities;
 using Cyvidex.Domain.Enums;
 using Cyvidex.Shared.Dtos;
 using Cyvidex.App.Shared;
-using Cyvidex.App.Shared.DeviceHealth;
 using L = Cyvidex.App.Shared.Resources.Components.TrainerGuard;
 using CL = Cyvidex.App.Shared.Resources.Common;
 
@@ -52,7 +51,7 @@ namespace Cyvidex.App.Shared.Components
                     return;
                 }
 
-                var allowedRoles = UserRole.Trainer | UserRole.Manager | UserRole.Owner;
+                var allowedRoles = UserRole.Trainer | UserRole.GymManager;
                 if ((me.User.Roles & allowedRoles) == 0)
                 {
                     Snackbar.Add(L["TrainerAccessOnly"], Severity.Warning);

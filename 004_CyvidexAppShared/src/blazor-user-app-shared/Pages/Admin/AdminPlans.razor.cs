@@ -14,7 +14,6 @@ using Cyvidex.Shared.Dtos;
 namespace Cyvidex.App.Shared.Pages.Admin;
 
 [Route("/admin/plans")]
-[Route("/trainer/plans")]
 public class AdminPlans : ComponentBase
 {
     [Inject] private IStringLocalizer<Common> CL { get; set; } = default!;

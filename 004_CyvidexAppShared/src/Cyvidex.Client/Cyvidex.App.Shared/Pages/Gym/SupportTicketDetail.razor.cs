@@ -198,7 +198,7 @@ public partial class SupportTicketDetail
     {
         SupportTicketStatus.Open => L["StatusOpen"],
         SupportTicketStatus.InProgress => L["StatusInProgress"],
-        SupportTicketStatus.WaitingOnRequester => L["StatusWaiting"],
+        SupportTicketStatus.WaitingForCustomer => L["StatusWaiting"],
         SupportTicketStatus.Resolved => L["StatusResolved"],
         SupportTicketStatus.Closed => L["StatusClosed"],
         _ => status.ToString(),
@@ -208,7 +208,7 @@ public partial class SupportTicketDetail
     {
         SupportTicketStatus.Open => Color.Warning,
         SupportTicketStatus.InProgress => Color.Info,
-        SupportTicketStatus.WaitingOnRequester => Color.Primary,
+        SupportTicketStatus.WaitingForCustomer => Color.Primary,
         SupportTicketStatus.Resolved => Color.Success,
         SupportTicketStatus.Closed => Color.Default,
         _ => Color.Default,

@@ -313,7 +313,7 @@ public class SupportTickets : ComponentBase, IDisposable
 
     private static Color PriorityColor(SupportTicketPriority priority) => priority switch
     {
-        SupportTicketPriority.Critical => Color.Error,
+        SupportTicketPriority.Urgent => Color.Error,
         SupportTicketPriority.High => Color.Warning,
         SupportTicketPriority.Normal => Color.Primary,
         _ => Color.Default

@@ -363,16 +363,16 @@ public class MemberDetail : ComponentBase
     private static Color StatusColor(WorkoutStatus status) => status switch
     {
         WorkoutStatus.Completed => Color.Success,
-        WorkoutStatus.Active => Color.Primary,
-        WorkoutStatus.Paused => Color.Default,
+        WorkoutStatus.InProgress => Color.Primary,
+        WorkoutStatus.Planned => Color.Default,
         _ => Color.Warning,
     };
 
     private static string StatusIcon(WorkoutStatus status) => status switch
     {
         WorkoutStatus.Completed => MudBlazor.Icons.Material.Filled.CheckCircle,
-        WorkoutStatus.Active => MudBlazor.Icons.Material.Filled.PlayCircle,
-        WorkoutStatus.Paused => MudBlazor.Icons.Material.Filled.Schedule,
+        WorkoutStatus.InProgress => MudBlazor.Icons.Material.Filled.PlayCircle,
+        WorkoutStatus.Planned => MudBlazor.Icons.Material.Filled.Schedule,
         _ => MudBlazor.Icons.Material.Filled.Cancel,
     };
 

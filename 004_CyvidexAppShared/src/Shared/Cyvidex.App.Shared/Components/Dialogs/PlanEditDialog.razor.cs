@@ -132,10 +132,10 @@ public class PlanEditDialog : ComponentBase
     {
         switch (Type)
         {
-            case PlanType.TrainingPlan when Plan is TrainingPlanDto t:
+            case PlanType.Training when Plan is TrainingPlanDto t:
                 _planId = t.Id; _name = t.Name; _description = t.Description; _forGymId = t.ForOrganizationId; _visibility = t.Visibility;
                 break;
-            case PlanType.NutritionPlan when Plan is NutritionPlanDto n:
+            case PlanType.Nutrition when Plan is NutritionPlanDto n:
                 _planId = n.Id; _name = n.Name; _description = n.Description; _forGymId = n.ForOrganizationId; _visibility = n.Visibility;
                 break;
         }
@@ -149,7 +149,7 @@ public class PlanEditDialog : ComponentBase
         _busy = true;
         try
         {
-            if (Type == PlanType.TrainingPlan)
+            if (Type == PlanType.Training)
             {
                 await Api.UpdateTrainingPlanAsync(_planId, new TrainingPlanUpdateDto(_name, _description, _forGymId, _visibility, null));
             }

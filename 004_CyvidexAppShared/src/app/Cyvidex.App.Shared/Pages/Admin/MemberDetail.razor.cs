@@ -350,7 +350,7 @@ public class MemberDetail : ComponentBase
     private static Color StatusColor(Cyvidex.Domain.Enums.WorkoutStatus status) => status switch
     {
         Cyvidex.Domain.Enums.WorkoutStatus.Completed => Color.Success,
-        Cyvidex.Domain.Enums.WorkoutStatus.Active    => Color.Primary,
+        Cyvidex.Domain.Enums.WorkoutStatus.InProgress    => Color.Primary,
         Cyvidex.Domain.Enums.WorkoutStatus.Planned   => Color.Default,
         _                                            => Color.Warning,
     };
@@ -358,7 +358,7 @@ public class MemberDetail : ComponentBase
     private static string StatusIcon(Cyvidex.Domain.Enums.WorkoutStatus status) => status switch
     {
         Cyvidex.Domain.Enums.WorkoutStatus.Completed => Icons.Material.Filled.CheckCircle,
-        Cyvidex.Domain.Enums.WorkoutStatus.Active    => Icons.Material.Filled.PlayCircle,
+        Cyvidex.Domain.Enums.WorkoutStatus.InProgress    => Icons.Material.Filled.PlayCircle,
         Cyvidex.Domain.Enums.WorkoutStatus.Planned   => Icons.Material.Filled.Schedule,
         _                                            => Icons.Material.Filled.Cancel,
     };

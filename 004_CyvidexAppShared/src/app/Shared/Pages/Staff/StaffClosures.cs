@@ -6,12 +6,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Logging;
 using Cyvidex.App.Shared.Components;
 using Cyvidex.App.Shared.Services;
-using Cyvidex.App.Shared.Services.Authentication;
-using Cyvidex.App.Shared.Services.Http;
-using Cyvidex.Domain.Appointment;
-using Cyvidex.Domain.Closures;
 using Cyvidex.Domain.Enums;
-using Cyvidex.Domain.References;
 using Cyvidex.Sites;
 namespace Cyvidex.App.Shared.Pages.Staff;
 

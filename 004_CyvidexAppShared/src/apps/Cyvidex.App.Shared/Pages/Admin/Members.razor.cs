@@ -23,7 +23,7 @@ public partial class Members : IDisposable
     private IEnumerable<RecentMemberDto> FilteredMembers => _activeFilter switch
     {
         "trainer" => _members.Where(m => m.RoleInOrg.HasFlag(Domain.Enums.OrgRole.Trainer)),
-        "manager" => _members.Where(m => m.RoleInOrg.HasFlag(Domain.Enums.OrgRole.Manager)),
+        "manager" => _members.Where(m => m.RoleInOrg.HasFlag(Domain.Enums.OrgRole.Administrator)),
         _ => _members
     };
 
@@ -64,7 +64,7 @@ public partial class Members : IDisposable
     private static Color RoleColor(Domain.Enums.OrgRole role) => role switch
     {
         Domain.Enums.OrgRole.Trainer => Color.Primary,
-        Domain.Enums.OrgRole.Manager => Color.Secondary,
+        Domain.Enums.OrgRole.Administrator => Color.Secondary,
         _ => Color.Default
     };
 

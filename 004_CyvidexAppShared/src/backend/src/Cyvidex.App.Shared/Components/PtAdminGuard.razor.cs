@@ -93,7 +93,7 @@ public class PtAdminGuard : ComponentBase, IDisposable
                 return;
             }
 
-            UserRole allowedRoles = UserRole.Trainer | UserRole.Admin;
+            UserRole allowedRoles = UserRole.Trainer | UserRole.GymManager;
             if ((me.User.Roles & allowedRoles) == 0)
             {
                 Snackbar.Add(L["PtAccessOnly"], Severity.Warning);

@@ -403,11 +403,11 @@ public class ServiceSetupView : ComponentBase
         var reqs = await Api.GetAppointmentRequirementsAsync(OrgId, service.Id);
         foreach (var req in reqs)
         {
-            var useSpecific = req.RequiredResourceId != null;
+            var useSpecific = req.SpecificResourceId != null;
             _requirements.Add(new RequirementRow
             {
                 UseSpecific = useSpecific,
-                SpecificResourceId = req.RequiredResourceId,
+                SpecificResourceId = req.SpecificResourceId,
                 RequiredKind = useSpecific ? null : req.RequiredKind,
                 Quantity = req.Quantity,
             });
@@ -446,7 +446,7 @@ public class ServiceSetupView : ComponentBase
         try
         {
             var payload = _requirements.Select(static r => new ServiceResourceRequirementDto(
-                RequiredResourceId: r.UseSpecific ? r.SpecificResourceId : null,
+                SpecificResourceId: r.UseSpecific ? r.SpecificResourceId : null,
                 RequiredKind: r.UseSpecific ? null : r.RequiredKind,
                 Quantity: r.Quantity < 1 ? 1 : r.Quantity)).ToList();
             await Api.SetAppointmentRequirementsAsync(OrgId, _selected.Id, payload);

@@ -437,7 +437,7 @@ public class SupportTicketDetail : ComponentBase
     private async Task LoadAsync()
     {
         _loading = true;
-        _detail = await Api.GetHandlerTicketDetailAsync(isOrgSide: false, TicketId);
+        _detail = await Api.GetHandlerTicketDetailAsync(platform: false, TicketId);
         if (_detail is not null)
         {
             _newStatus = _detail.Ticket.Status;
@@ -464,7 +464,7 @@ public class SupportTicketDetail : ComponentBase
         _sending = true;
         try
         {
-            var created = await Api.PostHandlerTicketMessageAsync(isOrgSide: false, TicketId,
+            var created = await Api.PostHandlerTicketMessageAsync(platform: false, TicketId,
                 new TicketMessageCreateDto(_reply, IsInternal: _isInternal));
             if (created is null)
                 Snackbar.Add(CL["ErrorOccurred"], Severity.Error);
@@ -488,7 +488,7 @@ public class SupportTicketDetail : ComponentBase
         _saving = true;
         try
         {
-            var updated = await Api.UpdateHandlerTicketAsync(isOrgSide: false, TicketId,
+            var updated = await Api.UpdateHandlerTicketAsync(platform: false, TicketId,
                 new SupportTicketUpdateDto(_newStatus, _newPriority, AssignedToUserId: _assignee));
             if (updated is not null)
             {
@@ -542,7 +542,7 @@ public class SupportTicketDetail : ComponentBase
     {
         SupportTicketStatus.Open => L["StatusOpen"],
         SupportTicketStatus.InProgress => L["StatusInProgress"],
-        SupportTicketStatus.WaitingOnRequester => L["StatusWaiting"],
+        SupportTicketStatus.WaitingForCustomer => L["StatusWaiting"],
         SupportTicketStatus.Resolved => L["StatusResolved"],
         SupportTicketStatus.Closed => L["StatusClosed"],
         _ => status.ToString()
@@ -552,7 +552,7 @@ public class SupportTicketDetail : ComponentBase
     {
         SupportTicketStatus.Open => Color.Warning,
         SupportTicketStatus.InProgress => Color.Info,
-        SupportTicketStatus.WaitingOnRequester => Color.Primary,
+        SupportTicketStatus.WaitingForCustomer => Color.Primary,
         SupportTicketStatus.Resolved => Color.Success,
         SupportTicketStatus.Closed => Color.Default,
         _ => Color.Default
@@ -560,7 +560,7 @@ public class SupportTicketDetail : ComponentBase
 
     private static Color PriorityColor(SupportTicketPriority priority) => priority switch
     {
-        SupportTicketPriority.Critical => Color.Error,
+        SupportTicketPriority.Urgent => Color.Error,
         SupportTicketPriority.High => Color.Warning,
         SupportTicketPriority.Normal => Color.Primary,
         _ => Color.Default

@@ -177,8 +177,8 @@ public class OrgMemberBilling : ComponentBase
 		=> status switch
 		{
 		OrgMemberSubscriptionStatus.Active => Color.Success,
-		OrgMemberSubscriptionStatus.PaymentFailed => Color.Warning,
-		OrgMemberSubscriptionStatus.Blocked => Color.Default,
+		OrgMemberSubscriptionStatus.PastDue => Color.Warning,
+		OrgMemberSubscriptionStatus.Canceled => Color.Default,
 			_ => Color.Default,
 		};
 

@@ -8,7 +8,6 @@ using MudBlazor;
 
 using Cyvidex.App.Shared.Components;
 using Cyvidex.App.Shared.Services;
-using Cyvidex.App.Shared.Util;
 using Cyvidex.Shared.Dtos;
 
 /// <summary>
