@@ -170,7 +170,9 @@ public class OnboardingTests
         var cut = ui.Render<GymOnboardingPage>();
 
         cut.WaitForAssertion(() => Assert.Contains("Welcome to the gym", cut.Markup));
-        for (var i = 0; i < 3; i++) cut.Find("[data-testid=onboarding-next]").Click();
+        cut.Find("[data-testid=onboarding-next]").Click();
+        cut.WaitForAssertion(() => Assert.Contains("Strength", cut.Find("[data-testid=gym-goal]").OuterHtml));
+        for (var i = 0; i < 2; i++) cut.Find("[data-testid=onboarding-next]").Click();
         cut.Find("[data-testid=onboarding-finish]").Click();
 
         snackbars.WaitForAssertion(() => Assert.Contains("Couldn't save your details. Please try again.", snackbars.Markup));
