@@ -51,7 +51,7 @@ public partial class BeautySalonAdminGuard : IDisposable
                 return;
             }
 
-            const UserRole adminRoles = UserRole.Admin | UserRole.BeautySalonAdmin;
+            const UserRole adminRoles = UserRole.PlatformAdmin | UserRole.BeautySalonAdmin;
             if ((me.User.Roles & adminRoles) == 0)
             {
                 Snackbar.Add(L["BeautySalonAccessOnly"], Severity.Warning);

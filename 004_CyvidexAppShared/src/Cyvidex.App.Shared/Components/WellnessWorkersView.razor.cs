@@ -144,7 +144,7 @@ public class WellnessWorkersView : ComponentBase
 
     private static IEnumerable<string> RoleLabels(Cyvidex.Domain.Enums.OrgRole role)
     {
-        if (role.HasFlag(Cyvidex.Domain.Enums.OrgRole.Admin)) yield return "Admin";
+        if (role.HasFlag(Cyvidex.Domain.Enums.OrgRole.Administrator)) yield return "Admin";
         if (role.HasFlag(Cyvidex.Domain.Enums.OrgRole.Stylist)) yield return "Stylist";
         if (role.HasFlag(Cyvidex.Domain.Enums.OrgRole.Practitioner)) yield return "Practitioner";
         if (role.HasFlag(Cyvidex.Domain.Enums.OrgRole.Therapist)) yield return "Therapist";

@@ -8,4 +8,4 @@ public record TreatmentPlanUpdateDto(string      Title,
                                      DateTimeOffset? StartDate,
                                      DateTimeOffset? EndDate,
                                      TreatmentPlanStatus? Status,
-                                     byte[] RowVersion);
+                                     byte[]? RowVersion = null);

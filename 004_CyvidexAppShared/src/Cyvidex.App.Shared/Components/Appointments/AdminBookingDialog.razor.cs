@@ -63,7 +63,7 @@ public partial class AdminBookingDialog
         var request = new AvailabilityRequestDto(
             DateOnly.FromDateTime(_date.Value),
             GranularityMinutes,
-            [new AvailabilityItemDto(_serviceId, [])]);
+            [new AvailabilityItemDto(_serviceId, [], null)]);
 
         try
         {
@@ -77,6 +77,29 @@ public partial class AdminBookingDialog
 
         _loadedOnce = true;
         _busy = false;
+    }
+
+    private bool CanBook => _memberId is not null && _serviceId != Guid.Empty && _date is not null && _chosenStart is not null && !_busy;
+
+    // Books the chosen slot for the member; a reschedule then cancels the appointment it replaces.
+    // A slot taken meanwhile (no appointment back) reloads the open times.
+    private async Task BookAsync()
+    {
+        if (!CanBook) return;
+        _busy = true;
+        var request = new BookAppointmentRequestDto(_memberId!.Value, DateOnly.FromDateTime(_date!.Value), GranularityMinutes,
+            _chosenStart!.Value, [new BookAppointmentItemDto(_serviceId, [], null)], null);
+        var booked = await Api.BookAppointmentAsync(OrgId, request);
+        _busy = false;
+        if (booked is null)
+        {
+            await LoadSlotsAsync();
+            return;
+        }
+
+        if (RescheduleAppointmentId is { } replaced)
+            await Api.CancelAppointmentAsync(replaced);
+        Dialog.Close(DialogResult.Ok(booked));
     }
 
     private void Cancel()

@@ -138,7 +138,7 @@ public class TreatmentSessionLogDialog : ComponentBase
             // keep that calendar day and convert to DateTimeOffset for the API.
             DateTimeOffset sessionDateOffset = new(DateTime.SpecifyKind(_sessionDate.Value, DateTimeKind.Unspecified), TimeSpan.Zero);
             TreatmentPlanSessionCreateDto dto = new(sessionDateOffset, _duration, _progressNotes, _exercisesPerformed);
-            TreatmentPlanDto? result = await Api.AddTreatmentPlanSessionAsync(TreatmentPlanId, dto);
+            TreatmentPlanSessionDto? result = await Api.AddTreatmentPlanSessionAsync(TreatmentPlanId, dto);
             if (result is null)
             {
                 Logger.LogError("Medical.TreatmentSession.UI: save returned null (TreatmentPlanId={TreatmentPlanId})", TreatmentPlanId);

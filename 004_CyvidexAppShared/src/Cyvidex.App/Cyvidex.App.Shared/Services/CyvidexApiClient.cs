@@ -314,6 +314,28 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     }
 
     /// <inheritdoc />
+    public async Task<IReadOnlyList<WellnessWorkerDto>> GetWellnessWorkersAsync(string tier, CancellationToken ct = default)
+    {
+        var response = await cje.GetAsync($"api/v1/{Uri.EscapeDataString(tier)}/workers", ct).ConfigureAwait(false);
+        if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
+            return LogEmptyOnError<IReadOnlyList<WellnessWorkerDto>>(response, "WellnessWorkers",
+                Array.Empty<WellnessWorkerDto>(), LogLevel.Warning);
+        response.EnsureSuccessStatusCode();
+        return await response.Content.ReadFromJsonAsync<List<WellnessWorkerDto>>(ct).ConfigureAwait(false) ?? new List<WellnessWorkerDto>();
+    }
+
+    /// <inheritdoc />
+    public async Task<IReadOnlyList<WellnessClientDto>> GetWellnessClientsAsync(string tier, CancellationToken ct = default)
+    {
+        var response = await cje.GetAsync($"api/v1/{Uri.EscapeDataString(tier)}/clients", ct).ConfigureAwait(false);
+        if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
+            return LogEmptyOnError<IReadOnlyList<WellnessClientDto>>(response, "WellnessClients",
+                Array.Empty<WellnessClientDto>(), LogLevel.Warning);
+        response.EnsureSuccessStatusCode();
+        return await response.Content.ReadFromJsonAsync<List<WellnessClientDto>>(ct).ConfigureAwait(false) ?? new List<WellnessClientDto>();
+    }
+
+    /// <inheritdoc />
     public async Task<IReadOnlyList<PtClientDto>> GetPtClientsAsync(Guid? organizationId = null, CancellationToken ct = default)
     {
         var query = BuildQueryString(("organizationId", organizationId?.ToString()));

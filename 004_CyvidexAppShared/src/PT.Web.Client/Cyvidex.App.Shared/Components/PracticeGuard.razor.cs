@@ -87,7 +87,7 @@ public class PracticeGuard : ComponentBase, IDisposable
                 return;
             }
 
-            const UserRole requiredMask = UserRole.Trainer | UserRole.Guru;
+            const UserRole requiredMask = UserRole.Trainer | UserRole.PracticeAdmin;
             var hasAny = (me.User.Roles & requiredMask) != 0;
 
             if (!hasAny)
@@ -185,7 +185,7 @@ public class PracticeGuard : ComponentBase, IDisposable
 
         // The timer callback runs without the renderer's sync context,
         // so marshal the state change onto it via InvokeAsync.
-        _ = InvokeAsync(() =>
+        InvokeAsync(() =>
         {
             if (_disposed) return;
 
@@ -205,7 +205,7 @@ public class PracticeGuard : ComponentBase, IDisposable
         // marshal onto it and re-evaluate.
         if (_disposed) return;
 
-        _ = InvokeAsync(() =>
+        InvokeAsync(() =>
         {
             if (_disposed) return;
             Evaluate();

@@ -176,6 +176,10 @@ public interface ICyvidexApiClient
     Task<ClubStatsDto> GetClubStatsAsync(Guid? organizationId = null, CancellationToken ct = default);
     Task<IReadOnlyList<RecentClubMemberDto>> GetClubMembersAsync(Guid? organizationId = null, CancellationToken ct = default);
     Task<PtStudioStatsDto> GetPtStudioStatsAsync(Guid? organizationId = null, CancellationToken ct = default);
+    /// <summary>The team roster of the caller's spa, hair or beauty organisation (<paramref name="tier"/>: spa, hair, beauty).</summary>
+    Task<IReadOnlyList<WellnessWorkerDto>> GetWellnessWorkersAsync(string tier, CancellationToken ct = default);
+    /// <summary>The customers of the caller's spa, hair or beauty organisation.</summary>
+    Task<IReadOnlyList<WellnessClientDto>> GetWellnessClientsAsync(string tier, CancellationToken ct = default);
     Task<IReadOnlyList<PtClientDto>> GetPtClientsAsync(Guid? organizationId = null, CancellationToken ct = default);
 
     /// <summary>Org reads/updates for the practice/PT/club settings page (the "Save failed"

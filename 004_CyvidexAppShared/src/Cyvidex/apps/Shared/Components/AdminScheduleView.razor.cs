@@ -334,11 +334,11 @@ public class AdminScheduleView : ComponentBase
     }
 
     private static bool IsActionable(AppointmentStatus s) =>
-        s is AppointmentStatus.Booked or AppointmentStatus.CheckedIn;
+        s is AppointmentStatus.Scheduled or AppointmentStatus.CheckedIn;
 
     private static Color StatusColor(AppointmentStatus status) => status switch
     {
-        AppointmentStatus.Booked => Color.Info,
+        AppointmentStatus.Scheduled => Color.Info,
         AppointmentStatus.CheckedIn => Color.Primary,
         AppointmentStatus.Completed => Color.Success,
         AppointmentStatus.Cancelled => Color.Error,

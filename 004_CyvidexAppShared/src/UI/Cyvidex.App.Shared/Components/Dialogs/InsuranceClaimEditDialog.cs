@@ -352,7 +352,7 @@ public class InsuranceClaimEditDialog : ComponentBase
             if (Claim is null)
             {
                 saved = await Api.CreateInsuranceClaimAsync(
-                    practiceId: null,
+                    organizationId: null,
                     dto: new InsuranceClaimCreateDto(
                         PatientUserId: _patientUserId,
                         TreatmentPlanId: _treatmentPlanId,

@@ -137,10 +137,10 @@ public partial class PracticeBilling
     {
         InsuranceClaimStatus.Draft => Color.Default,
         InsuranceClaimStatus.Submitted => Color.Info,
-        InsuranceClaimStatus.Accepted => Color.Warning,
+        InsuranceClaimStatus.Approved => Color.Warning,
         InsuranceClaimStatus.Paid => Color.Success,
         InsuranceClaimStatus.Rejected => Color.Error,
-        InsuranceClaimStatus.Denied => Color.Dark,
+        InsuranceClaimStatus.Cancelled => Color.Dark,
         _ => Color.Default
     };
 }
