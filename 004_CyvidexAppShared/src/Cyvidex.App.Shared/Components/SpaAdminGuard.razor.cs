@@ -87,7 +87,7 @@ public class SpaAdminGuard : ComponentBase, IDisposable
                 return;
             }
 
-            const UserRole breakGlass = UserRole.PlatformAdmin;
+            const UserRole breakGlass = UserRole.PlatformAdmin | UserRole.SpaAdmin;
             if ((me.User.Roles & breakGlass) == UserRole.None)
             {
                 Snackbar.Add(L["SpaAccessOnly"], Severity.Warning);
