@@ -44,7 +44,7 @@ public partial class App : global::Microsoft.Maui.Controls.Application
         	_logger.LogInformation("AppLink: received join token host={Host}", uri.Host);
         
         	_pendingInvite.SetAsync(token, global::System.Threading.CancellationToken.None);
-        	_pendingNav.Request($"/join/{global::System.Uri.EscapeDataString(token)}");
+        	_pendingNav.Request($"/join/{(global::System.Uri.EscapeDataString(token))}");
         }
         catch (global::System.Exception ex)
         {
@@ -98,7 +98,7 @@ public partial class App : global::Microsoft.Maui.Controls.Application
     	if (_deviceHealth is global::Cyvidex.DeviceHealth.IAppleHealthClient apple && apple.IsAvailable)
     	{
     		apple.EnableBackgroundDeliveryAsync(
-    			() => _healthSync.SyncNowAsync(force: false),
+    			() => _healthSync.SyncNowAsync(fullWindow: false),
     			global::System.Threading.CancellationToken.None);
     	}
     }
