@@ -31,7 +31,7 @@ public record TicketMessageCreateDto(string Body, bool IsInternal);
 public record TicketEscalateDto(string? Note);
 
 public record SupportTicketUpdateDto(
-    SupportTicketStatus? Status,
-    SupportTicketPriority? Priority,
-    Guid? AssignedToUserId,
+    SupportTicketStatus? Status = null,
+    SupportTicketPriority? Priority = null,
+    Guid? AssignedToUserId = null,
     byte[]? RowVersion = null);

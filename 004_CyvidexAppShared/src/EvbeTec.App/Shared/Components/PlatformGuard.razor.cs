@@ -39,7 +39,7 @@ public partial class PlatformGuard
                 Nav.NavigateTo("/", forceLoad: false);
                 return;
             }
-            if (!me.User.Roles.HasFlag(UserRole.Platform))
+            if (!me.User.Roles.HasFlag(UserRole.PlatformAdmin))
             {
                 Snackbar.Add(L["PlatformAccessOnly"].Value, Severity.Warning);
                 Nav.NavigateTo("/", forceLoad: false);

@@ -38,4 +38,4 @@ public sealed record UpdateMarketplaceProductRequest(
     string? BlurbDe,
     int SortOrder,
     string? RestrictToKind,
-    IReadOnlyList<UpdateMarketplacePriceRequest> Prices);
+    IReadOnlyList<UpdateMarketplacePriceRequest>? Prices = null);

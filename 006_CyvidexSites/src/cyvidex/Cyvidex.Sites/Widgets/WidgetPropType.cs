@@ -15,4 +15,5 @@ public enum WidgetPropType
     Enum,
     List,
     MediaIdList,
+    Table,
 }

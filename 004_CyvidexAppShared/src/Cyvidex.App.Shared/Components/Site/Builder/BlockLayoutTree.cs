@@ -18,14 +18,14 @@ internal static class BlockLayoutTree
     public static BlockLayout Bootstrap(BlockLayout? existing)
     {
         var layout = existing ?? new BlockLayout();
-        if (layout.Mode == LayoutMode.RowColumn && layout.Rows.Count > 0)
+        if (layout.Mode == LayoutMode.Grid && layout.Rows.Count > 0)
         {
             return layout;
         }
 
         var firstColumn = new ColumnLayout { Id = Guid.NewGuid(), Span = 12 };
         var firstRow = new RowLayout(Guid.NewGuid(), [firstColumn]);
-        return layout with { Mode = LayoutMode.RowColumn, Rows = [firstRow] };
+        return layout with { Mode = LayoutMode.Grid, Rows = [firstRow] };
     }
 
     /// <summary>

@@ -60,6 +60,9 @@ public sealed partial record NodeAddress(
     Guid? ColId = null,
     Guid? ElementId = null)
 {
+    /// <summary>True when the address points at an element.</summary>
+    public bool IsElement => ElementId.HasValue;
+
     /// <summary>True when the address points at a column.</summary>
     public bool IsColumn
         => ColId.HasValue && !ElementId.HasValue;

@@ -14,6 +14,7 @@ using Cyvidex.App.Shared.Services;
 using Cyvidex.Sites.Content;
 using Cyvidex.Sites.Layout;
 using Cyvidex.Sites.Widgets;
+using Breakpoint = Cyvidex.Sites.Layout.Breakpoint;
 
 namespace Cyvidex.App.Shared.Components.Site.Builder;
 
@@ -698,7 +699,7 @@ public class BuilderCanvas : ComponentBase, IAsyncDisposable, IBuilderEditHost
                 payload.BlockId,
                 new UpdateBlockRequest(content, block.IsEnabled));
             await SendAsync("apply",
-                new ApplyPayload(payload.BlockId, _layouts.GetValueOrDefault(payload.BlockId) ?? new BlockLayout(LayoutMode.Column)));
+                new ApplyPayload(payload.BlockId, _layouts.GetValueOrDefault(payload.BlockId) ?? new BlockLayout(LayoutMode.Template)));
         }
         catch (Exception ex)
         {
@@ -776,9 +777,9 @@ public class BuilderCanvas : ComponentBase, IAsyncDisposable, IBuilderEditHost
         var obj = new JsonObject();
         foreach (var prop in definition.PropSchema)
         {
-            if (prop.Default is not null)
+            if (prop.DefaultValue is not null)
             {
-                obj[prop.Name] = JsonValue.Create(prop.Default);
+                obj[prop.Name] = JsonValue.Create(prop.DefaultValue);
             }
         }
         return obj;
@@ -795,7 +796,7 @@ public class BuilderCanvas : ComponentBase, IAsyncDisposable, IBuilderEditHost
     public async Task SetStylePropertyAsync(NodeAddress address, string propertyName, object? value)
     {
         _layouts.TryGetValue(address.BlockId, out var layout);
-        layout ??= new BlockLayout(LayoutMode.Column);
+        layout ??= new BlockLayout(LayoutMode.Template);
 
         var (style, overrides) = BlockLayoutTree.ResolveNode(layout, address);
         style ??= new StyleSet();
@@ -835,7 +836,7 @@ public class BuilderCanvas : ComponentBase, IAsyncDisposable, IBuilderEditHost
         if (_breakpoint == Breakpoint.Desktop) return;
 
         _layouts.TryGetValue(address.BlockId, out var layout);
-        var current = layout ?? new BlockLayout(LayoutMode.Column);
+        var current = layout ?? new BlockLayout(LayoutMode.Template);
         var (style, overrides) = BlockLayoutTree.ResolveNode(current, address);
 
         var newOverrides = LayoutResolver.ClearOverride(overrides, _breakpoint, propertyName);
@@ -959,7 +960,7 @@ public class BuilderCanvas : ComponentBase, IAsyncDisposable, IBuilderEditHost
 
     private async Task<bool> TryPersistWithoutNewUndoAsync(Guid blockId, BlockLayout? rollbackTo, BlockLayout current)
     {
-        var target = rollbackTo ?? new BlockLayout(LayoutMode.Column);
+        var target = rollbackTo ?? new BlockLayout(LayoutMode.Template);
         _layouts[blockId] = target;
         RaiseHostStateChanged();
         try
@@ -971,7 +972,7 @@ public class BuilderCanvas : ComponentBase, IAsyncDisposable, IBuilderEditHost
         catch (Exception ex)
         {
             Logger.LogWarning(ex, "SiteBuilder.Canvas: undo/redo save failed for block {BlockId}", blockId);
-            _layouts[blockId] = current ?? new BlockLayout(LayoutMode.Column);
+            _layouts[blockId] = current ?? new BlockLayout(LayoutMode.Template);
             RaiseHostStateChanged();
             await SendAsync("revert", new RevertPayload(blockId));
             Snackbar.Add(L["BuilderEditReverted"], Severity.Error);

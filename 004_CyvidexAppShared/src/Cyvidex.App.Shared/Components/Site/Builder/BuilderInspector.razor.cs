@@ -88,10 +88,10 @@ public class BuilderInspector : ComponentBase
     // Group order + display label — "Visibility" last.
     private static readonly (StyleGroup Group, string ResourceKey)[] StyleGroups =
     {
-        (StyleGroup.Spacing, nameof(SiteEditor.BuilderStyleGroupSpacing)),
-        (StyleGroup.Typography, nameof(SiteEditor.BuilderStyleGroupTypography)),
-        (StyleGroup.Appearance, nameof(SiteEditor.BuilderStyleGroupAppearance)),
-        (StyleGroup.Visibility, nameof(SiteEditor.BuilderStyleGroupVisibility)),
+        (StyleGroup.Spacing, "BuilderStyleGroupSpacing"),
+        (StyleGroup.Typography, "BuilderStyleGroupTypography"),
+        (StyleGroup.Appearance, "BuilderStyleGroupAppearance"),
+        (StyleGroup.Visibility, "BuilderStyleGroupVisibility"),
     };
 
     // The closed color vocabulary of the style editor — base theme token names.
@@ -261,7 +261,7 @@ public class BuilderInspector : ComponentBase
         {
             await Host.ReplaceBlockLayoutAsync(
                 blockId,
-                layout with { Mode = LayoutMode.Classic, Rows = Array.Empty<RowLayout>() });
+                layout with { Mode = LayoutMode.Template, Rows = Array.Empty<RowLayout>() });
         }
         finally
         {
@@ -379,7 +379,7 @@ public class BuilderInspector : ComponentBase
                         EventCallback.Factory.Create<double?>(this, v => SavePropAsync(blockId, element, prop.Name, v.HasValue ? JsonValue.Create(v.Value) : null)));
                     builder.CloseComponent();
                     break;
-                case WidgetPropType.Media:
+                case WidgetPropType.MediaId:
                     builder.OpenComponent<MediaField>(0);
                     builder.AddAttribute(1, "Label", prop.Name);
                     builder.AddAttribute(2, "WebsiteId", WebsiteId);
@@ -503,7 +503,7 @@ public class BuilderInspector : ComponentBase
                 builder.AddContent(seq++, RenderStyleControl(address, field, value, isOverridden));
                 builder.CloseElement();
 
-                if (Host.Breakpoint != Cyvidex.Sites.Layout.Breakpoint.Lg)
+                if (Host.Breakpoint != Cyvidex.Sites.Layout.Breakpoint.Desktop)
                 {
                     if (isOverridden)
                     {
@@ -740,7 +740,7 @@ public class BuilderInspector : ComponentBase
                     }));
                 builder.CloseComponent();
                 break;
-            case BackgroundKind.MediaRef:
+            case BackgroundKind.Media:
                 builder.OpenComponent<MediaField>(8);
                 builder.AddAttribute(9, "Label", L["StyleBackgroundMedia"].Value);
                 builder.AddAttribute(10, "WebsiteId", WebsiteId);
@@ -753,8 +753,8 @@ public class BuilderInspector : ComponentBase
                             address,
                             field.PropertyName,
                             v == Guid.Empty
-                                ? new BackgroundToken(BackgroundKind.MediaRef)
-                                : new BackgroundToken(BackgroundKind.MediaRef, MediaId: v))));
+                                ? new BackgroundToken(BackgroundKind.Media)
+                                : new BackgroundToken(BackgroundKind.Media, MediaId: v))));
                 builder.CloseComponent();
                 break;
             case BackgroundKind.Gradient:

@@ -147,7 +147,7 @@ public class WebsiteEditor : ComponentBase
             return;
         }
 
-        if (_outcome == OrgWebsiteOutcome.NoAccess)
+        if (_outcome == OrgWebsiteOutcome.NotEntitled)
         {
             builder.OpenComponent<SiteUpgradeCard>(10);
             builder.AddComponentParameter(11, "CurrentTierName", _billing?.TierName ?? "");
@@ -156,7 +156,7 @@ public class WebsiteEditor : ComponentBase
             return;
         }
 
-        if (_outcome == OrgWebsiteOutcome.NoSite)
+        if (_outcome == OrgWebsiteOutcome.NoWebsite)
         {
             builder.OpenElement(20, "div");
             builder.AddAttribute(21, "data-testid", "website-editor-no-site");
@@ -517,18 +517,18 @@ public class WebsiteEditor : ComponentBase
 
             switch (result.Outcome)
             {
-                case OrgWebsiteOutcome.EditorOk:
+                case OrgWebsiteOutcome.Found:
                     // EditorOk guarantees WebsiteId is non-null (see OrgWebsiteResult).
                     await LoadEditorAsync(result.WebsiteId!.Value);
                     break;
 
-                case OrgWebsiteOutcome.NoAccess:
+                case OrgWebsiteOutcome.NotEntitled:
                     _billing = await Api.GetOrgBillingAsync(OrgId);
                     if (_billing is null) { _loadError = true; break; }
                     _orgKind = _billing.Kind;
                     break;
 
-                case OrgWebsiteOutcome.NoSite:
+                case OrgWebsiteOutcome.NoWebsite:
                     _profile = await Api.GetOrgProfileAsync(OrgId);
                     if (_profile is null) { _loadError = true; }
                     break;

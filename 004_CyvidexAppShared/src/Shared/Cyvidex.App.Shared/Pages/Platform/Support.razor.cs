@@ -299,7 +299,7 @@ public class Support : ComponentBase
     /// <summary>Maps `SupportTicketPriority` onto a chip color (Critical → Error, High → Warning, Normal → Primary, Low → Default).</summary>
     private static Color PriorityColor(SupportTicketPriority priority) => priority switch
     {
-        SupportTicketPriority.Critical => Color.Error,
+        SupportTicketPriority.Urgent => Color.Error,
         SupportTicketPriority.High => Color.Warning,
         SupportTicketPriority.Normal => Color.Primary,
         _ => Color.Default,

@@ -211,7 +211,7 @@ public class AllGyms : ComponentBase
     {
         try
         {
-            var page = await Api.GetPlatformOrgsPagedAsync(request, ct);
+            var page = await Api.GetPlatformOrgsPagedAsync(request, Cyvidex.Domain.Enums.OrganizationKind.Gym, ct);
             var stats = await Task.WhenAll(
                 page.Items.Select(g => Api.GetAdminStatsAsync(g.Id, ct)));
 
@@ -229,7 +229,7 @@ public class AllGyms : ComponentBase
     }
 
     private void OnRowClick(GymWithStats row)
-        => Nav.NavigateTo(AppRoutes.Platform.Gym(row.Gym.Id));
+        => Nav.NavigateTo(AppRoutes.Platform.Organisation(row.Gym.Id));
 
     private async Task OpenCreateAsync()
     {

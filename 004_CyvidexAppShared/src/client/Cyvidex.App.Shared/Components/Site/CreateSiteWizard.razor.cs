@@ -10,7 +10,6 @@ using Cyvidex.Shared.Dtos;
 using Cyvidex.Domain.Enums;
 using Cyvidex.Sites.Content;
 using Cyvidex.Sites.Provisioning;
-using Cyvidex.Sites.Provisioning.Mirroring;
 
 namespace Cyvidex.App.Shared.Components.Site;
 
@@ -98,13 +97,13 @@ public class CreateSiteWizard : ComponentBase
 
     private string ProfileRoute => Profile.Kind switch
     {
-        OrganizationKind.DanceStudio => "/gym/profile",
-        OrganizationKind.PersonalTrainingBusiness => "/pt/profile",
-        OrganizationKind.PsychotherapyPractice => "/practice/profile",
-        OrganizationKind.SportsClub => "/club/profile",
-        OrganizationKind.SpaBusiness => "/spa/profile",
-        OrganizationKind.HairdressingBusiness => "/hair/profile",
-        OrganizationKind.BeautyBusiness => "/beauty/profile",
+        OrganizationKind.Gym => "/gym/profile",
+        OrganizationKind.PersonalTrainer => "/pt/profile",
+        OrganizationKind.Practice => "/practice/profile",
+        OrganizationKind.Club => "/club/profile",
+        OrganizationKind.Spa => "/spa/profile",
+        OrganizationKind.HairSalon => "/hair/profile",
+        OrganizationKind.BeautySalon => "/beauty/profile",
         _ => "/gym/profile",
     };
 

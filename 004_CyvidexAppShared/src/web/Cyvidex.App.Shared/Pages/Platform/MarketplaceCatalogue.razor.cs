@@ -73,7 +73,7 @@ public partial class MarketplaceCatalogue : ComponentBase
             var outcome = await Api.SyncMarketplaceCatalogueAsync();
             if (outcome.Result is null)
             {
-                var reason = outcome.FailureReason ?? MarketplaceSyncFailureReason.Unavailable;
+                var reason = outcome.FailureReason ?? MarketplaceSyncFailureReason.Unknown;
                 Logger.LogWarning("Platform.MarketplaceCatalogue.Sync failed reason={Reason}", reason);
                 _syncFailureReason = reason;
                 return;

@@ -318,7 +318,7 @@ public class SiteEnquiriesInbox : ComponentBase
             _outcome = result.Outcome;
             switch (result.Outcome)
             {
-                case OrgWebsiteOutcome.WebsiteExists:
+                case OrgWebsiteOutcome.Found:
                     _websiteId = result.WebsiteId;
                     break;
                 case OrgWebsiteOutcome.NotEntitled:

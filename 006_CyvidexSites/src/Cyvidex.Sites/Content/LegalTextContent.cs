@@ -1,0 +1,3 @@
+namespace Cyvidex.Sites.Content;
+
+public record LegalTextContent(string HeadingPrefix = "", string HeadingHighlight = "", string Body = "");
