@@ -28,18 +28,7 @@ public class WidgetEmptyCard : ComponentBase
             card.OpenComponent<MudCardContent>(6);
             card.AddAttribute(7, "ChildContent", (RenderFragment)(content =>
             {
-                content.OpenElement(8, "div");
-                content.AddAttribute(9, "class", "d-flex align-center gap-2 mb-2");
-                content.OpenComponent<MudIcon>(10);
-                content.AddComponentParameter(11, "Icon", Icon);
-                content.AddComponentParameter(12, "Color", Color);
-                content.CloseComponent();
-                content.OpenComponent<MudText>(13);
-                content.AddComponentParameter(14, "Typo", Typo.subtitle2);
-                content.AddComponentParameter(15, "Style", "opacity:.72;");
-                content.AddAttribute(16, "ChildContent", (RenderFragment)(t => t.AddContent(17, Title)));
-                content.CloseComponent();
-                content.CloseElement();
+                content.AddContent(8, WidgetPresentation.Header(Icon, Color, Title));
 
                 content.OpenComponent<MudText>(18);
                 content.AddComponentParameter(19, "Typo", Typo.body2);

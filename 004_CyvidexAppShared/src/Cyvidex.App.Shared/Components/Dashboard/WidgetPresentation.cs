@@ -1,6 +1,7 @@
 using System.Text.Json;
 using Cyvidex.Dashboard;
 using Cyvidex.Domain.Enums;
+using Microsoft.AspNetCore.Components;
 using MudBlazor;
 
 namespace Cyvidex.App.Shared.Components;
@@ -8,6 +9,23 @@ namespace Cyvidex.App.Shared.Components;
 /// <summary>A dashboard widget's heading, accent color, icon and time range, read from its type and saved config.</summary>
 public static class WidgetPresentation
 {
+    /// <summary>A widget card's header row: the icon in the accent colour, then the title.</summary>
+    public static RenderFragment Header(string icon, Color color, string title) => header =>
+    {
+        header.OpenElement(0, "div");
+        header.AddAttribute(1, "class", "d-flex align-center gap-2 mb-2");
+        header.OpenComponent<MudIcon>(2);
+        header.AddComponentParameter(3, "Icon", icon);
+        header.AddComponentParameter(4, "Color", color);
+        header.CloseComponent();
+        header.OpenComponent<MudText>(5);
+        header.AddComponentParameter(6, "Typo", Typo.subtitle2);
+        header.AddComponentParameter(7, "Style", "opacity:.72;");
+        header.AddAttribute(8, "ChildContent", (RenderFragment)(t => t.AddContent(9, title)));
+        header.CloseComponent();
+        header.CloseElement();
+    };
+
     public static string Title(string type, JsonElement? config, string? orgKind)
     {
         if (Read(config, "title") is { } custom && !string.IsNullOrWhiteSpace(custom))

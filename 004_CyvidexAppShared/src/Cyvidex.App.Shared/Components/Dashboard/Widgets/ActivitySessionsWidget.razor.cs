@@ -52,18 +52,7 @@ public class ActivitySessionsWidget : ComponentBase
             card.AddComponentParameter(18, "Style", "min-height:0;overflow-y:auto;");
             card.AddAttribute(19, "ChildContent", (RenderFragment)(content =>
             {
-                content.OpenElement(20, "div");
-                content.AddAttribute(21, "class", "d-flex align-center gap-2 mb-2");
-                content.OpenComponent<MudIcon>(22);
-                content.AddComponentParameter(23, "Icon", icon);
-                content.AddComponentParameter(24, "Color", color);
-                content.CloseComponent();
-                content.OpenComponent<MudText>(25);
-                content.AddComponentParameter(26, "Typo", Typo.subtitle2);
-                content.AddComponentParameter(27, "Style", "opacity:.72;");
-                content.AddAttribute(28, "ChildContent", (RenderFragment)(t => t.AddContent(29, title)));
-                content.CloseComponent();
-                content.CloseElement();
+                content.AddContent(20, WidgetPresentation.Header(icon, color, title));
 
                 if (_loading)
                 {

@@ -51,18 +51,7 @@ public class BloodPressureWidget : ComponentBase
             card.OpenComponent<MudCardContent>(16);
             card.AddAttribute(17, "ChildContent", (RenderFragment)(content =>
             {
-                content.OpenElement(18, "div");
-                content.AddAttribute(19, "class", "d-flex align-center gap-2 mb-2");
-                content.OpenComponent<MudIcon>(20);
-                content.AddComponentParameter(21, "Icon", icon);
-                content.AddComponentParameter(22, "Color", color);
-                content.CloseComponent();
-                content.OpenComponent<MudText>(23);
-                content.AddComponentParameter(24, "Typo", Typo.subtitle2);
-                content.AddComponentParameter(25, "Style", "opacity:.72;");
-                content.AddAttribute(26, "ChildContent", (RenderFragment)(t => t.AddContent(27, title)));
-                content.CloseComponent();
-                content.CloseElement();
+                content.AddContent(18, WidgetPresentation.Header(icon, color, title));
 
                 content.OpenComponent<MudText>(28);
                 content.AddComponentParameter(29, "Typo", Typo.h5);
