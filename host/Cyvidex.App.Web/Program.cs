@@ -22,7 +22,7 @@ services.AddLocalization();
 services.AddScoped<ILanguageProvider, WebLanguageProvider>();
 services.AddMudServices();
 services.AddScoped<IThemeProvider, WebThemeProvider>();
-services.AddSingleton<IAuthState, NoOpAuthState>();
+services.AddScoped<IAuthState, WebAuthState>();
 services.AddAuthorizationCore();
 services.AddCascadingAuthenticationState();
 services.AddHttpClient<ICyvidexApiClient, CyvidexApiClient>(client => client.BaseAddress = new Uri(builder.Configuration["ApiBaseUrl"]!));

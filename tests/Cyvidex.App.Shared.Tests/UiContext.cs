@@ -19,6 +19,9 @@ public sealed class FakeApi : HttpMessageHandler
 
     public List<(string Call, string? Body)> Calls { get; } = [];
 
+    /// <summary>When set, answers come after this delay, off the renderer's thread, as a network's do.</summary>
+    public TimeSpan Latency { get; set; }
+
     public void On(string call, Func<HttpRequestMessage, HttpResponseMessage> answer) => _routes[call] = answer;
 
     public void Json(string call, object body) => On(call, _ => new HttpResponseMessage(HttpStatusCode.OK) { Content = JsonContent.Create(body) });
@@ -29,6 +32,7 @@ public sealed class FakeApi : HttpMessageHandler
     {
         var call = $"{request.Method} {request.RequestUri!.AbsolutePath}";
         Calls.Add((call, request.Content is null ? null : await request.Content.ReadAsStringAsync(ct)));
+        if (Latency > TimeSpan.Zero) await Task.Delay(Latency, ct).ConfigureAwait(false);
         return _routes.TryGetValue(call, out var answer) ? answer(request) : new HttpResponseMessage(HttpStatusCode.NotFound);
     }
 

@@ -175,6 +175,28 @@ public class BookingTests
         Assert.Single(cut.FindAll("button[data-testid=booking-cancel]"));
     }
 
+    [Fact]
+    public async Task Rescheduling_opens_the_booking_wizard_in_the_app_with_the_appointments_service_in_the_cart()
+    {
+        await using var ui = new UiContext();
+        var org = await AtGym(ui);
+        ui.Api.Json("GET /api/v1/me", UiContext.Member("Ada", new OrgLocationDto(org, OrganizationKind.Gym, "Riverside", "riverside", DateTimeOffset.UtcNow)));
+        var appt = Appointment(org, AppointmentStatus.Scheduled, DateTimeOffset.Now.AddDays(2));
+        ui.Api.Json("GET /api/v1/me/appointments", new[] { appt });
+        ui.Api.Json($"GET /api/v1/orgs/{org}/appointments/services", new[] { new BookableServiceDto(
+            ServiceId, org, "Deep tissue massage", null, "Massage", 60, 6500, "EUR", 0, 0, true, []) });
+        ui.Services.GetRequiredService<NavigationManager>().NavigateTo("/my/appointments");
+
+        var cut = ui.Render<Routes>();
+        var page = cut.FindComponent<MyAppointments>();
+        page.WaitForElement("button[data-testid=appt-reschedule]");
+        // In the app the navigation comes back from the web view after the click's render batch, as it does here.
+        await page.InvokeAsync(() => page.Instance.Reschedule(appt));
+
+        cut.WaitForAssertion(() => Assert.True(cut.Find("input[data-testid=cart-service-toggle]").HasAttribute("checked")));
+        Assert.False(cut.Find("[data-testid=book-next]").HasAttribute("disabled"));
+    }
+
     // ── Buy a day pass (MemberDayPasses) ──────────────────────────────────────────────────────────
 
     private static readonly DayPassOptionDto DayPass = new(Guid.NewGuid(), "Day pass", 1, 1200, "EUR", true, true);

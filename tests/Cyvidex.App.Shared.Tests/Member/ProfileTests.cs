@@ -78,6 +78,7 @@ public class ProfileTests
         ui.Api.Json("GET /api/v1/me/exports", Array.Empty<DataExportRequestDto>());
         ui.Api.Json("GET /api/v1/me/account/deletion", new GetDeletionResponse(null));
         ui.Api.Status("POST /api/v1/me/account/deletion", HttpStatusCode.Accepted);
+        ui.Api.Latency = TimeSpan.FromMilliseconds(20);
         Providers(ui);
         var dialogs = ui.Render<MudDialogProvider>();
 

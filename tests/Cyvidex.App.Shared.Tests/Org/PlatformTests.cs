@@ -261,6 +261,25 @@ public class PlatformTests
     // ── PlatformGuard ───────────────────────────────────────────────────────────────────────────
 
     [Fact]
+    public async Task Platform_analytics_labels_the_plan_adoption_bars_with_the_plan_names()
+    {
+        await using var ui = new UiContext();
+        SignIn(ui);
+        ui.Api.Json("GET /api/v1/platform/analytics/revenue", new RevenueTrendDto([], 0, "EUR"));
+        ui.Api.Json("GET /api/v1/platform/analytics/gym-signups", new GymSignupReportDto([], 0));
+        ui.Api.Json("GET /api/v1/admin/analytics/member-retention", new RetentionReportDto([]));
+        ui.Api.Json("GET /api/v1/platform/analytics/plan-adoption", new PlanAdoptionReportDto(
+            [new PlanAdoptionEntryDto(Guid.NewGuid(), "Strength 101", 12, 40), new PlanAdoptionEntryDto(Guid.NewGuid(), "Couch to 5k", 7, 21)], []));
+
+        var cut = Show<PlatformAnalytics>(ui);
+
+        cut.WaitForAssertion(() => Assert.Contains("Plan adoption", cut.Markup));
+        var labels = cut.FindAll("svg text").Select(t => t.TextContent.Trim()).ToList();
+        Assert.Contains("Strength 101", labels);
+        Assert.Contains("Couch to 5k", labels);
+    }
+
+    [Fact]
     public async Task A_user_without_the_platform_role_is_sent_home_and_nothing_is_loaded()
     {
         await using var ui = new UiContext();

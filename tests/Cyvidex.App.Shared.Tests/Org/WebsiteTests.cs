@@ -150,6 +150,27 @@ public class WebsiteTests
     }
 
     [Fact]
+    public async Task A_page_with_features_and_discount_sections_opens_and_an_edited_feature_is_saved()
+    {
+        await using var ui = new UiContext();
+        var org = await AtGym(ui);
+        var features = Guid.NewGuid();
+        var cut = OpenHomePage(ui, org, Editor(true,
+            Block(features, "Features", 0, new[] { new FeatureContent("Sauna", "", "Spa") }),
+            Block(Guid.NewGuid(), "Discount", 1, new[] { new DiscountContent("Spring offer") })));
+        ui.Api.Status($"PUT /api/v1/admin/sites/{Site}/blocks/{features}", HttpStatusCode.NoContent);
+
+        cut.FindAll("[data-testid=block-row] .mud-expand-panel-header")[1].Click();
+        cut.WaitForElement("[data-testid=discount-block-form]");
+        cut.FindAll("[data-testid=block-row] .mud-expand-panel-header")[0].Click();
+        cut.WaitForAssertion(() => cut.Find("[data-testid=features-block-form] input").Change("Steam room"));
+        cut.Find("button[data-testid=features-save]").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("Changes saved.", cut.Markup));
+        Assert.Contains("\"name\":\"Steam room\"", Body(ui, $"PUT /api/v1/admin/sites/{Site}/blocks/{features}"));
+    }
+
+    [Fact]
     public async Task Moving_a_section_down_sends_the_new_order_and_shows_the_reloaded_page()
     {
         await using var ui = new UiContext();

@@ -257,7 +257,7 @@ public class MainLayout : LayoutComponentBase, IBrowserViewportObserver, IAsyncD
         builder.OpenComponent<Components.SentryErrorBoundary>(83);
         builder.AddComponentParameter(84, "Scope", Components.ErrorBoundaryScope.Page);
         builder.AddAttribute(85, "ChildContent", (RenderFragment)RenderPage);
-        builder.SetKey(_routeKey);
+        builder.SetKey(_routeKey = RouteKey(Nav.Uri));
         builder.CloseComponent();
         builder.CloseElement();
 

@@ -127,7 +127,7 @@ public class PlatformAnalytics : ComponentBase, IDisposable
         builder.OpenComponent<MudChart<double>>(0);
         builder.AddComponentParameter(1, "ChartType", type);
         builder.AddComponentParameter(2, "ChartSeries", series);
-        builder.AddComponentParameter(3, "XAxisLabels", labels);
+        builder.AddComponentParameter(3, "ChartLabels", labels);
         builder.AddComponentParameter(4, "Width", "100%");
         builder.AddComponentParameter(5, "Height", "260px");
         builder.AddComponentParameter(6, "ChartOptions", (IChartOptions)_chartOptions);

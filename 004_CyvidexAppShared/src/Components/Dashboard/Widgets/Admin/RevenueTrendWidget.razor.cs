@@ -62,7 +62,7 @@ public class RevenueTrendWidget : ComponentBase, IDisposable
             body.OpenComponent<MudChart<double>>(16);
             body.AddComponentParameter(17, "ChartType", ChartType.Line);
             body.AddComponentParameter(18, "ChartSeries", _series);
-            body.AddComponentParameter(19, "XAxisLabels", _labels);
+            body.AddComponentParameter(19, "ChartLabels", _labels);
             body.AddComponentParameter(20, "Width", "100%");
             body.AddComponentParameter(21, "Height", "220px");
             body.AddComponentParameter(22, "ChartOptions", _chartOptions);

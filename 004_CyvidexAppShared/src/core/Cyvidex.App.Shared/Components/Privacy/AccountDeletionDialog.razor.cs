@@ -118,7 +118,7 @@ public class AccountDeletionDialog : ComponentBase
         _submitting = true;
         try
         {
-            var response = await Api.RequestMyDeletionAsync(_phrase).ConfigureAwait(false);
+            var response = await Api.RequestMyDeletionAsync(_phrase);
             if (response.IsSuccessStatusCode)
             {
                 Logger.LogInformation(
