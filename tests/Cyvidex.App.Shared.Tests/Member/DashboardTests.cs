@@ -30,6 +30,22 @@ public class DashboardTests
         cut.WaitForAssertion(() => Assert.Contains("1 exercises", cut.Markup));
         Assert.Contains("Back squat", cut.Markup);
         Assert.NotEmpty(cut.FindAll("[data-testid=widget-w1]"));
+        Assert.Empty(cut.FindAll("[data-testid=onboarding-banner]"));
+    }
+
+    [Fact]
+    public async Task A_member_who_has_not_finished_onboarding_is_shown_the_way_to_finish_it_on_the_home_screen()
+    {
+        await using var ui = new UiContext();
+        var me = UiContext.Member("Ada");
+        ui.Api.Json("GET /api/v1/me", me with { User = me.User with { IsOnboarded = false } });
+        ui.Api.Json("GET /api/v1/me/dashboard", Layout());
+        ui.Api.Json("GET /api/v1/me/workout-sessions", Array.Empty<WorkoutSessionDto>());
+
+        var cut = ui.Render<Pages.Dashboard>();
+
+        cut.WaitForAssertion(() => Assert.Contains("You haven't finished setting up your account yet.", cut.Find("[data-testid=onboarding-banner]").TextContent));
+        Assert.Equal("/onboarding", cut.Find("[data-testid=onboarding-banner-finish]").GetAttribute("href"));
     }
 
     [Fact]

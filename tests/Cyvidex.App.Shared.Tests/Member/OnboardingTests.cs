@@ -181,6 +181,64 @@ public class OnboardingTests
         Assert.NotNull(cut.Find("[data-testid=onboarding-finish]"));
     }
 
+    private static async Task<Guid> ActiveHairSalon(UiContext ui)
+    {
+        var orgId = Guid.NewGuid();
+        await ui.Services.GetRequiredService<IActiveGymState>().SetAsync(orgId);
+        Nav(ui).NavigateTo("/onboarding/hair");
+        ui.Api.Json($"GET /api/v1/member/org/{orgId}/onboarding/hair/staff", new[] { new SalonStaffPickerDto(Guid.NewGuid(), "Sam") });
+        ui.Api.Json($"GET /api/v1/member/org/{orgId}/onboarding/hair/intake", new HairIntakeDto(
+            new HairIntakeProfileDto(Guid.NewGuid(), null, HairType.Curly, null, null, "Bob", null), [HairService.Cut], false, false, null));
+        return orgId;
+    }
+
+    [Fact]
+    public async Task Finishing_the_hair_salon_onboarding_saves_the_services_and_consents_and_completes_onboarding()
+    {
+        await using var ui = new UiContext();
+        var orgId = await ActiveHairSalon(ui);
+        ui.Api.Status($"POST /api/v1/member/org/{orgId}/onboarding/hair/intake", HttpStatusCode.OK);
+        ui.Api.Status($"POST /api/v1/member/org/{orgId}/onboarding/complete", HttpStatusCode.OK);
+        var cut = ui.Render<HairOnboardingPage>();
+
+        cut.WaitForAssertion(() => Assert.Contains("Welcome to the salon", cut.Markup));
+        cut.Find("[data-testid=onboarding-next]").Click();
+        cut.WaitForAssertion(() => Assert.Contains("Curly", cut.Find("[data-testid=hair-type]").OuterHtml));
+        cut.Find("[data-testid=onboarding-next]").Click();
+        cut.Find("input[data-testid=hair-service-Colour]").Change(true);
+        cut.Find("[data-testid=onboarding-next]").Click();
+        cut.Find("input[data-testid=hair-treatment]").Change(true);
+        cut.Find("[data-testid=onboarding-next]").Click();
+        cut.WaitForAssertion(() => Assert.NotNull(cut.Find("[data-testid=hair-staff-select]")));
+        cut.Find("[data-testid=onboarding-finish]").Click();
+
+        cut.WaitForAssertion(() => Assert.Equal("http://localhost/", Nav(ui).Uri));
+        var intake = ui.Api.Calls.Single(c => c.Call == $"POST /api/v1/member/org/{orgId}/onboarding/hair/intake").Body;
+        Assert.Contains("\"hairType\":2", intake);
+        Assert.Contains("\"services\":[0,1]", intake);
+        Assert.Contains("\"treatmentConsentGranted\":true", intake);
+        Assert.Contains("\"patchTestConsentGranted\":false", intake);
+        Assert.Contains(ui.Api.Calls, c => c.Call == $"POST /api/v1/member/org/{orgId}/onboarding/complete");
+    }
+
+    [Fact]
+    public async Task When_the_hair_intake_cannot_be_saved_the_wizard_says_so_and_stays()
+    {
+        await using var ui = new UiContext();
+        var orgId = await ActiveHairSalon(ui);
+        ui.Api.Status($"POST /api/v1/member/org/{orgId}/onboarding/hair/intake", HttpStatusCode.InternalServerError);
+        var snackbars = ui.Render<MudSnackbarProvider>();
+        var cut = ui.Render<HairOnboardingPage>();
+
+        cut.WaitForAssertion(() => Assert.Contains("Welcome to the salon", cut.Markup));
+        for (var i = 0; i < 4; i++) cut.Find("[data-testid=onboarding-next]").Click();
+        cut.Find("[data-testid=onboarding-finish]").Click();
+
+        snackbars.WaitForAssertion(() => Assert.Contains("Couldn't save your details. Please try again.", snackbars.Markup));
+        Assert.DoesNotContain(ui.Api.Calls, c => c.Call.EndsWith("/onboarding/complete"));
+        Assert.Equal("http://localhost/onboarding/hair", Nav(ui).Uri);
+    }
+
     // ── Claim an account (/claim/{Token}) ────────────────────────────────
 
     [Fact]

@@ -179,6 +179,52 @@ public class PlatformTests
         Assert.True(cut.Find("input[data-testid=marketplace-offer-toggle]").HasAttribute("disabled"));
     }
 
+    // ── One organisation (/platform/organisations/{OrgId}) ───────────────────────────────────────
+
+    /// <summary>The platform's organisations: <paramref name="org"/> alone on the second page of two.</summary>
+    private static void OrgOnSecondPage(UiContext ui, GymDto org) => ui.Api.On("GET /api/v1/platform/organisations", r =>
+        new HttpResponseMessage(HttpStatusCode.OK)
+        {
+            Content = System.Net.Http.Json.JsonContent.Create(r.RequestUri!.Query.Contains("page=0")
+                ? new PagedResult<GymDto>([new GymDto(Guid.NewGuid(), "Harbour Gym", "harbour", "")], 0, 1, 2)
+                : new PagedResult<GymDto>([org], 1, 1, 2)),
+        });
+
+    [Fact]
+    public async Task An_organisation_opened_from_the_list_shows_its_application_fee_and_saves_a_new_one()
+    {
+        await using var ui = new UiContext();
+        SignIn(ui);
+        var org = new GymDto(Guid.NewGuid(), "Riverside Gym", "riverside", "Lift with us", 2.5m);
+        OrgOnSecondPage(ui, org);
+        ui.Api.Status($"PATCH /api/v1/platform/orgs/{org.Id}/app-fee", HttpStatusCode.NoContent);
+
+        var cut = Show<OrganisationDetail>(ui, ("OrgId", org.Id));
+        cut.WaitForAssertion(() => Assert.Contains("Riverside Gym", cut.Markup));
+        Assert.Equal("2.5", cut.Find("input[data-testid=org-app-fee]").GetAttribute("value"));
+        cut.Find("input[data-testid=org-app-fee]").Change("4");
+        cut.Find("button[data-testid=org-app-fee-save]").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("Application fee saved.", cut.Markup));
+        Assert.Equal(4m, Sent<SetAppFeeDto>(ui, $"PATCH /api/v1/platform/orgs/{org.Id}/app-fee").ApplicationFeePercent);
+    }
+
+    [Fact]
+    public async Task A_refused_application_fee_is_shown_as_an_error()
+    {
+        await using var ui = new UiContext();
+        SignIn(ui);
+        var org = new GymDto(Guid.NewGuid(), "Riverside Gym", "riverside", "", 2.5m);
+        OrgOnSecondPage(ui, org);
+        ui.Api.Status($"PATCH /api/v1/platform/orgs/{org.Id}/app-fee", HttpStatusCode.BadRequest);
+
+        var cut = Show<OrganisationDetail>(ui, ("OrgId", org.Id));
+        cut.WaitForElement("button[data-testid=org-app-fee-save]").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("Couldn't save the application fee. Please try again.", cut.Markup));
+        Assert.DoesNotContain("Application fee saved.", cut.Markup);
+    }
+
     // ── Platform support (/platform/support/{TicketId}) ─────────────────────────────────────────
 
     private static SupportTicketDetailDto Ticket(Guid id, SupportTicketStatus status, params SupportTicketMessageDto[] messages) => new(

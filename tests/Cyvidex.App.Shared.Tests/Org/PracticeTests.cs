@@ -316,4 +316,38 @@ public class PracticeTests
         cut.WaitForAssertion(() => Assert.Contains("You have no patients to bill yet.", cut.Markup));
         Assert.Empty(cut.FindAll("input[data-testid=claim-name-input]"));
     }
+
+    // ── The practice's patients (/practice/patients) ──
+
+    [Fact]
+    public async Task The_practice_patient_list_shows_each_patient_with_their_plans_and_open_claims()
+    {
+        await using var ui = new UiContext();
+        await AtPractice(ui, UserRole.PracticeAdmin);
+        ui.Api.Json("GET /api/v1/practice/patients", new[]
+        {
+            new PracticePatientDto(Bo, "Bo Berg", "bo@example.org", DateTimeOffset.UtcNow, 2, 1),
+            new PracticePatientDto(Guid.NewGuid(), "Cy Chen", "cy@example.org", DateTimeOffset.UtcNow, 0, 3),
+        });
+
+        var cut = Show<PracticePatients>(ui);
+
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("tbody tr").Count));
+        var cells = cut.FindAll("tbody tr")[0].QuerySelectorAll("td").Select(td => td.TextContent.Trim()).ToList();
+        Assert.Equal(["Bo Berg", "bo@example.org", "2", "1"], [cells[0], cells[1], cells[3], cells[4]]);
+        Assert.Contains("cy@example.org", cut.FindAll("tbody tr")[1].TextContent);
+    }
+
+    [Fact]
+    public async Task A_patient_list_the_server_cannot_give_shows_no_patients()
+    {
+        await using var ui = new UiContext();
+        await AtPractice(ui, UserRole.PracticeAdmin);
+        ui.Api.Status("GET /api/v1/practice/patients", HttpStatusCode.InternalServerError);
+
+        var cut = Show<PracticePatients>(ui);
+
+        cut.WaitForAssertion(() => Assert.Contains("No patients yet.", cut.Markup));
+        Assert.Empty(cut.FindAll("tbody tr"));
+    }
 }

@@ -112,10 +112,10 @@ public class SpaOnboardingPage : ComponentBase
                     }));
                     step.CloseComponent();
 
-                    AddTextField(step,64,L["SalonAllergies"].Value,2,2000,"spa-allergies",_allergies,v => _allergies=v);
-                    AddTextField(step,73,L["SalonPreferences"].Value,2,2000,"spa-preferences",_preferences,v => _preferences=v);
-                    AddTextField(step,82,L["SalonEmergencyName"].Value,null,128,"spa-ename",_emergencyName,v => _emergencyName=v);
-                    AddTextField(step,90,L["SalonEmergencyPhone"].Value,null,64,"spa-ephone",_emergencyPhone,v => _emergencyPhone=v);
+                    AddTextField(this,step,64,L["SalonAllergies"].Value,2,2000,"spa-allergies",_allergies,v => _allergies=v);
+                    AddTextField(this,step,73,L["SalonPreferences"].Value,2,2000,"spa-preferences",_preferences,v => _preferences=v);
+                    AddTextField(this,step,82,L["SalonEmergencyName"].Value,null,128,"spa-ename",_emergencyName,v => _emergencyName=v);
+                    AddTextField(this,step,90,L["SalonEmergencyPhone"].Value,null,64,"spa-ephone",_emergencyPhone,v => _emergencyPhone=v);
                 }));
                 steps.CloseComponent();
 
@@ -145,13 +145,13 @@ public class SpaOnboardingPage : ComponentBase
                     step.AddAttribute(111,"Typo",Typo.body1);
                     step.AddAttribute(112,"ChildContent",(RenderFragment)(t => t.AddContent(113,L["SalonTreatmentStatement"].Value)));
                     step.CloseComponent();
-                    AddCheckBox(step,115,L["SalonTreatmentCheckbox"].Value,"spa-treatment",_treatmentAccepted,v => _treatmentAccepted=v);
+                    AddCheckBox(this,step,115,L["SalonTreatmentCheckbox"].Value,"spa-treatment",_treatmentAccepted,v => _treatmentAccepted=v);
                     step.OpenComponent<MudText>(122);
                     step.AddAttribute(123,"Typo",Typo.body1);
                     step.AddAttribute(124,"Class","mt-4");
                     step.AddAttribute(125,"ChildContent",(RenderFragment)(t => t.AddContent(126,L["SalonPatchTestStatement"].Value)));
                     step.CloseComponent();
-                    AddCheckBox(step,128,L["SalonPatchTestCheckbox"].Value,"spa-patchtest",_patchTestAccepted,v => _patchTestAccepted=v);
+                    AddCheckBox(this,step,128,L["SalonPatchTestCheckbox"].Value,"spa-patchtest",_patchTestAccepted,v => _patchTestAccepted=v);
                 }));
                 steps.CloseComponent();
 
@@ -198,7 +198,8 @@ public class SpaOnboardingPage : ComponentBase
         builder.CloseComponent();
     }
 
-    private void AddTextField(RenderTreeBuilder b,int seq,string label,int? lines,int maxLength,string testId,string value,Action<string> onChanged)
+    // Shared with the other salon wizards (HairOnboardingPage).
+    internal static void AddTextField(object receiver,RenderTreeBuilder b,int seq,string label,int? lines,int maxLength,string testId,string value,Action<string> onChanged)
     {
         b.OpenRegion(seq);
         b.OpenComponent<MudTextField<string>>(0);
@@ -209,12 +210,12 @@ public class SpaOnboardingPage : ComponentBase
         b.AddAttribute(4,"Class","mt-3");
         b.AddAttribute(5,"data-testid",testId);
         b.AddAttribute(6,"Value",value);
-        b.AddAttribute(7,"ValueChanged",EventCallback.Factory.Create<string>(this,onChanged));
+        b.AddAttribute(7,"ValueChanged",EventCallback.Factory.Create<string>(receiver,onChanged));
         b.CloseComponent();
         b.CloseRegion();
     }
 
-    private void AddCheckBox(RenderTreeBuilder b,int seq,string label,string testId,bool value,Action<bool> onChanged)
+    internal static void AddCheckBox(object receiver,RenderTreeBuilder b,int seq,string label,string testId,bool value,Action<bool> onChanged)
     {
         b.OpenRegion(seq);
         b.OpenComponent<MudCheckBox<bool>>(0);
@@ -222,7 +223,7 @@ public class SpaOnboardingPage : ComponentBase
         b.AddAttribute(2,"Class","mt-2");
         b.AddAttribute(3,"data-testid",testId);
         b.AddAttribute(4,"Value",value);
-        b.AddAttribute(5,"ValueChanged",EventCallback.Factory.Create<bool>(this,onChanged));
+        b.AddAttribute(5,"ValueChanged",EventCallback.Factory.Create<bool>(receiver,onChanged));
         b.CloseComponent();
         b.CloseRegion();
     }
