@@ -75,7 +75,6 @@ public class MainLayout : LayoutComponentBase, IBrowserViewportObserver, IAsyncD
     // Keyed on the path only — NOT query or fragment. Filter/sort/tab/paging
     // changes are query-string driven and must not re-mount the page; only a
     // change of path re-mounts it.
-    private string _routeKey = string.Empty;
 
     public Guid Id { get; } = Guid.NewGuid();
 
@@ -257,7 +256,9 @@ public class MainLayout : LayoutComponentBase, IBrowserViewportObserver, IAsyncD
         builder.OpenComponent<Components.SentryErrorBoundary>(83);
         builder.AddComponentParameter(84, "Scope", Components.ErrorBoundaryScope.Page);
         builder.AddAttribute(85, "ChildContent", (RenderFragment)RenderPage);
-        builder.SetKey(_routeKey = RouteKey(Nav.Uri));
+        // Keyed by the current path while rendering, so the render the router makes on navigation already
+        // builds the new page under its new key (and a page is not built twice).
+        builder.SetKey(RouteKey(Nav.Uri));
         builder.CloseComponent();
         builder.CloseElement();
 
@@ -280,7 +281,6 @@ public class MainLayout : LayoutComponentBase, IBrowserViewportObserver, IAsyncD
     {
         RefreshTheme();
         RefreshOrgChrome();
-        _routeKey = RouteKey(Nav.Uri);
         Theme.Changed += OnThemeChanged;
         Nav.LocationChanged += OnLocationChanged;
         GymState.Changed += OnActiveGymChanged;
@@ -499,7 +499,6 @@ public class MainLayout : LayoutComponentBase, IBrowserViewportObserver, IAsyncD
         }
 
         // Re-key the page container when the path changes.
-        _routeKey = RouteKey(e.Location);
         InvokeAsync(StateHasChanged).ObserveRenderTask(Logger, "MainLayout.OnLocationChanged");
     }
 
