@@ -141,7 +141,7 @@ public class ConnectGlucoseDialog : ComponentBase
         try
         {
             var req = new ConnectGlucoseRequest(_email, _password, _region, _consent);
-            using var resp = await Api.ConnectGlucoseAsync(req).ConfigureAwait(false);
+            using var resp = await Api.ConnectGlucoseAsync(req);
             if (resp.IsSuccessStatusCode)
             {
                 Dialog.Close(DialogResult.Ok(true));
