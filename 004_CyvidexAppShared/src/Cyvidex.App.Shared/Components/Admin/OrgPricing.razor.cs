@@ -333,6 +333,8 @@ public class OrgPricing : ComponentBase
         if (OrgId != _loadedOrgId)
         {
             _loadedOrgId = OrgId;
+            _allowedMethods = new();
+            _invoiceNetTermsDays = 0;
             await LoadAsync();
         }
     }
