@@ -87,19 +87,41 @@ public partial class AdminBookingDialog
     {
         if (!CanBook) return;
         _busy = true;
-        var request = new BookAppointmentRequestDto(_memberId!.Value, DateOnly.FromDateTime(_date!.Value), GranularityMinutes,
-            _chosenStart!.Value, [new BookAppointmentItemDto(_serviceId, [], null)], null);
-        var booked = await Api.BookAppointmentAsync(OrgId, request);
-        _busy = false;
-        if (booked is null)
+        try
         {
-            await LoadSlotsAsync();
-            return;
-        }
+            var request = new BookAppointmentRequestDto(_memberId!.Value, DateOnly.FromDateTime(_date!.Value), GranularityMinutes,
+                _chosenStart!.Value, [new BookAppointmentItemDto(_serviceId, [], null)], null);
+            var booked = await Api.BookAppointmentAsync(OrgId, request);
+            _busy = false;
+            if (booked is null)
+            {
+                await LoadSlotsAsync();
+                return;
+            }
 
-        if (RescheduleAppointmentId is { } replaced)
-            await Api.CancelAppointmentAsync(replaced);
-        Dialog.Close(DialogResult.Ok(booked));
+            if (RescheduleAppointmentId is { } replaced)
+            {
+                try
+                {
+                    await Api.CancelAppointmentAsync(replaced);
+                }
+                catch (Exception ex)
+                {
+                    Logger.LogWarning(ex, "Booking.AdminDialog.CancelReplaced failed orgId={OrgId} appointmentId={AppointmentId}",
+                        OrgId, replaced);
+                }
+            }
+            Dialog.Close(DialogResult.Ok(booked));
+        }
+        catch (Exception ex)
+        {
+            Logger.LogWarning(ex, "Booking.AdminDialog.Book failed orgId={OrgId} serviceId={ServiceId}",
+                OrgId, _serviceId);
+        }
+        finally
+        {
+            _busy = false;
+        }
     }
 
     private void Cancel()
