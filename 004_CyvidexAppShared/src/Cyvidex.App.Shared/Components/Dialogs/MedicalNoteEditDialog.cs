@@ -106,7 +106,9 @@ public class MedicalNoteEditDialog : ComponentBase
         _busy = true;
         try
         {
-            var noteAt = new DateTimeOffset(DateTime.SpecifyKind(_noteAt.Value, DateTimeKind.Unspecified), TimeSpan.Zero);
+            var noteAt = Note is not null && _noteAt.Value.Date == Note.NoteAt.LocalDateTime.Date
+                ? Note.NoteAt
+                : new DateTimeOffset(DateTime.SpecifyKind(_noteAt.Value, DateTimeKind.Unspecified), TimeSpan.Zero);
 
             MedicalNoteDto? result;
             if (Note is null)
