@@ -211,7 +211,7 @@ public class WellnessAppointmentCreateDialog : ComponentBase
         try
         {
             var startLocal = _date.Value.Date.Add(_time.Value);
-            var startUtc = new DateTimeOffset(startLocal, TimeSpan.Zero);
+            var startUtc = new DateTimeOffset(DateTime.SpecifyKind(startLocal, DateTimeKind.Local)).ToUniversalTime();
             var dto = new WellnessAppointmentCreateDto(_serviceId, _practitionerId, _customerId, startUtc, _notes);
             var result = await Api.CreateWellnessAppointmentAsync(Tier, null, dto);
 
