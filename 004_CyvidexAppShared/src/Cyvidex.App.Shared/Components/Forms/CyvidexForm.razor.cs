@@ -134,16 +134,17 @@ public class CyvidexForm : ComponentBase
 
     private async Task SubmitAsync()
     {
-        if (_form is null)
-            return;
-
-        await _form.ValidateAsync();
-        if (!_form.IsValid)
+        if (_form is null || _busy)
             return;
 
         _busy = true;
+        StateHasChanged();
         try
         {
+            await _form.ValidateAsync();
+            if (!_form.IsValid)
+                return;
+
             await OnValidSubmit.InvokeAsync();
         }
         finally
