@@ -50,6 +50,10 @@ public partial class AccountDeletionBanner : ComponentBase, IDisposable
                 Snackbar.Add(L["Cancel"], Severity.Error);
             }
         }
+        catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException)
+        {
+            Snackbar.Add(L["Cancel"], Severity.Error);
+        }
         finally
         {
             _working = false;
