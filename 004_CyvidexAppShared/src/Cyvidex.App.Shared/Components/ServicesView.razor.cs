@@ -225,7 +225,7 @@ public class ServicesConfigView : ComponentBase
         catch (Exception ex)
         {
             Logger.LogWarning(ex, "Services.Config.Load failed org={OrgId}", OrgId);
-            throw;
+            Snackbar.Add(CL["ErrorOccurred"], Severity.Error);
         }
         finally { _loading = false; }
     }
