@@ -85,6 +85,8 @@ public class BuilderCanvas : ComponentBase, IAsyncDisposable, IBuilderEditHost
     // The full per-block layout the host holds locally, since BlockLayout is
     // opaque on the wire — every mutation computes a new one off this.
     private readonly Dictionary<Guid, BlockLayout> _layouts = new();
+    // Block content as last saved from this canvas; newer than the Pages parameter.
+    private readonly Dictionary<Guid, JsonElement> _savedContent = new();
     // Replaced wholesale on every ready (refresh / page switch).
     private List<ReadyBlockSummary> _blocks = new();
     private readonly BuilderUndoStack _undo = new();
@@ -204,7 +206,7 @@ public class BuilderCanvas : ComponentBase, IAsyncDisposable, IBuilderEditHost
             }));
             builder.CloseComponent();
         }
-        else if (_loadError)
+        if (_loadError)
         {
             builder.OpenComponent<MudAlert>(51);
             builder.AddComponentParameter(52, "Severity", Severity.Error);
@@ -675,8 +677,9 @@ public class BuilderCanvas : ComponentBase, IAsyncDisposable, IBuilderEditHost
         JsonNode? contentNode;
         try
         {
-            contentNode = block.Content.HasValue
-                ? JsonNode.Parse(block.Content.Value.GetRawText())
+            JsonElement? baseContent = _savedContent.TryGetValue(payload.BlockId, out var saved) ? saved : block.Content;
+            contentNode = baseContent.HasValue
+                ? JsonNode.Parse(baseContent.Value.GetRawText())
                 : new JsonObject();
         }
         catch (JsonException)
@@ -698,6 +701,7 @@ public class BuilderCanvas : ComponentBase, IAsyncDisposable, IBuilderEditHost
                 WebsiteId,
                 payload.BlockId,
                 new UpdateBlockRequest(content, block.IsEnabled));
+            _savedContent[payload.BlockId] = content;
             await SendAsync("apply",
                 new ApplyPayload(payload.BlockId, _layouts.GetValueOrDefault(payload.BlockId) ?? new BlockLayout(LayoutMode.Template)));
         }
