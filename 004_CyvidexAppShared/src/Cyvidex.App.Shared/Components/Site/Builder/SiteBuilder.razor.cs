@@ -259,7 +259,8 @@ public class SiteBuilder : ComponentBase, IDisposable
         return e.Key.ToLowerInvariant() switch
         {
             "z" when !e.ShiftKey => _canvas.UndoAsync(),
-            "y" or "z" when e.ShiftKey => _canvas.RedoAsync(),
+            "y" => _canvas.RedoAsync(),
+            "z" when e.ShiftKey => _canvas.RedoAsync(),
             _ => Task.CompletedTask,
         };
     }
