@@ -54,6 +54,7 @@ public class StaffAvailabilityView : ComponentBase
 
     private bool _loading = true;
     private bool _savingHours, _addingException;
+    private int _staffLoadVersion;
 
     /// <summary>
     /// .NET's day enum starts at Sunday; a working week reads better Monday-first.
@@ -384,6 +385,7 @@ public class StaffAvailabilityView : ComponentBase
     private async Task OnStaffChangedAsync(AppointmentStaffMemberDto? staff)
     {
         _selected = staff;
+        var version = ++_staffLoadVersion;
 
         // Clear first so switching staff members never briefly shows the previous
         // member's schedule between the two awaits below.
@@ -393,6 +395,7 @@ public class StaffAvailabilityView : ComponentBase
         if (staff is null) return;
 
         var hours = await Api.GetStaffWorkingHoursAsync(OrgId, staff.UserId);
+        if (version != _staffLoadVersion) return;
         foreach (var h in hours)
         {
             _week.FirstOrDefault(d => d.DayOfWeek == h.DayOfWeek)?.Windows.Add(new WindowRow
@@ -403,6 +406,7 @@ public class StaffAvailabilityView : ComponentBase
         }
 
         var exceptions = await Api.GetStaffExceptionsAsync(OrgId, staff.UserId);
+        if (version != _staffLoadVersion) return;
         _exceptions = exceptions.ToList();
 
         StateHasChanged();
