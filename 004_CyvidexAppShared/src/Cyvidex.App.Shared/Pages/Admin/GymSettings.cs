@@ -214,8 +214,19 @@ namespace Cyvidex.App.Shared.Pages.Admin
 
         private async void OnActiveGymChanged()
         {
-            await LoadAsync();
-            await InvokeAsync(StateHasChanged);
+            await InvokeAsync(async () =>
+            {
+                try
+                {
+                    await LoadAsync();
+                }
+                catch
+                {
+                    _loading = false;
+                    Snackbar.Add(CL["ErrorOccurred"], Severity.Error);
+                }
+                StateHasChanged();
+            });
         }
 
         private async Task LoadAsync()
