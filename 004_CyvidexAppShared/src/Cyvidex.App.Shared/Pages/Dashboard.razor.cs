@@ -47,9 +47,13 @@ public partial class Dashboard : ComponentBase, IBrowserViewportObserver, IAsync
                     _inProgressSession = sessions.FirstOrDefault(s => s.Status == Domain.Enums.WorkoutStatus.InProgress);
                 }
             }
-            var layout = await Api.GetDashboardLayoutAsync(Scope, DashboardBreakpoints.Key(_viewBp)).ConfigureAwait(false);
-            _layout = Heal(layout, _viewBp);
-            _scopeCtx = DashboardScopeContextValue.From(Scope, _layout?.OrgKind);
+            var bp = _viewBp;
+            var layout = await Api.GetDashboardLayoutAsync(Scope, DashboardBreakpoints.Key(bp)).ConfigureAwait(false);
+            if (bp == _viewBp)
+            {
+                _layout = Heal(layout, bp);
+                _scopeCtx = DashboardScopeContextValue.From(Scope, _layout?.OrgKind);
+            }
         }
         catch
         {
@@ -103,6 +107,7 @@ public partial class Dashboard : ComponentBase, IBrowserViewportObserver, IAsync
 
         _viewBp = bp;
         var layout = await Api.GetDashboardLayoutAsync(Scope, DashboardBreakpoints.Key(bp)).ConfigureAwait(false);
+        if (bp != _viewBp) return;
         _layout = Heal(layout, bp);
         _scopeCtx = DashboardScopeContextValue.From(Scope, _layout?.OrgKind);
         await InvokeAsync(StateHasChanged);
