@@ -266,20 +266,24 @@ public class Nutrition : ComponentBase
     private async Task OnDateStringChanged(string value)
     {
         if (DateOnly.TryParse(value, out var d)) _selectedDate = d;
-        await LoadAsync().ConfigureAwait(false);
+        await LoadAsync();
     }
 
-    protected override async Task OnInitializedAsync() => await LoadAsync().ConfigureAwait(false);
+    protected override async Task OnInitializedAsync() => await LoadAsync();
+
+    private int _loadVersion;
 
     private async Task LoadAsync()
     {
+        var version = ++_loadVersion;
         _loading = true;
         try
         {
-            var rows = await Api.GetNutritionAsync(_selectedDate).ConfigureAwait(false);
+            var rows = await Api.GetNutritionAsync(_selectedDate);
+            if (version != _loadVersion) return;
             _entries = (rows ?? Array.Empty<NutritionEntryDto>()).ToList();
             BuildSummary();
-            await BuildDeltasAsync().ConfigureAwait(false);
+            await BuildDeltasAsync();
         }
         catch
         {
@@ -287,7 +291,7 @@ public class Nutrition : ComponentBase
         }
         finally
         {
-            _loading = false;
+            if (version == _loadVersion) _loading = false;
         }
     }
 
@@ -326,9 +330,11 @@ public class Nutrition : ComponentBase
         _kcalDelta = _proteinDelta = _carbsDelta = _fatDelta = null;
         _kcalDirection = _proteinDirection = _carbsDirection = _fatDirection = TrendDirection.Unknown;
 
+        var version = _loadVersion;
         IReadOnlyList<NutritionEntryDto>? prev;
-        try { prev = await Api.GetNutritionAsync(_selectedDate.AddDays(-1)).ConfigureAwait(false); }
+        try { prev = await Api.GetNutritionAsync(_selectedDate.AddDays(-1)); }
         catch { return; }
+        if (version != _loadVersion) return;
         if (prev is null || prev.Count == 0) return;
 
         var prevKcal    = prev.Sum(e => e.EnergyKcal ?? 0);
