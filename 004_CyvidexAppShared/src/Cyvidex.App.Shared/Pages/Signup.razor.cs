@@ -319,7 +319,9 @@ public class Signup : ComponentBase
         _busy = true;
         try
         {
-            var org = await Api.CreateOnboardingOrgAsync(new OnboardingOrgCreateDto(_kind, _orgName, _slug));
+            var org = _org is { } made && made.Kind == _kind && made.Slug == _slug
+                ? made
+                : await Api.CreateOnboardingOrgAsync(new OnboardingOrgCreateDto(_kind, _orgName, _slug));
             if (org is null) return;
             _org = org;
             await LoadTiersAsync();
