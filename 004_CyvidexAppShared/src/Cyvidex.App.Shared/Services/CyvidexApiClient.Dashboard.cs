@@ -70,9 +70,10 @@ public sealed partial class CyvidexApiClient
 
     public async Task DeleteMembershipPackageAsync(Guid orgId, Guid packageId, CancellationToken ct = default)
     {
-        await _httpClient.DeleteAsync(
+        using var r = await _httpClient.DeleteAsync(
                 $"api/v1/orgs/{orgId}/appointments/packages/{packageId}", ct)
             .ConfigureAwait(false);
+        r.EnsureSuccessStatusCode();
     }
 
     public async Task<IReadOnlyList<PackageEntitlementDto>> GetPackageEntitlementsAsync(
@@ -94,9 +95,10 @@ public sealed partial class CyvidexApiClient
         IReadOnlyList<PackageEntitlementDto> entitlements,
         CancellationToken ct = default)
     {
-        await _httpClient.PutAsJsonAsync(
+        using var r = await _httpClient.PutAsJsonAsync(
             $"api/v1/orgs/{orgId}/appointments/packages/{packageId}/entitlements", entitlements, ct)
             .ConfigureAwait(false);
+        r.EnsureSuccessStatusCode();
     }
 
     public async Task<PagedResult<MemberPackageDto>> GetMemberPackagesPagedAsync(
@@ -145,9 +147,10 @@ public sealed partial class CyvidexApiClient
         Guid memberPackageId,
         CancellationToken ct = default)
     {
-        await _httpClient
+        using var r = await _httpClient
             .PostAsync($"api/v1/orgs/{orgId}/appointments/member-packages/{memberPackageId}/cancel", null, ct)
             .ConfigureAwait(false);
+        r.EnsureSuccessStatusCode();
     }
 
     public async Task<MembershipSummaryDto?> GetMyMembershipAsync(
