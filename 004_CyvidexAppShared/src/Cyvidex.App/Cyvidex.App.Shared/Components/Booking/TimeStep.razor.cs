@@ -154,8 +154,18 @@ public class TimeStep : ComponentBase
             Draft.GranularityMinutes,
             Draft.Lines.Select(l =>
                 new AvailabilityItemDto(l.BookableServiceId, l.AddOnIds, l.StaffUserId)).ToList());
-        _slots.AddRange(await Api.GetAvailabilityAsync(OrgId, request));
-        _loading = false;
+        try
+        {
+            _slots.AddRange(await Api.GetAvailabilityAsync(OrgId, request));
+        }
+        catch (Exception)
+        {
+            _slots.Clear();                            // fetch failed — show no slots
+        }
+        finally
+        {
+            _loading = false;
+        }
     }
 
     /// <summary>Choosing a slot stores its start and raises OnChanged.</summary>
