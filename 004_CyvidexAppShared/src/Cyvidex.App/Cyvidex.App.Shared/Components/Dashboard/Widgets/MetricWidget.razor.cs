@@ -27,7 +27,11 @@ public partial class MetricWidget : ComponentBase, IAsyncDisposable
 
     protected override async Task OnParametersSetAsync()
     {
-        _series = ParseSeries(Config);
+        var series = ParseSeries(Config);
+        if (series == _series) return;
+        _series = series;
+        _value = null;
+        await RefreshAsync().ConfigureAwait(false);
     }
 
     protected override async Task OnInitializedAsync()
