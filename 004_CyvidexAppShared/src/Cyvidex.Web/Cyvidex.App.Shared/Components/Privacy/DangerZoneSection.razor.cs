@@ -153,6 +153,11 @@ public class DangerZoneSection : ComponentBase, IDisposable
                 Snackbar.Add(L["ErrorSnackbar"], Severity.Error);
             }
         }
+        catch (System.Net.Http.HttpRequestException ex)
+        {
+            Logger.LogError(ex, "Privacy.AccountDeletion.UI failed to cancel scheduled deletion");
+            Snackbar.Add(L["ErrorSnackbar"], Severity.Error);
+        }
         finally
         {
             _working = false;
