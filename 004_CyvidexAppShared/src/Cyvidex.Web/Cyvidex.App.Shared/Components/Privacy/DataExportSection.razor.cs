@@ -161,6 +161,11 @@ public class DataExportSection : ComponentBase
 
             await LoadAsync().ConfigureAwait(false);
         }
+        catch (Exception ex)
+        {
+            Logger.LogError(ex, "Privacy.DataExport.UI data export request threw");
+            Snackbar.Add(L["ErrorSnackbar"], Severity.Error);
+        }
         finally
         {
             _requesting = false;
