@@ -256,7 +256,10 @@ public class Gyms : ComponentBase, IDisposable
                 await ActiveGym.InitializeAsync(me.Gyms.Select(g => g.Id).ToList()).ConfigureAwait(false);
             }
         }
-        catch { }
+        catch (Exception ex)
+        {
+            Logger.LogError(ex, "Failed to load gyms.");
+        }
         finally { _loading = false; }
     }
 
