@@ -93,6 +93,7 @@ public class ServiceSetupView : ComponentBase
     private bool _loading = true;
     private bool _savingRequirements;
     private bool _savingEligibility;
+    private int _selectionVersion;
 
     private bool RequirementsValid => _requirements.All(static r => (r.UseSpecific && r.SpecificResourceId != null)
         || (!r.UseSpecific && r.RequiredKind != null));
@@ -398,9 +399,14 @@ public class ServiceSetupView : ComponentBase
     private async Task OnServiceChangedAsync(BookableServiceDto service)
     {
         _selected = service;
+        var version = ++_selectionVersion;
         _requirements.Clear();
         _selectedStaff = new HashSet<Guid>();
         var reqs = await Api.GetAppointmentRequirementsAsync(OrgId, service.Id);
+        if (version != _selectionVersion)
+        {
+            return;
+        }
         foreach (var req in reqs)
         {
             var useSpecific = req.SpecificResourceId != null;
@@ -413,6 +419,10 @@ public class ServiceSetupView : ComponentBase
             });
         }
         var eligibility = await Api.GetAppointmentEligibilityAsync(OrgId, service.Id);
+        if (version != _selectionVersion)
+        {
+            return;
+        }
         _selectedStaff = eligibility.Select(static e => e.StaffUserId).ToHashSet();
         Logger.LogInformation("Services.Setup.Selected org={OrgId} id={Id} requirements={Requirements} staff={Staff}", OrgId, service.Id, reqs.Count, eligibility.Count);
     }
