@@ -36,7 +36,7 @@ public class Workouts : ComponentBase
     [Inject]
     private ICyvidexApiClient Api { get; set; } = default!;
 
-    private static readonly Dictionary<string, string> _filters = new()
+    private readonly Dictionary<string, string> _filters = new()
     {
         ["all"]        = "All",
         ["completed"]  = "Completed",
