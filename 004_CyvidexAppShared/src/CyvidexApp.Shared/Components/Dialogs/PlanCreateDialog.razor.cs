@@ -18,6 +18,7 @@ public class PlanCreateDialog : ComponentBase
     [Inject] private IStringLocalizer<Resources.Components.Dialogs.PlanCreateDialog> L { get; set; } = null!;
 
     [Inject] private ICyvidexApiClient Api { get; set; } = null!;
+    [Inject] private ISnackbar Snackbar { get; set; } = null!;
 
     [CascadingParameter] private IMudDialogInstance Dialog { get; set; } = null!;
 
@@ -155,7 +156,7 @@ public class PlanCreateDialog : ComponentBase
         catch (Exception ex)
         {
             Logger.LogError(ex, "Gym.PlanCreate.Save failed type={Type}", Type);
-            throw;
+            Snackbar.Add(CL["ErrorOccurred"], Severity.Error);
         }
         finally
         {
