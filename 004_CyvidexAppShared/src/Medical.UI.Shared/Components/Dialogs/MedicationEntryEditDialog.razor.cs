@@ -255,8 +255,8 @@ public class MedicationEntryEditDialog : ComponentBase
         _grund = Entry.Grund;
         _isAllergyConcern = Entry.IsAllergyConcern;
         _pzn = Entry.Pzn;
-        _startDate = Entry.StartDate?.LocalDateTime.Date;
-        _endDate = Entry.EndDate?.LocalDateTime.Date;
+        _startDate = Entry.StartDate?.UtcDateTime.Date;
+        _endDate = Entry.EndDate?.UtcDateTime.Date;
     }
 
     private void Cancel() => Dialog.Cancel();
