@@ -45,6 +45,9 @@ public class ExerciseDetail : ComponentBase
     [Inject]
     private ICyvidexApiClient Api { get; set; } = null!;
 
+    [Inject]
+    private ISnackbar Snackbar { get; set; } = null!;
+
     private bool _loading = true;
     private ExerciseCatalogItemDto? _exercise;
     private bool _hasActiveSession;
@@ -281,7 +284,7 @@ public class ExerciseDetail : ComponentBase
         }
         catch
         {
-            // Error handled silently
+            Snackbar.Add(CL["ErrorOccurred"].Value, Severity.Error);
         }
         finally
         {
