@@ -53,6 +53,9 @@ public sealed class BrowserTimeProvider(IJSRuntime js, ILogger<BrowserTimeProvid
 
     private async Task ResolveAsync()
     {
+        // Yield first so the caller stores this task before a failure path clears it.
+        await Task.Yield();
+
         try
         {
             _module ??= await js.InvokeAsync<IJSObjectReference>("import", [ModuleUrl]).ConfigureAwait(false);
