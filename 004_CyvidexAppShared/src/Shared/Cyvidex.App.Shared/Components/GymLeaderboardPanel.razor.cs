@@ -35,15 +35,6 @@ public class GymLeaderboardPanel : ComponentBase
             return;
         }
 
-        if (_entries is null || _entries.Count == 0)
-        {
-            builder.OpenComponent<EmptyState>(5);
-            builder.AddComponentParameter(6, "Icon", LeaderboardIcon);
-            builder.AddComponentParameter(7, "Message", CL["ComingSoon"].Value);
-            builder.CloseComponent();
-            return;
-        }
-
         builder.OpenElement(8, "div");
         builder.AddAttribute(9, "class", "d-flex gap-2 mb-4");
         foreach (var d in new[] { 7, 30, 90 })
@@ -57,6 +48,15 @@ public class GymLeaderboardPanel : ComponentBase
             builder.CloseComponent();
         }
         builder.CloseElement();
+
+        if (_entries is null || _entries.Count == 0)
+        {
+            builder.OpenComponent<EmptyState>(53);
+            builder.AddComponentParameter(54, "Icon", LeaderboardIcon);
+            builder.AddComponentParameter(55, "Message", CL["ComingSoon"].Value);
+            builder.CloseComponent();
+            return;
+        }
 
         if (_entries.Count >= 3)
         {
