@@ -143,9 +143,9 @@ public class InsuranceClaimEditDialog : ComponentBase
         builder.CloseComponent();
 
         AddTextField(builder, 17, L["CarrierName"].Value, _carrierName, value => _carrierName = value,
-            maxLength: 128, required: true);
+            maxLength: 128, required: true, readOnly: Claim is not null);
         AddTextField(builder, 18, L["CarrierMemberId"].Value, _carrierMemberId, value => _carrierMemberId = value,
-            maxLength: 64);
+            maxLength: 64, readOnly: Claim is not null);
         AddTextField(builder, 19, L["ClaimReference"].Value, _claimReference, value => _claimReference = value,
             maxLength: 64, required: true, testId: "claim-name-input");
         AddTextField(builder, 20, L["ServiceCode"].Value, _serviceCode, value => _serviceCode = value,
@@ -242,7 +242,7 @@ public class InsuranceClaimEditDialog : ComponentBase
     /// </summary>
     private void AddTextField(RenderTreeBuilder builder, int sequence, string label, string? value,
         Action<string> setValue, int maxLength, bool required = false, string? cssClass = "mt-3",
-        int? lines = null, string? testId = null)
+        int? lines = null, string? testId = null, bool readOnly = false)
     {
         builder.OpenRegion(sequence);
         builder.OpenComponent<MudTextField<string>>(0);
@@ -258,6 +258,7 @@ public class InsuranceClaimEditDialog : ComponentBase
             builder.AddComponentParameter(6, "data-testid", testId);
         builder.AddComponentParameter(7, "Value", value);
         builder.AddComponentParameter(8, "ValueChanged", EventCallback.Factory.Create<string>(this, setValue));
+        builder.AddComponentParameter(9, "ReadOnly", readOnly);
         builder.CloseComponent();
         builder.CloseRegion();
     }
