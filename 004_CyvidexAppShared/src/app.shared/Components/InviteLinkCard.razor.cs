@@ -231,6 +231,10 @@ public class InviteLinkCard : ComponentBase
         try
         {
             _invite = await Api.GetOrgInviteAsync(OrganizationId);
+            if (_invite?.DefaultRole is { } loadedRole)
+            {
+                _pendingRole = loadedRole;
+            }
         }
         catch
         {
