@@ -87,7 +87,8 @@ public static class SiteCanvasOrigin
             return relativeOrAbsoluteUrl;
         }
 
-        if (Uri.TryCreate(relativeOrAbsoluteUrl, UriKind.Absolute, out _))
+        if (Uri.TryCreate(relativeOrAbsoluteUrl, UriKind.Absolute, out var absolute)
+            && !(absolute.IsFile && relativeOrAbsoluteUrl.StartsWith('/') && !relativeOrAbsoluteUrl.StartsWith("//", StringComparison.Ordinal)))
         {
             return relativeOrAbsoluteUrl;
         }
