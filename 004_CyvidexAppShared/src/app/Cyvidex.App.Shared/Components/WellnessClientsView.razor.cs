@@ -111,6 +111,7 @@ public class WellnessClientsView : ComponentBase {
             columns.OpenComponent<PropertyColumn<WellnessClientDto, string>>(50);
             columns.AddComponentParameter(51, "Property", (Expression<Func<WellnessClientDto, string>>)(c => c.JoinedAt.ToLocalTime().ToString("MMM d, yyyy")));
             columns.AddComponentParameter(52, "Title", L["JoinedDate"].Value);
+            columns.AddComponentParameter(53, "SortBy", new Func<WellnessClientDto, object>(c => c.JoinedAt));
             columns.CloseComponent();
 
             columns.OpenComponent<PropertyColumn<WellnessClientDto, int>>(54);
