@@ -24,6 +24,7 @@ public class MemberDetail : ComponentBase
     private bool _loading = true;
     private MemberAdminDetailDto? _detail;
     private bool _isCurrentUser;
+    private Guid _loadedUserId;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -339,12 +340,21 @@ public class MemberDetail : ComponentBase
 
     protected override async Task OnInitializedAsync()
     {
+        _loading = true;
+        _loadedUserId = UserId;
+
         // Whether the viewed user is the signed-in user drives the "You" chip in the header.
         var me = await Me.GetMeAsync();
         _isCurrentUser = me?.User.Id is { } currentId && currentId == UserId;
 
         _detail = await Api.GetAdminMemberDetailAsync(UserId);
         _loading = false;
+    }
+
+    protected override async Task OnParametersSetAsync()
+    {
+        if (UserId == _loadedUserId) return;
+        await OnInitializedAsync();
     }
 
     private static Color StatusColor(Cyvidex.Domain.Enums.WorkoutStatus status) => status switch
