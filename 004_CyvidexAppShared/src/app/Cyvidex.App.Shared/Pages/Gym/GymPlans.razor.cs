@@ -268,7 +268,7 @@ public class GymPlans : ComponentBase
         catch (Exception ex)
         {
             Logger.LogWarning(ex, "Gym.Plans.Load failed");
-            throw;
+            Snackbar.Add(CL["ErrorOccurred"], Severity.Error);
         }
     }
 
