@@ -155,6 +155,13 @@ public class AccountDeletionDialog : ComponentBase
                 (int)response.StatusCode);
             Snackbar.Add(L["ErrorSnackbar"], Severity.Error);
         }
+        catch (Exception ex)
+        {
+            Logger.LogError(
+                ex,
+                "Privacy.AccountDeletion.UI account deletion request could not be sent");
+            Snackbar.Add(L["ErrorSnackbar"], Severity.Error);
+        }
         finally
         {
             _submitting = false;
