@@ -37,6 +37,7 @@ public class PatientDetail : ComponentBase
 
     private bool _loading = true;
     private TherapistPatientDetailDto? _detail;
+    private Guid? _loadedUserId;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -627,9 +628,18 @@ public class PatientDetail : ComponentBase
         await LoadAsync();
     }
 
+    protected override async Task OnParametersSetAsync()
+    {
+        if (_loadedUserId != UserId)
+        {
+            await LoadAsync();
+        }
+    }
+
     private async Task LoadAsync()
     {
         _loading = true;
+        _loadedUserId = UserId;
         _detail = await Api.GetTherapistPatientDetailAsync(UserId);
         _loading = false;
     }
