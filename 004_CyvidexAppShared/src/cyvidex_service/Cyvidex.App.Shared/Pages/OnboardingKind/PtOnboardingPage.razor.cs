@@ -25,7 +25,7 @@ public class PtOnboardingPage : ComponentBase
     private bool _waiverAccepted;
     private Guid? _preferredTrainerId;
     private IReadOnlyList<PtTrainerPickerDto> _trainers = Array.Empty<PtTrainerPickerDto>();
-    private bool _loaded;
+    private Guid? _loadedOrgId;
 
     [Inject]
     private IStringLocalizer<OnboardingPages> L { get; set; } = default!;
@@ -40,9 +40,9 @@ public class PtOnboardingPage : ComponentBase
     {
         __builder.OpenComponent<Cyvidex.App.Shared.Components.ActiveOrgScope>(0);
         __builder.AddAttribute(1, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment<Guid>)((Guid orgId) => (Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) => {
-            if (!_loaded)
+            if (_loadedOrgId != orgId)
             {
-                EnsureLoadedAsync(orgId);
+                _ = EnsureLoadedAsync(orgId);
             }
             __builder2.OpenComponent<OnboardingWizardShell>(2);
             __builder2.AddComponentParameter(3, "OrgId", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Guid>(orgId));
@@ -326,16 +326,24 @@ __builder6.AddContent(186, t.DisplayName);
 
     private async Task EnsureLoadedAsync(Guid orgId)
     {
-        if (_loaded)
+        if (_loadedOrgId == orgId)
         {
             return;
         }
-        _loaded = true;
+        _loadedOrgId = orgId;
         try
         {
             var trainers = await Api.GetPtOnboardingTrainersAsync(orgId);
+            if (_loadedOrgId != orgId)
+            {
+                return;
+            }
             _trainers = trainers;
             var existing = await Api.GetPtIntakeAsync(orgId);
+            if (_loadedOrgId != orgId)
+            {
+                return;
+            }
             if (existing is not null)
             {
                 _goal = existing.Profile.Goal;
@@ -350,6 +358,21 @@ __builder6.AddContent(186, t.DisplayName);
                 _emergencyPhone = existing.Profile.EmergencyContactPhone;
                 _waiverAccepted = existing.ConsentGranted;
                 _preferredTrainerId = existing.PreferredTrainerUserId;
+            }
+            else
+            {
+                _goal = null;
+                _experience = null;
+                _weeklyDays = null;
+                _dateOfBirth = null;
+                _heightCm = null;
+                _weightKg = null;
+                _bodyFatPct = null;
+                _conditions = null;
+                _emergencyName = null;
+                _emergencyPhone = null;
+                _waiverAccepted = false;
+                _preferredTrainerId = null;
             }
             StateHasChanged();
         }
