@@ -26,6 +26,9 @@ public class PtBookingView : ComponentBase
     private DateTime? _date = DateTime.Today;
     private bool _loadingSlots;
     private bool _searched;
+    private Guid? _slotsTrainerId;
+    private DateOnly _slotsDate;
+    private int _slotsDuration;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -185,16 +188,20 @@ public class PtBookingView : ComponentBase
         _loadingSlots = true;
         _slots.Clear();
         var date = DateOnly.FromDateTime(d);
-        _slots.AddRange(await Api.GetPtOpenSlotsAsync(org, trainer, date, _duration, 15));
+        var duration = _duration;
+        _slots.AddRange(await Api.GetPtOpenSlotsAsync(org, trainer, date, duration, 15));
+        _slotsTrainerId = trainer;
+        _slotsDate = date;
+        _slotsDuration = duration;
         _searched = true;
         _loadingSlots = false;
     }
 
     private async Task BookAsync(DateTimeOffset slot)
     {
-        if (ActiveGym.ActiveGymId is not { } orgId || _trainerId is not { } trainer || _date is not { } d) return;
+        if (ActiveGym.ActiveGymId is not { } orgId || _slotsTrainerId is not { } trainer) return;
         var me = await ResolveMeId();
-        var req = new BookPtSessionRequestDto(trainer, me, DateOnly.FromDateTime(d), slot, _duration, 15, null, null);
+        var req = new BookPtSessionRequestDto(trainer, me, _slotsDate, slot, _slotsDuration, 15, null, null);
         var result = await Api.BookPtSessionAsync(orgId, req);
         if (result is null)
         {
