@@ -373,8 +373,13 @@ public class MemberDayPasses : ComponentBase
         {
             "EUR" => CultureInfo.GetCultureInfo("de-DE"),
             "GBP" => CultureInfo.GetCultureInfo("en-GB"),
-            _ => CultureInfo.GetCultureInfo("en-US"),
+            "USD" => CultureInfo.GetCultureInfo("en-US"),
+            _ => null,
         };
+        if (culture == null)
+        {
+            return $"{currency} {(cents / 100m).ToString("N2", CultureInfo.InvariantCulture)}";
+        }
         return (cents / 100m).ToString("C2", culture);
     }
 
