@@ -174,8 +174,8 @@ public class TreatmentPlanEditDialog : ComponentBase
             _title = Plan.Title;
             _goal = Plan.Goal;
             _description = Plan.Description;
-            _startDate = Plan.StartDate.LocalDateTime.Date;
-            _endDate = Plan.EndDate?.LocalDateTime.Date;
+            _startDate = Plan.StartDate.UtcDateTime.Date;
+            _endDate = Plan.EndDate?.UtcDateTime.Date;
             _status = Plan.Status;
         }
     }
