@@ -7,8 +7,6 @@ using Cyvidex.Data;
 
 namespace Cyvidex.Data.Migrations
 {
-    [DbContext(typeof(CyvidexDbContext))]
-    [Migration("20260620134456_AddFitnessIntakeEntities")]
     public partial class AddFitnessIntakeEntities : Migration
     {
         protected override void Down(MigrationBuilder migrationBuilder)
