@@ -32,7 +32,7 @@ public class BeautyOnboardingPage : ComponentBase
 
     // Loads the practitioner roster + the persisted intake for the wizard's org once the cascading org id
     // resolves, so the wizard's picks prefill on return.
-    private bool _loaded;
+    private Guid? _loadedOrgId;
 
     // ── Step 1 (About) selections ──────────────────────────────────────────
     private DateTime? _dateOfBirth;
@@ -62,7 +62,7 @@ public class BeautyOnboardingPage : ComponentBase
     {
         __builder.OpenComponent<global::Cyvidex.App.Shared.Components.ActiveOrgScope>(0);
         __builder.AddAttribute(1, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment<global::System.Guid>)((orgId) => (__builder2) => {
-            if (!this._loaded) EnsureLoadedAsync(orgId);
+            if (this._loadedOrgId != orgId) EnsureLoadedAsync(orgId);
             __builder2.OpenComponent<global::Cyvidex.App.Shared.Components.Onboarding.OnboardingWizardShell>(2);
             __builder2.AddComponentParameter(3, "OrgId", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Guid>(orgId));
             __builder2.AddComponentParameter(4, "Kind", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Cyvidex.Domain.Enums.OrganizationKind>(OrganizationKind.BeautySalon));
@@ -316,12 +316,15 @@ public class BeautyOnboardingPage : ComponentBase
 
     private async Task EnsureLoadedAsync(Guid orgId)
     {
-        if (_loaded) return;
-        _loaded = true;
+        if (_loadedOrgId == orgId) return;
+        _loadedOrgId = orgId;
         try
         {
-            _staff = await Api.GetBeautyStaffAsync(orgId, default);
+            var staff = await Api.GetBeautyStaffAsync(orgId, default);
+            if (_loadedOrgId != orgId) return;
+            _staff = staff;
             var intake = await Api.GetBeautyIntakeAsync(orgId, default);
+            if (_loadedOrgId != orgId) return;
             if (intake is not null)
             {
                 _dateOfBirth = intake.Profile.DateOfBirth?.ToDateTime(TimeOnly.MinValue);
@@ -338,6 +341,19 @@ public class BeautyOnboardingPage : ComponentBase
                 _treatmentAccepted = intake.TreatmentConsentGranted;
                 _patchTestAccepted = intake.PatchTestConsentGranted;
                 _preferredStaffId = intake.PreferredPractitionerUserId;
+            }
+            else
+            {
+                _dateOfBirth = null;
+                _skinType = null;
+                _allergies = null;
+                _preferences = null;
+                _emergencyName = null;
+                _emergencyPhone = null;
+                _services.Clear();
+                _treatmentAccepted = false;
+                _patchTestAccepted = false;
+                _preferredStaffId = null;
             }
             StateHasChanged();
         }

@@ -31,7 +31,7 @@ public class GymOnboardingPage : ComponentBase
     private string? _emergencyName;
     private string? _emergencyPhone;
     private bool _waiverAccepted;
-    private bool _loaded;
+    private Guid? _loadedOrgId;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -42,7 +42,7 @@ public class GymOnboardingPage : ComponentBase
 
     private void RenderWizard(RenderTreeBuilder builder, Guid orgId)
     {
-        if (!_loaded)
+        if (_loadedOrgId != orgId)
         {
             _ = EnsureLoadedAsync(orgId);
         }
@@ -215,11 +215,12 @@ public class GymOnboardingPage : ComponentBase
     // Prefills the wizard with the stored answers once the active org is known.
     private async Task EnsureLoadedAsync(Guid orgId)
     {
-        if (_loaded) return;
-        _loaded = true;
+        if (_loadedOrgId == orgId) return;
+        _loadedOrgId = orgId;
         try
         {
             var existing = await Api.GetGymIntakeAsync(orgId);
+            if (_loadedOrgId != orgId) return;
             if (existing is not null)
             {
                 _goal = existing.Profile.Goal;
@@ -233,6 +234,20 @@ public class GymOnboardingPage : ComponentBase
                 _emergencyName = existing.Profile.EmergencyContactName;
                 _emergencyPhone = existing.Profile.EmergencyContactPhone;
                 _waiverAccepted = existing.ConsentGranted;
+            }
+            else
+            {
+                _goal = null;
+                _experience = null;
+                _weeklyDays = null;
+                _dateOfBirth = null;
+                _heightCm = null;
+                _weightKg = null;
+                _bodyFatPct = null;
+                _conditions = null;
+                _emergencyName = null;
+                _emergencyPhone = null;
+                _waiverAccepted = false;
             }
             StateHasChanged();
         }

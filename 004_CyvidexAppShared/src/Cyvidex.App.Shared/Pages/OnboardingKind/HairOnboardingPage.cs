@@ -45,14 +45,14 @@ public class HairOnboardingPage : ComponentBase
     private Guid? _preferredStaffId;
     private IReadOnlyList<SalonStaffPickerDto> _staff = Array.Empty<SalonStaffPickerDto>();
 
-    private bool _loaded;
+    private Guid? _loadedOrgId;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<ActiveOrgScope>(0);
         builder.AddAttribute(1, "ChildContent", (RenderFragment<Guid>)(orgId => wizard =>
         {
-            if (!_loaded)
+            if (_loadedOrgId != orgId)
                 _ = EnsureLoadedAsync(orgId);
 
             wizard.OpenComponent<OnboardingWizardShell>(2);
@@ -196,12 +196,15 @@ public class HairOnboardingPage : ComponentBase
 
     private async Task EnsureLoadedAsync(Guid orgId)
     {
-        if (_loaded) return;
-        _loaded = true;
+        if (_loadedOrgId == orgId) return;
+        _loadedOrgId = orgId;
         try
         {
-            _staff = await Api.GetHairStaffAsync(orgId);
+            var staff = await Api.GetHairStaffAsync(orgId);
+            if (_loadedOrgId != orgId) return;
+            _staff = staff;
             var intake = await Api.GetHairIntakeAsync(orgId);
+            if (_loadedOrgId != orgId) return;
             if (intake is not null)
             {
                 _dateOfBirth = intake.Profile.DateOfBirth?.ToDateTime(TimeOnly.MinValue);
@@ -216,6 +219,19 @@ public class HairOnboardingPage : ComponentBase
                 _treatmentAccepted = intake.TreatmentConsentGranted;
                 _patchTestAccepted = intake.PatchTestConsentGranted;
                 _preferredStaffId = intake.PreferredStylistUserId;
+            }
+            else
+            {
+                _dateOfBirth = null;
+                _hairType = null;
+                _allergies = null;
+                _preferences = null;
+                _emergencyName = null;
+                _emergencyPhone = null;
+                _services.Clear();
+                _treatmentAccepted = false;
+                _patchTestAccepted = false;
+                _preferredStaffId = null;
             }
             StateHasChanged();
         }

@@ -38,7 +38,7 @@ public class SpaOnboardingPage : ComponentBase
     private Guid? _preferredStaffId;
     private IReadOnlyList<SalonStaffPickerDto> _staff=Array.Empty<SalonStaffPickerDto>();
 
-    private bool _loaded;
+    private Guid? _loadedOrgId;
 
     private static readonly (SkinType Type,string Key)[] _skinTypes =
     {
@@ -54,7 +54,7 @@ public class SpaOnboardingPage : ComponentBase
         builder.OpenComponent<ActiveOrgScope>(0);
         builder.AddAttribute(1,"ChildContent",(RenderFragment<Guid>)(orgId => wizard =>
         {
-            if(!_loaded)
+            if(_loadedOrgId!=orgId)
                 _ = EnsureLoadedAsync(orgId);
 
             wizard.OpenComponent<OnboardingWizardShell>(2);
@@ -238,12 +238,15 @@ public class SpaOnboardingPage : ComponentBase
 
     private async Task EnsureLoadedAsync(Guid orgId)
     {
-        if(_loaded) return;
-        _loaded=true;
+        if(_loadedOrgId==orgId) return;
+        _loadedOrgId=orgId;
         try
         {
-            _staff=await Api.GetSpaStaffAsync(orgId);
+            var staff=await Api.GetSpaStaffAsync(orgId);
+            if(_loadedOrgId!=orgId) return;
+            _staff=staff;
             var intake=await Api.GetSpaIntakeAsync(orgId);
+            if(_loadedOrgId!=orgId) return;
             if(intake is not null)
             {
                 _dateOfBirth=intake.Profile.DateOfBirth?.ToDateTime(TimeOnly.MinValue);
@@ -258,6 +261,19 @@ public class SpaOnboardingPage : ComponentBase
                 _treatmentAccepted=intake.TreatmentConsentGranted;
                 _patchTestAccepted=intake.PatchTestConsentGranted;
                 _preferredStaffId=intake.PreferredPractitionerUserId;
+            }
+            else
+            {
+                _dateOfBirth=null;
+                _skinType=null;
+                _allergies=null;
+                _preferences=null;
+                _emergencyName=null;
+                _emergencyPhone=null;
+                _services.Clear();
+                _treatmentAccepted=false;
+                _patchTestAccepted=false;
+                _preferredStaffId=null;
             }
             StateHasChanged();
         }

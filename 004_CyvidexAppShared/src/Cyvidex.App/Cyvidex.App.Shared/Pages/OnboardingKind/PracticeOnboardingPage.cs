@@ -33,7 +33,7 @@ public class PracticeOnboardingPage : ComponentBase
     private bool _consentGranted;
     private Guid? _preferredTherapistId;
 
-    private bool _loaded;
+    private Guid? _loadedOrgId;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -44,7 +44,7 @@ public class PracticeOnboardingPage : ComponentBase
 
     private void BuildWizard(RenderTreeBuilder builder, Guid orgId)
     {
-        if (!_loaded)
+        if (_loadedOrgId != orgId)
         {
             EnsureLoadedAsync(orgId);
         }
@@ -202,18 +202,26 @@ public class PracticeOnboardingPage : ComponentBase
 
     private async Task EnsureLoadedAsync(Guid orgId)
     {
-        if (_loaded)
+        if (_loadedOrgId == orgId)
         {
             return;
         }
-        _loaded = true;
+        _loadedOrgId = orgId;
 
         try
         {
             var therapists = await Api.GetPracticeTherapistsAsync(orgId);
+            if (_loadedOrgId != orgId)
+            {
+                return;
+            }
             _therapists = therapists;
 
             var intake = await Api.GetPracticeIntakeAsync(orgId);
+            if (_loadedOrgId != orgId)
+            {
+                return;
+            }
             if (intake is not null)
             {
                 _insuranceCarrier = intake.Profile.InsuranceCarrier;
@@ -227,6 +235,18 @@ public class PracticeOnboardingPage : ComponentBase
                 _emergencyPhone = intake.Profile.EmergencyContactPhone;
                 _consentGranted = intake.ConsentGranted;
                 _preferredTherapistId = intake.PreferredTherapistUserId;
+            }
+            else
+            {
+                _insuranceCarrier = null;
+                _insuranceMemberId = null;
+                _dateOfBirth = null;
+                _allergies = null;
+                _conditions = null;
+                _emergencyName = null;
+                _emergencyPhone = null;
+                _consentGranted = false;
+                _preferredTherapistId = null;
             }
 
             StateHasChanged();
