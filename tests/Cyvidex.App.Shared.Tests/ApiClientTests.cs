@@ -28,5 +28,8 @@ public class ApiClientTests
         Assert.Empty(await client.GetMyAppointmentsAsync(Guid.NewGuid()));      // 404
         api.Status("PUT /api/v1/profile/notifications", HttpStatusCode.BadRequest);
         await Assert.ThrowsAsync<HttpRequestException>(() => client.UpdateNotificationPreferencesAsync(new(true, true, true, false, false)));
+        var (org, package) = (Guid.NewGuid(), Guid.NewGuid());
+        api.Status($"DELETE /api/v1/orgs/{org}/appointments/packages/{package}", HttpStatusCode.Forbidden);
+        await Assert.ThrowsAsync<HttpRequestException>(() => client.DeleteMembershipPackageAsync(org, package));
     }
 }

@@ -64,6 +64,30 @@ public class OnboardingTests
     }
 
     [Fact]
+    public async Task Going_back_from_the_plan_step_and_on_again_keeps_the_organisation_already_made()
+    {
+        await using var ui = new UiContext();
+        ui.Auth.IsLoggedIn = false;
+        ui.Api.Status("POST /api/v1/onboarding/signup", HttpStatusCode.OK);
+        ui.Api.Json("POST /api/v1/onboarding/org", new OnboardingOrgDto(Guid.NewGuid(), OrganizationKind.Gym, "iron"));
+        ui.Api.Json("GET /api/v1/platform/pricing", new[] { new PlatformPriceTierDto(Guid.NewGuid(), OrganizationKind.Gym, "starter", "Gym Starter", 0, "EUR", null, true) { MonthlyPriceCents = 2900 } });
+        var cut = ui.Render<SignupPage>();
+
+        Field(cut, "Email").Change("ada@example.org");
+        Field(cut, "Password").Change("s3cret-pass!");
+        Button(cut, "Continue").Click();
+        cut.WaitForAssertion(() => Field(cut, "Organisation name").Change("Iron Gym"));
+        Field(cut, "Web address (slug)").Change("iron");
+        Button(cut, "Continue").Click();
+        cut.WaitForAssertion(() => Assert.Contains("EUR 29.00/mo", cut.Markup));
+        Button(cut, "Back").Click();
+        Button(cut, "Continue").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("EUR 29.00/mo", cut.Markup));
+        Assert.Single(ui.Api.Calls, c => c.Call == "POST /api/v1/onboarding/org");
+    }
+
+    [Fact]
     public async Task Signing_up_with_an_email_that_already_has_an_account_says_so_and_stays_on_the_account_step()
     {
         await using var ui = new UiContext();

@@ -1,3 +1,6 @@
+using System.Net;
+using System.Net.Http.Json;
+using Cyvidex.App.Shared.Components;
 using Cyvidex.App.Shared.Pages.WorkoutDetails;
 using Cyvidex.Domain.Enums;
 using Cyvidex.Shared.Dtos;
@@ -47,5 +50,24 @@ public class TrainingTests
         var post = Assert.Single(ui.Api.Calls, c => c.Call == "POST /api/v1/workout-sessions");
         Assert.Contains("\"trainingPlanId\":null", post.Body);
         Assert.Contains($"\"status\":{(int)WorkoutStatus.InProgress}", post.Body);
+    }
+
+    [Fact]
+    public async Task An_empty_leaderboard_still_offers_the_other_ranges_and_asks_for_the_one_chosen()
+    {
+        await using var ui = new UiContext();
+        var gym = Guid.NewGuid();
+        var asked = new List<string>();
+        ui.Api.On($"GET /api/v1/gyms/{gym}/leaderboard", req =>
+        {
+            asked.Add(req.RequestUri!.Query);
+            return new HttpResponseMessage(HttpStatusCode.OK) { Content = JsonContent.Create(Array.Empty<LeaderboardEntryDto>()) };
+        });
+
+        var cut = ui.Render<GymLeaderboardPanel>(p => p.Add(x => x.GymId, gym));
+        cut.WaitForAssertion(() => Assert.Contains("Coming soon.", cut.Markup));
+        cut.FindAll(".mud-chip").First(c => c.TextContent.Trim() == "Last 90 days").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("days=90", asked.Last()));
     }
 }

@@ -132,6 +132,22 @@ public class MembersTests
         Assert.NotNull(cut.Find("button[data-testid=invite-link-create]"));
     }
 
+    [Fact]
+    public async Task Rotating_an_existing_invite_link_keeps_its_default_role()
+    {
+        await using var ui = new UiContext();
+        var org = Guid.NewGuid();
+        var invite = new InviteLinkDto(Guid.NewGuid(), "tok-41", org, OrganizationKind.Gym, "Riverside", OrgRole.Trainer, 3, DateTimeOffset.UtcNow, null);
+        ui.Api.Json($"GET /api/v1/orgs/{org}/invite", invite);
+        ui.Api.Json($"POST /api/v1/orgs/{org}/invite/rotate", invite with { Token = "tok-42" });
+
+        var cut = Show<InviteLinkCard>(ui, ("OrganizationId", org));
+        cut.WaitForElement("button[data-testid=invite-link-rotate]").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("New invite link created.", cut.Markup));
+        Assert.Contains($"\"defaultRole\":{(int)OrgRole.Trainer}", Body(ui, $"POST /api/v1/orgs/{org}/invite/rotate"));
+    }
+
     // ── A member's role (/gym/members/{UserId}, MemberAdminActions) ──────────────────────────────
 
     private static IRenderedComponent<ContainerFragment> OpenRoleDialog(UiContext ui, Guid org, Guid user)

@@ -254,6 +254,25 @@ public class WebsiteTests
         Assert.Equal(("#059669", "Montserrat", "Open Sans", 16), (sent.Palette.Primary, sent.Fonts.Heading, sent.Fonts.Body, sent.Scale.BaseFontPx));
     }
 
+    // ── The media library (the Media tab of WebsiteEditor) ──
+
+    [Fact]
+    public async Task The_media_tab_shows_each_picture_from_the_sites_own_address()
+    {
+        await using var ui = new UiContext();
+        var org = await AtGym(ui);
+        var picture = Guid.NewGuid();
+        ui.Api.Json($"GET /api/v1/admin/orgs/{org}/website", new WebsiteRefDto(Site));
+        ui.Api.Json($"GET /api/v1/admin/sites/{Site}/editor", Editor());
+        ui.Api.Json($"GET /api/v1/admin/sites/{Site}/media", new[] { new SiteMediaItemDto(picture, $"/_media/{picture}", "image/jpeg", "Squat rack") });
+
+        var cut = Show<WebsiteEditorPage>(ui);
+        cut.WaitForAssertion(() => cut.FindAll(".mud-tab").First(t => t.TextContent.Trim() == "Media").Click());
+
+        cut.WaitForAssertion(() => Assert.Equal($"https://riverside.cyvidex.site/_media/{picture}",
+            cut.Find("img[data-testid=website-media-thumb]").GetAttribute("src")));
+    }
+
     // ── Read an enquiry (SiteEnquiriesInbox → SiteEnquiryDetailDialog) ──
 
     [Fact]
