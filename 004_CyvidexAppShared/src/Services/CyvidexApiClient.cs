@@ -9,7 +9,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task<AccessControlOverviewDto?> GetAccessControlOverviewAsync(Guid orgId, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync($"api/v1/access-control/overview?organizationId={orgId}", ct).ConfigureAwait(false);
+        var response = await _http.GetAsync($"api/v1/access-control/overview?organizationId={orgId}", ct).ConfigureAwait(false);
         if (response.StatusCode is System.Net.HttpStatusCode.Unauthorized or System.Net.HttpStatusCode.Forbidden or System.Net.HttpStatusCode.NotFound)
             return null;
         response.EnsureSuccessStatusCode();
@@ -19,7 +19,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<ConnectorRegistrationDto?> RegisterAccessConnectorAsync(
         Guid orgId, RegisterConnectorRequest body, CancellationToken ct = default)
     {
-        using var response = await cje.PostAsJsonAsync($"api/v1/access-control/connectors?organizationId={orgId}", body, ct).ConfigureAwait(false);
+        using var response = await _http.PostAsJsonAsync($"api/v1/access-control/connectors?organizationId={orgId}", body, ct).ConfigureAwait(false);
         if (response.StatusCode is System.Net.HttpStatusCode.Unauthorized or System.Net.HttpStatusCode.Forbidden)
             return null;
         response.EnsureSuccessStatusCode();
@@ -28,14 +28,14 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task RevokeAccessConnectorAsync(Guid orgId, Guid connectorId, CancellationToken ct = default)
     {
-        using var response = await cje.PostAsync($"api/v1/access-control/connectors/{connectorId}/revoke?organizationId={orgId}", content: null, ct).ConfigureAwait(false);
+        using var response = await _http.PostAsync($"api/v1/access-control/connectors/{connectorId}/revoke?organizationId={orgId}", content: null, ct).ConfigureAwait(false);
         response.EnsureSuccessStatusCode();
     }
 
     public async Task<RecentCardsResultDto?> GetRecentCardsAsync(
         Guid orgId, Guid connectorId, string deviceId, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync(
+        var response = await _http.GetAsync(
             $"api/v1/access-control/connectors/{connectorId}/recent-cards?deviceId={Uri.EscapeDataString(deviceId)}&organizationId={orgId}", ct).ConfigureAwait(false);
         if (response.StatusCode is System.Net.HttpStatusCode.Unauthorized or System.Net.HttpStatusCode.Forbidden or System.Net.HttpStatusCode.NotFound)
             return null;
@@ -45,7 +45,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task<List<AccessMemberDto>?> GetAccessMembersAsync(Guid orgId, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync($"api/v1/access-control/members?organizationId={orgId}", ct).ConfigureAwait(false);
+        var response = await _http.GetAsync($"api/v1/access-control/members?organizationId={orgId}", ct).ConfigureAwait(false);
         if (response.StatusCode is System.Net.HttpStatusCode.Unauthorized or System.Net.HttpStatusCode.Forbidden)
             return null;
         response.EnsureSuccessStatusCode();
@@ -55,7 +55,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<AccessCredentialDto?> EnrollAccessCredentialAsync(
         Guid orgId, EnrollCredentialRequest body, CancellationToken ct = default)
     {
-        using var response = await cje.PostAsJsonAsync($"api/v1/access-control/credentials?organizationId={orgId}", body, ct).ConfigureAwait(false);
+        using var response = await _http.PostAsJsonAsync($"api/v1/access-control/credentials?organizationId={orgId}", body, ct).ConfigureAwait(false);
         if (response.StatusCode is System.Net.HttpStatusCode.Unauthorized or System.Net.HttpStatusCode.Forbidden)
             return null;
         response.EnsureSuccessStatusCode();
@@ -64,13 +64,13 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task RevokeAccessCredentialAsync(Guid orgId, Guid credentialId, CancellationToken ct = default)
     {
-        using var response = await cje.PostAsync($"api/v1/access-control/credentials/{credentialId}/revoke?organizationId={orgId}", content: null, ct).ConfigureAwait(false);
+        using var response = await _http.PostAsync($"api/v1/access-control/credentials/{credentialId}/revoke?organizationId={orgId}", content: null, ct).ConfigureAwait(false);
         response.EnsureSuccessStatusCode();
     }
 
     public async Task MarkAccessCredentialLostAsync(Guid orgId, Guid credentialId, CancellationToken ct = default)
     {
-        using var response = await cje.PostAsync($"api/v1/access-control/credentials/{credentialId}/mark-lost?organizationId={orgId}", content: null, ct).ConfigureAwait(false);
+        using var response = await _http.PostAsync($"api/v1/access-control/credentials/{credentialId}/mark-lost?organizationId={orgId}", content: null, ct).ConfigureAwait(false);
         response.EnsureSuccessStatusCode();
     }
 
@@ -84,7 +84,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         if (result is not null) url += $"&result={result}";
         url += $"&take={take}";
 
-        var response = await cje.GetAsync(url, ct).ConfigureAwait(false);
+        var response = await _http.GetAsync(url, ct).ConfigureAwait(false);
         if (response.StatusCode is System.Net.HttpStatusCode.Unauthorized or System.Net.HttpStatusCode.Forbidden)
             return null;
         response.EnsureSuccessStatusCode();
@@ -95,7 +95,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task<IReadOnlyList<DayPassOptionDto>> GetDayPassOptionsAsync(Guid orgId, CancellationToken ct = default)
     {
-        var response = await cje
+        var response = await _http
             .GetAsync($"api/v1/access-control/day-pass-options?organizationId={orgId}", ct)
             .ConfigureAwait(false);
         if (response.StatusCode is System.Net.HttpStatusCode.Unauthorized or System.Net.HttpStatusCode.Forbidden or System.Net.HttpStatusCode.NotFound)
@@ -108,7 +108,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<DayPassOptionDto?> CreateDayPassOptionAsync(
         Guid orgId, UpsertDayPassOptionDto body, CancellationToken ct = default)
     {
-        using var response = await cje.PostAsJsonAsync(
+        using var response = await _http.PostAsJsonAsync(
                 $"api/v1/access-control/day-pass-options?organizationId={orgId}", body, ct)
             .ConfigureAwait(false);
         if (!response.IsSuccessStatusCode) return null;
@@ -118,7 +118,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<DayPassOptionDto?> UpdateDayPassOptionAsync(
         Guid orgId, Guid id, UpsertDayPassOptionDto body, CancellationToken ct = default)
     {
-        using var response = await cje.PutAsJsonAsync(
+        using var response = await _http.PutAsJsonAsync(
                 $"api/v1/access-control/day-pass-options/{id}?organizationId={orgId}", body, ct)
             .ConfigureAwait(false);
         if (!response.IsSuccessStatusCode) return null;
@@ -127,7 +127,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task DeactivateDayPassOptionAsync(Guid orgId, Guid id, CancellationToken ct = default)
     {
-        using var response = await cje.PostAsync(
+        using var response = await _http.PostAsync(
                 $"api/v1/access-control/day-pass-options/{id}/deactivate?organizationId={orgId}",
                 content: null, ct)
             .ConfigureAwait(false);
@@ -136,7 +136,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task<IReadOnlyList<DayPassOptionDto>> GetMemberDayPassOptionsAsync(
         Guid orgId, CancellationToken ct = default)
-        => await cje
+        => await _http
                .GetFromJsonAsync<IReadOnlyList<DayPassOptionDto>>(
                    $"api/v1/member/org/{orgId}/day-pass/options", ct)
                .ConfigureAwait(false)
@@ -145,7 +145,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<CheckoutUrlDto?> StartDayPassCheckoutAsync(
         Guid orgId, StartDayPassCheckoutDto body, CancellationToken ct = default)
     {
-        using var response = await cje.PostAsJsonAsync(
+        using var response = await _http.PostAsJsonAsync(
                 $"api/v1/member/org/{orgId}/day-pass/checkout", body, ct)
             .ConfigureAwait(false);
 
@@ -160,7 +160,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     }
 
     public async Task<IReadOnlyList<MyDayPassDto>> GetMyDayPassesAsync(Guid orgId, CancellationToken ct = default)
-        => await cje
+        => await _http
                .GetFromJsonAsync<IReadOnlyList<MyDayPassDto>>(
                    $"api/v1/member/org/{orgId}/day-passes", ct)
                .ConfigureAwait(false)
@@ -174,7 +174,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         var url = $"api/v1/access-control/day-passes?organizationId={orgId}";
         if (status is not null) url += $"&status={status}";
 
-        var response = await cje.GetAsync(url, ct).ConfigureAwait(false);
+        var response = await _http.GetAsync(url, ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
             return Array.Empty<AdminDayPassDto>();
         return await response.Content.ReadFromJsonAsync<IReadOnlyList<AdminDayPassDto>>(ct).ConfigureAwait(false)
@@ -183,7 +183,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task VoidDayPassAsync(Guid orgId, Guid id, CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .PostAsync($"api/v1/access-control/day-passes/{id}/void?organizationId={orgId}", content: null, ct)
             .ConfigureAwait(false);
         response.EnsureSuccessStatusCode();
@@ -191,7 +191,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task<bool> RefundDayPassAsync(Guid orgId, Guid id, CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .PostAsync($"api/v1/access-control/day-passes/{id}/refund?organizationId={orgId}", content: null, ct)
             .ConfigureAwait(false);
 
@@ -206,7 +206,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task SwapDayPassCredentialAsync(
         Guid orgId, Guid id, SwapCredentialDto body, CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .PostAsJsonAsync($"api/v1/access-control/day-passes/{id}/credential?organizationId={orgId}", body, ct)
             .ConfigureAwait(false);
         response.EnsureSuccessStatusCode();
@@ -217,7 +217,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<List<MyAccessDto>?> GetMyAccessAsync(Guid? orgId = null, CancellationToken ct = default)
     {
         var url = orgId is null ? "api/v1/access-control/me" : $"api/v1/access-control/me?organizationId={orgId}";
-        var response = await cje.GetAsync(url, ct).ConfigureAwait(false);
+        var response = await _http.GetAsync(url, ct).ConfigureAwait(false);
         if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized) return null;
         response.EnsureSuccessStatusCode();
         return await response.Content.ReadFromJsonAsync<List<MyAccessDto>>(ct).ConfigureAwait(false);
@@ -225,7 +225,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task<RevealCredentialDto?> RevealMyCredentialAsync(Guid credentialId, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync($"api/v1/access-control/me/credentials/{credentialId}/reveal", ct).ConfigureAwait(false);
+        var response = await _http.GetAsync($"api/v1/access-control/me/credentials/{credentialId}/reveal", ct).ConfigureAwait(false);
         if (response.StatusCode is System.Net.HttpStatusCode.Unauthorized or System.Net.HttpStatusCode.Forbidden or System.Net.HttpStatusCode.NotFound) return null;
         response.EnsureSuccessStatusCode();
         return await response.Content.ReadFromJsonAsync<RevealCredentialDto>(ct).ConfigureAwait(false);
@@ -233,7 +233,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task ReportMyCredentialLostAsync(Guid credentialId, CancellationToken ct = default)
     {
-        using var response = await cje.PostAsync($"api/v1/access-control/me/credentials/{credentialId}/report-lost", content: null, ct).ConfigureAwait(false);
+        using var response = await _http.PostAsync($"api/v1/access-control/me/credentials/{credentialId}/report-lost", content: null, ct).ConfigureAwait(false);
         response.EnsureSuccessStatusCode();
     }
 

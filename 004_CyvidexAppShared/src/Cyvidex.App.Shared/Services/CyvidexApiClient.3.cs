@@ -22,7 +22,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             ("direction", request.Direction.ToString()),
             ("search", request.Search));
 
-        using var response = await cje.GetAsync("api/v1/admin/audit-log" + q, ct).ConfigureAwait(false);
+        using var response = await _http.GetAsync("api/v1/admin/audit-log" + q, ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
         {
@@ -45,7 +45,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             ("status", status.HasValue ? ((int)status.Value).ToString() : null),
             ("limit", limit.ToString()));
 
-        using var response = await cje.GetAsync("api/v1/admin/support-tickets" + q, ct).ConfigureAwait(false);
+        using var response = await _http.GetAsync("api/v1/admin/support-tickets" + q, ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
         {
@@ -62,7 +62,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         SupportTicketCreateDto dto,
         CancellationToken ct = default)
     {
-        using var response = await cje.PostAsJsonAsync("api/v1/me/support-tickets", dto, ct).ConfigureAwait(false);
+        using var response = await _http.PostAsJsonAsync("api/v1/me/support-tickets", dto, ct).ConfigureAwait(false);
 
         if (response.StatusCode == HttpStatusCode.Unauthorized)
         {
@@ -85,7 +85,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             Content = JsonContent.Create(dto)
         };
 
-        using var response = await cje.SendAsync(request, ct).ConfigureAwait(false);
+        using var response = await _http.SendAsync(request, ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
         {
@@ -105,7 +105,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     /// <summary>The signed-in member's own tickets.</summary>
     public async Task<IReadOnlyList<SupportTicketDto>> GetMySupportTicketsAsync(CancellationToken ct = default)
     {
-        using var response = await cje.GetAsync("api/v1/me/support-tickets", ct).ConfigureAwait(false);
+        using var response = await _http.GetAsync("api/v1/me/support-tickets", ct).ConfigureAwait(false);
 
         if (!response.IsSuccessStatusCode)
         {
@@ -120,7 +120,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<SupportTicketDetailDto?> GetMyTicketDetailAsync(Guid id,
         CancellationToken ct = default)
     {
-        using var response = await cje.GetAsync($"api/v1/me/support-tickets/{id}", ct).ConfigureAwait(false);
+        using var response = await _http.GetAsync($"api/v1/me/support-tickets/{id}", ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden or HttpStatusCode.NotFound)
         {
@@ -137,7 +137,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         TicketMessageCreateDto dto,
         CancellationToken ct = default)
     {
-        using var response = await cje.PostAsJsonAsync($"api/v1/me/support-tickets/{id}/messages", dto, ct).ConfigureAwait(false);
+        using var response = await _http.PostAsJsonAsync($"api/v1/me/support-tickets/{id}/messages", dto, ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden or HttpStatusCode.NotFound)
         {
@@ -156,7 +156,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             ("gymId", gymId.ToString()),
             ("status", status.HasValue ? ((int)status.Value).ToString() : null));
 
-        using var response = await cje.GetAsync("api/v1/admin/support-tickets" + q, ct).ConfigureAwait(false);
+        using var response = await _http.GetAsync("api/v1/admin/support-tickets" + q, ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
         {
@@ -174,7 +174,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     {
         var q = BuildQueryString(("status", status.HasValue ? ((int)status.Value).ToString() : null));
 
-        using var response = await cje.GetAsync("api/v1/platform/support-tickets" + q, ct).ConfigureAwait(false);
+        using var response = await _http.GetAsync("api/v1/platform/support-tickets" + q, ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
         {
@@ -201,7 +201,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             ("direction", request.Direction.ToString()),
             ("search", request.Search));
 
-        using var response = await cje.GetAsync("api/v1/platform/support-tickets" + q, ct).ConfigureAwait(false);
+        using var response = await _http.GetAsync("api/v1/platform/support-tickets" + q, ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
         {
@@ -220,7 +220,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         CancellationToken ct = default)
     {
         var area = platform ? "platform" : "admin";
-        using var response = await cje.GetAsync($"api/v1/{area}/support-tickets/{id}", ct)
+        using var response = await _http.GetAsync($"api/v1/{area}/support-tickets/{id}", ct)
             .ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden or HttpStatusCode.NotFound)
@@ -238,7 +238,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         TicketMessageCreateDto dto, CancellationToken ct = default)
     {
         var area = platform ? "platform" : "admin";
-        using var response = await cje.PostAsJsonAsync($"api/v1/{area}/support-tickets/{id}/messages", dto, ct)
+        using var response = await _http.PostAsJsonAsync($"api/v1/{area}/support-tickets/{id}/messages", dto, ct)
             .ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden or HttpStatusCode.NotFound)
@@ -261,7 +261,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             Content = JsonContent.Create(dto)
         };
 
-        using var response = await cje.SendAsync(request, ct).ConfigureAwait(false);
+        using var response = await _http.SendAsync(request, ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden or HttpStatusCode.NotFound)
         {
@@ -289,7 +289,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             ("gymId", gymId?.ToString()),
             ("weeks", weeks.ToString()));
 
-        using var response = await cje.GetAsync("api/v1/admin/analytics/revenue" + q, ct).ConfigureAwait(false);
+        using var response = await _http.GetAsync("api/v1/admin/analytics/revenue" + q, ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
         {
@@ -309,7 +309,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             ("gymId", gymId?.ToString()),
             ("weeks", weeks.ToString()));
 
-        using var response = await cje.GetAsync("api/v1/admin/analytics/member-retention" + q, ct).ConfigureAwait(false);
+        using var response = await _http.GetAsync("api/v1/admin/analytics/member-retention" + q, ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
         {
@@ -327,7 +327,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         var q = BuildQueryString(
             ("gymId", gymId?.ToString()));
 
-        using var response = await cje.GetAsync("api/v1/admin/analytics/plan-adoption" + q, ct).ConfigureAwait(false);
+        using var response = await _http.GetAsync("api/v1/admin/analytics/plan-adoption" + q, ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
         {
@@ -340,7 +340,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task<AdminOrgsSummaryDto?> GetAdminOrgsSummaryAsync(CancellationToken ct = default)
     {
-        using var response = await cje.GetAsync("api/v1/admin/orgs/summary", ct).ConfigureAwait(false);
+        using var response = await _http.GetAsync("api/v1/admin/orgs/summary", ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
         {
@@ -353,7 +353,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task<OrgProfileDto?> GetOrgProfileAsync(Guid orgId, CancellationToken ct = default)
     {
-        using var response = await cje.GetAsync($"api/v1/admin/org/{orgId}/profile", ct).ConfigureAwait(false);
+        using var response = await _http.GetAsync($"api/v1/admin/org/{orgId}/profile", ct).ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden or HttpStatusCode.NotFound)
         {
             return null;
@@ -367,7 +367,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task<IReadOnlyList<NotificationDto>> GetNotificationsAsync(CancellationToken ct = default)
     {
-        using var response = await cje.GetAsync("api/v1/me/notifications", ct).ConfigureAwait(false);
+        using var response = await _http.GetAsync("api/v1/me/notifications", ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
         {
@@ -388,7 +388,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     {
         var q = $"api/v1/admin/support-tickets/{id}";
 
-        using var response = await cje.PostAsJsonAsync($"{q}/escalate", dto, ct).ConfigureAwait(false);
+        using var response = await _http.PostAsJsonAsync($"{q}/escalate", dto, ct).ConfigureAwait(false);
 
         if (response.StatusCode == HttpStatusCode.NoContent)
         {

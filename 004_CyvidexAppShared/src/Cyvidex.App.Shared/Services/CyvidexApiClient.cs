@@ -28,9 +28,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     // Other parts of this class name the same two fields so.
     private HttpClient _httpClient => _http;
-    private HttpClient cje => _http;
     private ILogger<CyvidexApiClient> _log => _logger;
-    private ILogger<CyvidexApiClient> cjf => _logger;
 
     public CyvidexApiClient(
         HttpClient http,

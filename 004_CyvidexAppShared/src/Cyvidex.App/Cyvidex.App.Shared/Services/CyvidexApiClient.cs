@@ -15,7 +15,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         Guid userId,
         CancellationToken ct = default)
     {
-        var response = await cje
+        var response = await _http
             .GetAsync($"api/v1/admin/trainers/{userId}", ct)
             .ConfigureAwait(false);
 
@@ -32,7 +32,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         Guid userId,
         CancellationToken ct = default)
     {
-        var response = await cje
+        var response = await _http
             .GetAsync($"api/v1/orgs/{orgId}/members/{userId}/membership", ct)
             .ConfigureAwait(false);
 
@@ -56,7 +56,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<bool> SetOrgMemberRoleAsync(Guid orgId, Guid userId, OrgRole role, CancellationToken ct = default)
     {
         var body = new SetOrgMemberRoleRequest(role);
-        using var response = await cje
+        using var response = await _http
             .PutAsJsonAsync($"api/v1/orgs/{orgId}/members/{userId}/role", body, ct)
             .ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.BadRequest or HttpStatusCode.Conflict)
@@ -67,7 +67,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     private async Task<bool> PostMemberActionAsync(Guid orgId, Guid userId, string action, CancellationToken ct)
     {
-        using var response = await cje
+        using var response = await _http
             .PostAsync($"api/v1/orgs/{orgId}/members/{userId}/{action}", null, ct)
             .ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.BadRequest or HttpStatusCode.Conflict)
@@ -78,7 +78,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task<IReadOnlyList<TherapistPatientSummaryDto>> GetTherapistPatientsAsync(CancellationToken ct = default)
     {
-        var response = await cje.GetAsync("api/v1/therapist/patients", ct).ConfigureAwait(false);
+        var response = await _http.GetAsync("api/v1/therapist/patients", ct).ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
             return Array.Empty<TherapistPatientSummaryDto>();
 
@@ -91,7 +91,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         Guid userId,
         CancellationToken ct = default)
     {
-        var response = await cje
+        var response = await _http
             .GetAsync($"api/v1/therapist/patients/{userId}", ct)
             .ConfigureAwait(false);
 
@@ -107,7 +107,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         PatientProfileUpsertDto dto,
         CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .PutAsJsonAsync($"api/v1/therapist/patients/{userId}/profile", dto, ct)
             .ConfigureAwait(false);
 
@@ -123,7 +123,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         TreatmentPlanCreateDto dto,
         CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .PostAsJsonAsync($"api/v1/therapist/patients/{patientUserId}/treatment-plans", dto, ct)
             .ConfigureAwait(false);
 
@@ -143,7 +143,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         {
             Content = JsonContent.Create(dto)
         };
-        using var response = await cje.SendAsync(request, ct).ConfigureAwait(false);
+        using var response = await _http.SendAsync(request, ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden or HttpStatusCode.NotFound)
             return null;
@@ -157,7 +157,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task DeleteTreatmentPlanAsync(Guid planId, CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .DeleteAsync($"api/v1/therapist/treatment-plans/{planId}", ct)
             .ConfigureAwait(false);
         if (response.StatusCode == HttpStatusCode.NotFound)
@@ -170,7 +170,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         TreatmentPlanSessionCreateDto dto,
         CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .PostAsJsonAsync($"api/v1/therapist/treatment-plans/{planId}/sessions", dto, ct)
             .ConfigureAwait(false);
 
@@ -185,7 +185,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         Guid planId,
         CancellationToken ct = default)
     {
-        var response = await cje
+        var response = await _http
             .GetAsync($"api/v1/therapist/treatment-plans/{planId}/sessions", ct)
             .ConfigureAwait(false);
 
@@ -202,7 +202,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         MedicalNoteCreateDto dto,
         CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .PostAsJsonAsync($"api/v1/therapist/patients/{patientUserId}/medical-notes", dto, ct)
             .ConfigureAwait(false);
 
@@ -222,7 +222,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         {
             Content = JsonContent.Create(dto)
         };
-        using var response = await cje.SendAsync(request, ct).ConfigureAwait(false);
+        using var response = await _http.SendAsync(request, ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden or HttpStatusCode.NotFound)
             return null;
@@ -233,7 +233,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task DeleteMedicalNoteAsync(Guid noteId, CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .DeleteAsync($"api/v1/therapist/medical-notes/{noteId}", ct)
             .ConfigureAwait(false);
         if (response.StatusCode == HttpStatusCode.NotFound)
@@ -245,7 +245,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<PracticeStatsDto?> GetPracticeStatsAsync(Guid? organizationId = null, CancellationToken ct = default)
     {
         var query = BuildQueryString(("organizationId", organizationId?.ToString()));
-        var response = await cje.GetAsync("api/v1/practice/stats" + query, ct).ConfigureAwait(false);
+        var response = await _http.GetAsync("api/v1/practice/stats" + query, ct).ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
             return LogEmptyOnError<PracticeStatsDto>(response, "PracticeStats", null, LogLevel.Warning);
         response.EnsureSuccessStatusCode();
@@ -256,7 +256,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<IReadOnlyList<PracticePatientDto>> GetPracticePatientsAsync(Guid? organizationId = null, CancellationToken ct = default)
     {
         var query = BuildQueryString(("organizationId", organizationId?.ToString()));
-        var response = await cje.GetAsync("api/v1/practice/patients" + query, ct).ConfigureAwait(false);
+        var response = await _http.GetAsync("api/v1/practice/patients" + query, ct).ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
             return LogEmptyOnError<IReadOnlyList<PracticePatientDto>>(response, "PracticePatients",
                 Array.Empty<PracticePatientDto>(), LogLevel.Warning);
@@ -271,7 +271,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         CancellationToken ct = default)
     {
         var query = BuildQueryString(("organizationId", organizationId?.ToString()));
-        var response = await cje.GetAsync($"api/v1/practice/patients/{patientId}/plans{query}", ct).ConfigureAwait(false);
+        var response = await _http.GetAsync($"api/v1/practice/patients/{patientId}/plans{query}", ct).ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
             return Array.Empty<PracticeTreatmentPlanSummaryDto>();
         response.EnsureSuccessStatusCode();
@@ -283,7 +283,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<ClubStatsDto?> GetClubStatsAsync(Guid? organizationId = null, CancellationToken ct = default)
     {
         var query = BuildQueryString(("organizationId", organizationId?.ToString()));
-        var response = await cje.GetAsync("api/v1/club/stats" + query, ct).ConfigureAwait(false);
+        var response = await _http.GetAsync("api/v1/club/stats" + query, ct).ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
             return LogEmptyOnError<ClubStatsDto>(response, "ClubStats", null, LogLevel.Warning);
         response.EnsureSuccessStatusCode();
@@ -294,7 +294,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<IReadOnlyList<RecentClubMemberDto>> GetClubMembersAsync(Guid? organizationId = null, CancellationToken ct = default)
     {
         var query = BuildQueryString(("organizationId", organizationId?.ToString()));
-        var response = await cje.GetAsync("api/v1/club/members" + query, ct).ConfigureAwait(false);
+        var response = await _http.GetAsync("api/v1/club/members" + query, ct).ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
             return LogEmptyOnError<IReadOnlyList<RecentClubMemberDto>>(response, "ClubMembers",
                 Array.Empty<RecentClubMemberDto>(), LogLevel.Warning);
@@ -306,7 +306,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<PtStudioStatsDto?> GetPtStudioStatsAsync(Guid? organizationId = null, CancellationToken ct = default)
     {
         var query = BuildQueryString(("organizationId", organizationId?.ToString()));
-        var response = await cje.GetAsync("api/v1/pt/stats" + query, ct).ConfigureAwait(false);
+        var response = await _http.GetAsync("api/v1/pt/stats" + query, ct).ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
             return LogEmptyOnError<PtStudioStatsDto>(response, "PtStudioStats", null, LogLevel.Warning);
         response.EnsureSuccessStatusCode();
@@ -316,7 +316,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     /// <inheritdoc />
     public async Task<IReadOnlyList<WellnessWorkerDto>> GetWellnessWorkersAsync(string tier, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync($"api/v1/{Uri.EscapeDataString(tier)}/workers", ct).ConfigureAwait(false);
+        var response = await _http.GetAsync($"api/v1/{Uri.EscapeDataString(tier)}/workers", ct).ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
             return LogEmptyOnError<IReadOnlyList<WellnessWorkerDto>>(response, "WellnessWorkers",
                 Array.Empty<WellnessWorkerDto>(), LogLevel.Warning);
@@ -327,7 +327,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     /// <inheritdoc />
     public async Task<IReadOnlyList<WellnessClientDto>> GetWellnessClientsAsync(string tier, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync($"api/v1/{Uri.EscapeDataString(tier)}/clients", ct).ConfigureAwait(false);
+        var response = await _http.GetAsync($"api/v1/{Uri.EscapeDataString(tier)}/clients", ct).ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
             return LogEmptyOnError<IReadOnlyList<WellnessClientDto>>(response, "WellnessClients",
                 Array.Empty<WellnessClientDto>(), LogLevel.Warning);
@@ -339,7 +339,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<IReadOnlyList<PtClientDto>> GetPtClientsAsync(Guid? organizationId = null, CancellationToken ct = default)
     {
         var query = BuildQueryString(("organizationId", organizationId?.ToString()));
-        var response = await cje.GetAsync("api/v1/pt/clients" + query, ct).ConfigureAwait(false);
+        var response = await _http.GetAsync("api/v1/pt/clients" + query, ct).ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
             return LogEmptyOnError<IReadOnlyList<PtClientDto>>(response, "PtClients",
                 Array.Empty<PtClientDto>(), LogLevel.Warning);

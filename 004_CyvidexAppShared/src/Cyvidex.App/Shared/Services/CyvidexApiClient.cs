@@ -13,7 +13,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         OrgProfileUpdateDto dto,
         CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .PutAsJsonAsync($"api/v1/admin/org/{orgId}/profile", dto, ct)
             .ConfigureAwait(false);
         // 403 / 404 — caller sees null; any other failure throws.
@@ -30,7 +30,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         CancellationToken ct = default)
     {
         var query = BuildQueryString(("weeks", weeks.ToString()));
-        var response = await cje
+        var response = await _http
             .GetAsync($"api/v1/platform/analytics/revenue{query}", ct)
             .ConfigureAwait(false);
 
@@ -50,7 +50,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         CancellationToken ct = default)
     {
         var query = BuildQueryString(("weeks", weeks.ToString()));
-        var response = await cje
+        var response = await _http
             .GetAsync($"api/v1/platform/analytics/gym-signups{query}", ct)
             .ConfigureAwait(false);
 
@@ -68,7 +68,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<PlanAdoptionReportDto> GetPlatformPlanAdoptionAsync(
         CancellationToken ct = default)
     {
-        var response = await cje
+        var response = await _http
             .GetAsync("api/v1/platform/analytics/plan-adoption", ct)
             .ConfigureAwait(false);
 
@@ -91,7 +91,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         var query = BuildQueryString(
             ("kind", kind?.ToString()),
             ("includeInactive", includeInactive ? "true" : null));
-        var list = await cje
+        var list = await _http
             .GetFromJsonAsync<List<PlatformPriceTierDto>>($"api/v1/platform/pricing{query}", ct)
             .ConfigureAwait(false);
         return list ?? new List<PlatformPriceTierDto>();
@@ -101,7 +101,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         PlatformPriceTierCreateDto dto,
         CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .PostAsJsonAsync("api/v1/platform/pricing", dto, ct)
             .ConfigureAwait(false);
 
@@ -125,7 +125,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         {
             Content = JsonContent.Create(dto),
         };
-        using var response = await cje.SendAsync(request, ct).ConfigureAwait(false);
+        using var response = await _http.SendAsync(request, ct).ConfigureAwait(false);
 
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden or HttpStatusCode.NotFound)
         {
@@ -140,7 +140,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task DeletePlatformPriceTierAsync(Guid id, CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .DeleteAsync($"api/v1/platform/pricing/{id}", ct)
             .ConfigureAwait(false);
 
@@ -164,7 +164,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<StripeSyncResultDto?> SyncStripePricingAsync(
         CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .PostAsJsonAsync("api/v1/platform/pricing/sync-stripe", new { }, ct)
             .ConfigureAwait(false);
 
@@ -185,7 +185,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<IReadOnlyList<MarketplaceProductDto>> GetMarketplaceCatalogueAsync(
         CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .GetAsync("api/v1/platform/marketplace/catalogue", ct)
             .ConfigureAwait(false);
 
@@ -208,7 +208,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<MarketplaceSyncOutcomeDto> SyncMarketplaceCatalogueAsync(
         CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .PostAsJsonAsync("api/v1/platform/marketplace/catalogue/sync", new { }, ct)
             .ConfigureAwait(false);
 
@@ -267,7 +267,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         UpdateMarketplaceProductRequest body,
         CancellationToken ct = default)
     {
-        using var response = await cje
+        using var response = await _http
             .PutAsJsonAsync(
                 $"api/v1/platform/marketplace/catalogue/{productId}",
                 body,
@@ -279,7 +279,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             return true;
         }
 
-        cjf.LogWarning(
+        _logger.LogWarning(
             "ApiClient.UpdateMarketplaceProduct: non-success status={Status} for productId={ProductId}",
             (int)response.StatusCode, productId);
         return false;
@@ -290,7 +290,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
     public async Task<IReadOnlyList<FeatureFlagDto>> GetFeatureFlagsAsync(
         CancellationToken ct = default)
     {
-        var response = await cje
+        var response = await _http
             .GetAsync("api/v1/platform/feature-flags", ct)
             .ConfigureAwait(false);
 
@@ -311,7 +311,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
         CancellationToken ct = default)
     {
         var body = new SetFeatureFlagRequest(key, enabled);
-        using var response = await cje
+        using var response = await _http
             .PutAsJsonAsync("api/v1/platform/feature-flags", body, ct)
             .ConfigureAwait(false);
 
@@ -320,7 +320,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             return true;
         }
 
-        cjf.LogWarning(
+        _logger.LogWarning(
             "ApiClient.SetFeatureFlag: non-success status={Status} for key={Key}",
             (int)response.StatusCode, key);
         return false;
@@ -336,7 +336,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             ("role", role?.ToString()),
             ("q", string.IsNullOrWhiteSpace(search) ? null : search),
             ("limit", limit.ToString()));
-        var response = await cje.GetAsync($"api/v1/platform/users{query}", ct)
+        var response = await _http.GetAsync($"api/v1/platform/users{query}", ct)
             .ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
         {
@@ -366,7 +366,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             ("sort", request.SortBy),
             ("direction", request.Direction.ToString()),
             ("search", request.Search));
-        var response = await cje
+        var response = await _http
             .GetAsync($"api/v1/orgs/{orgId}/members{query}", ct)
             .ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
@@ -392,7 +392,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             ("direction", request.Direction.ToString()),
             ("search", request.Search),
             ("kind", kind?.ToString()));
-        var response = await cje
+        var response = await _http
             .GetAsync($"api/v1/platform/organisations{query}", ct)
             .ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
@@ -421,7 +421,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
             ("sortBy", request.SortBy),
             ("direction", request.Direction.ToString()),
             ("q", request.Search));
-        var response = await cje
+        var response = await _http
             .GetAsync($"api/v1/platform/users{query}", ct)
             .ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
@@ -437,7 +437,7 @@ public sealed partial class CyvidexApiClient : ICyvidexApiClient
 
     public async Task<MemberAdminDetailDto?> GetAdminMemberDetailAsync(Guid userId, CancellationToken ct = default)
     {
-        var response = await cje
+        var response = await _http
             .GetAsync($"api/v1/admin/members/{userId}", ct)
             .ConfigureAwait(false);
 

@@ -18,7 +18,7 @@ public sealed partial class CyvidexApiClient
     public async Task<InviteLinkDto?> RotateOrgInviteAsync(
         Guid organizationId, OrgRole defaultRole, CancellationToken ct = default)
     {
-        var response = await cje.PostAsJsonAsync(
+        var response = await _http.PostAsJsonAsync(
             $"/api/v1/orgs/{organizationId}/invite/rotate", new { DefaultRole = defaultRole }, ct).ConfigureAwait(false);
         response.EnsureSuccessStatusCode();
         return await response.Content.ReadFromJsonAsync<InviteLinkDto>(ct).ConfigureAwait(false);
@@ -28,7 +28,7 @@ public sealed partial class CyvidexApiClient
     public async Task RevokeOrgInviteAsync(
         Guid organizationId, CancellationToken ct = default)
     {
-        var response = await cje.PostAsync(
+        var response = await _http.PostAsync(
             $"/api/v1/orgs/{organizationId}/invite/revoke", content: null, ct).ConfigureAwait(false);
         response.EnsureSuccessStatusCode();
     }
@@ -37,7 +37,7 @@ public sealed partial class CyvidexApiClient
     public async Task<InvitePreviewDto?> PreviewInviteAsync(
         string token, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync(
+        var response = await _http.GetAsync(
             "/api/v1/invites/preview/" + Uri.EscapeDataString(token), ct).ConfigureAwait(false);
         if (response.StatusCode == System.Net.HttpStatusCode.NotFound)
         {
@@ -51,7 +51,7 @@ public sealed partial class CyvidexApiClient
     public async Task<InviteClaimResultDto?> RedeemInviteAsync(
         string token, CancellationToken ct = default)
     {
-        var response = await cje.PostAsync(
+        var response = await _http.PostAsync(
             "/api/v1/invites/redeem/" + Uri.EscapeDataString(token), content: null, ct).ConfigureAwait(false);
         if (response.StatusCode == System.Net.HttpStatusCode.NotFound
             || response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
@@ -68,7 +68,7 @@ public sealed partial class CyvidexApiClient
     public async System.Threading.Tasks.Task<AccountDeletionRequestDto?> GetMyDeletionAsync(
         System.Threading.CancellationToken ct = default)
     {
-        var response = await cje.GetAsync("/api/v1/me/account/deletion", ct).ConfigureAwait(false);
+        var response = await _http.GetAsync("/api/v1/me/account/deletion", ct).ConfigureAwait(false);
         response.EnsureSuccessStatusCode();
         var wrapper = await response.Content.ReadFromJsonAsync<GetDeletionResponse>(ct).ConfigureAwait(false);
         return wrapper?.PendingRequest;
@@ -82,7 +82,7 @@ public sealed partial class CyvidexApiClient
         string confirmationPhrase,
         System.Threading.CancellationToken ct = default)
     {
-        return cje.PostAsJsonAsync("/api/v1/me/account/deletion",
+        return _http.PostAsJsonAsync("/api/v1/me/account/deletion",
             new { ConfirmationPhrase = confirmationPhrase },
             ct);
     }
@@ -91,14 +91,14 @@ public sealed partial class CyvidexApiClient
     public System.Threading.Tasks.Task<System.Net.Http.HttpResponseMessage> CancelMyDeletionAsync(
         System.Threading.CancellationToken ct = default)
     {
-        return cje.DeleteAsync("/api/v1/me/account/deletion", ct);
+        return _http.DeleteAsync("/api/v1/me/account/deletion", ct);
     }
 
     /// <summary>Lists the caller's data-export requests.</summary>
     public async System.Threading.Tasks.Task<IReadOnlyList<DataExportRequestDto>> ListMyExportsAsync(
         System.Threading.CancellationToken ct = default)
     {
-        return await cje.GetFromJsonAsync<List<DataExportRequestDto>>(
+        return await _http.GetFromJsonAsync<List<DataExportRequestDto>>(
             "/api/v1/me/exports", ct).ConfigureAwait(false)
             ?? new List<DataExportRequestDto>();
     }
@@ -110,7 +110,7 @@ public sealed partial class CyvidexApiClient
     public System.Threading.Tasks.Task<System.Net.Http.HttpResponseMessage> RequestMyExportAsync(
         System.Threading.CancellationToken ct = default)
     {
-        return cje.PostAsync("/api/v1/me/exports", content: null, ct);
+        return _http.PostAsync("/api/v1/me/exports", content: null, ct);
     }
 
     // ── Services + add-ons ────────────────────────────────────────────────
@@ -119,7 +119,7 @@ public sealed partial class CyvidexApiClient
     public async Task<IReadOnlyList<BookableServiceDto>> GetAppointmentServicesAsync(
         Guid orgId, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync($"api/v1/orgs/{orgId}/appointments/services", ct).ConfigureAwait(false);
+        var response = await _http.GetAsync($"api/v1/orgs/{orgId}/appointments/services", ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
             return Array.Empty<BookableServiceDto>();
@@ -132,7 +132,7 @@ public sealed partial class CyvidexApiClient
     public async Task<BookableServiceDto?> CreateAppointmentServiceAsync(
         Guid orgId, BookableServiceCreateDto dto, CancellationToken ct = default)
     {
-        var response = await cje.PostAsJsonAsync($"api/v1/orgs/{orgId}/appointments/services", dto, ct).ConfigureAwait(false);
+        var response = await _http.PostAsJsonAsync($"api/v1/orgs/{orgId}/appointments/services", dto, ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
             return null;
@@ -144,7 +144,7 @@ public sealed partial class CyvidexApiClient
     public async Task<BookableServiceDto?> UpdateAppointmentServiceAsync(
         Guid orgId, Guid serviceId, BookableServiceUpdateDto dto, CancellationToken ct = default)
     {
-        var response = await cje.PatchAsJsonAsync($"api/v1/orgs/{orgId}/appointments/services/{serviceId}", dto, ct).ConfigureAwait(false);
+        var response = await _http.PatchAsJsonAsync($"api/v1/orgs/{orgId}/appointments/services/{serviceId}", dto, ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
             return null;
@@ -156,7 +156,7 @@ public sealed partial class CyvidexApiClient
     public async Task DeleteAppointmentServiceAsync(
         Guid orgId, Guid serviceId, CancellationToken ct = default)
     {
-        using var response = await cje.DeleteAsync($"api/v1/orgs/{orgId}/appointments/services/{serviceId}", ct).ConfigureAwait(false);
+        using var response = await _http.DeleteAsync($"api/v1/orgs/{orgId}/appointments/services/{serviceId}", ct).ConfigureAwait(false);
         if (response.StatusCode == System.Net.HttpStatusCode.NotFound)
         {
             return;
@@ -168,7 +168,7 @@ public sealed partial class CyvidexApiClient
     public async Task<ServiceAddOnDto?> CreateAppointmentAddOnAsync(
         Guid orgId, Guid serviceId, ServiceAddOnCreateDto dto, CancellationToken ct = default)
     {
-        var response = await cje.PostAsJsonAsync($"api/v1/orgs/{orgId}/appointments/services/{serviceId}/addons", dto, ct).ConfigureAwait(false);
+        var response = await _http.PostAsJsonAsync($"api/v1/orgs/{orgId}/appointments/services/{serviceId}/addons", dto, ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
             return null;
@@ -180,7 +180,7 @@ public sealed partial class CyvidexApiClient
     public async Task<ServiceAddOnDto?> UpdateAppointmentAddOnAsync(
         Guid orgId, Guid serviceId, Guid addOnId, ServiceAddOnUpdateDto dto, CancellationToken ct = default)
     {
-        var response = await cje.PatchAsJsonAsync(
+        var response = await _http.PatchAsJsonAsync(
             $"api/v1/orgs/{orgId}/appointments/services/{serviceId}/addons/{addOnId}", dto, ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
@@ -193,7 +193,7 @@ public sealed partial class CyvidexApiClient
     public async Task DeleteAppointmentAddOnAsync(
         Guid orgId, Guid serviceId, Guid addOnId, CancellationToken ct = default)
     {
-        using var response = await cje.DeleteAsync(
+        using var response = await _http.DeleteAsync(
             $"api/v1/orgs/{orgId}/appointments/services/{serviceId}/addons/{addOnId}", ct).ConfigureAwait(false);
         if (response.StatusCode == System.Net.HttpStatusCode.NotFound)
         {
@@ -208,7 +208,7 @@ public sealed partial class CyvidexApiClient
     public async Task<IReadOnlyList<BookableResourceDto>> GetAppointmentResourcesAsync(
         Guid orgId, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync($"api/v1/orgs/{orgId}/appointments/resources", ct).ConfigureAwait(false);
+        var response = await _http.GetAsync($"api/v1/orgs/{orgId}/appointments/resources", ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
             return Array.Empty<BookableResourceDto>();
@@ -221,7 +221,7 @@ public sealed partial class CyvidexApiClient
     public async Task<BookableResourceDto?> CreateAppointmentResourceAsync(
         Guid orgId, BookableResourceCreateDto dto, CancellationToken ct = default)
     {
-        var response = await cje.PostAsJsonAsync($"api/v1/orgs/{orgId}/appointments/resources", dto, ct).ConfigureAwait(false);
+        var response = await _http.PostAsJsonAsync($"api/v1/orgs/{orgId}/appointments/resources", dto, ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
             return null;
@@ -233,7 +233,7 @@ public sealed partial class CyvidexApiClient
     public async Task<BookableResourceDto?> UpdateAppointmentResourceAsync(
         Guid orgId, Guid resourceId, BookableResourceUpdateDto dto, CancellationToken ct = default)
     {
-        var response = await cje.PatchAsJsonAsync($"api/v1/orgs/{orgId}/appointments/resources/{resourceId}", dto, ct).ConfigureAwait(false);
+        var response = await _http.PatchAsJsonAsync($"api/v1/orgs/{orgId}/appointments/resources/{resourceId}", dto, ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
             return null;
@@ -245,7 +245,7 @@ public sealed partial class CyvidexApiClient
     public async Task DeleteAppointmentResourceAsync(
         Guid orgId, Guid resourceId, CancellationToken ct = default)
     {
-        using var response = await cje.DeleteAsync($"api/v1/orgs/{orgId}/appointments/resources/{resourceId}", ct).ConfigureAwait(false);
+        using var response = await _http.DeleteAsync($"api/v1/orgs/{orgId}/appointments/resources/{resourceId}", ct).ConfigureAwait(false);
         if (response.StatusCode == System.Net.HttpStatusCode.NotFound)
         {
             return;
@@ -257,7 +257,7 @@ public sealed partial class CyvidexApiClient
     public async Task<IReadOnlyList<ServiceResourceRequirementDto>> GetAppointmentRequirementsAsync(
         Guid orgId, Guid serviceId, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync(
+        var response = await _http.GetAsync(
             $"api/v1/orgs/{orgId}/appointments/services/{serviceId}/resource-requirements", ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
@@ -272,7 +272,7 @@ public sealed partial class CyvidexApiClient
         Guid orgId, Guid serviceId,
         IReadOnlyList<ServiceResourceRequirementDto> reqs, CancellationToken ct = default)
     {
-        using var response = await cje.PutAsJsonAsync(
+        using var response = await _http.PutAsJsonAsync(
             $"api/v1/orgs/{orgId}/appointments/services/{serviceId}/resource-requirements", reqs, ct).ConfigureAwait(false);
         response.EnsureSuccessStatusCode();
     }
@@ -283,7 +283,7 @@ public sealed partial class CyvidexApiClient
     public async Task<IReadOnlyList<StaffEligibilityDto>> GetAppointmentEligibilityAsync(
         Guid orgId, Guid serviceId, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync(
+        var response = await _http.GetAsync(
             $"api/v1/orgs/{orgId}/appointments/services/{serviceId}/staff", ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
@@ -302,7 +302,7 @@ public sealed partial class CyvidexApiClient
     public async Task SetAppointmentEligibilityAsync(
         Guid orgId, Guid serviceId, IReadOnlyList<Guid> staffUserIds, CancellationToken ct = default)
     {
-        using var response = await cje.PutAsJsonAsync(
+        using var response = await _http.PutAsJsonAsync(
             $"api/v1/orgs/{orgId}/appointments/services/{serviceId}/staff", staffUserIds, ct).ConfigureAwait(false);
         response.EnsureSuccessStatusCode();
     }
@@ -313,7 +313,7 @@ public sealed partial class CyvidexApiClient
     public async Task<IReadOnlyList<AppointmentStaffMemberDto>> GetAppointmentStaffAsync(
         Guid orgId, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync($"api/v1/orgs/{orgId}/appointments/staff", ct).ConfigureAwait(false);
+        var response = await _http.GetAsync($"api/v1/orgs/{orgId}/appointments/staff", ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
             return Array.Empty<AppointmentStaffMemberDto>();
@@ -326,7 +326,7 @@ public sealed partial class CyvidexApiClient
     public async Task<IReadOnlyList<AppointmentMemberDto>> GetAppointmentMembersAsync(
         Guid orgId, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync($"api/v1/orgs/{orgId}/appointments/members", ct).ConfigureAwait(false);
+        var response = await _http.GetAsync($"api/v1/orgs/{orgId}/appointments/members", ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
             return Array.Empty<AppointmentMemberDto>();
@@ -339,7 +339,7 @@ public sealed partial class CyvidexApiClient
     public async Task<IReadOnlyList<StaffWorkingHoursDto>> GetStaffWorkingHoursAsync(
         Guid orgId, Guid staffUserId, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync(
+        var response = await _http.GetAsync(
             $"api/v1/orgs/{orgId}/appointments/staff/{staffUserId}/working-hours", ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
@@ -354,7 +354,7 @@ public sealed partial class CyvidexApiClient
         Guid orgId, Guid staffUserId,
         IReadOnlyList<StaffWorkingHoursDto> windows, CancellationToken ct = default)
     {
-        using var response = await cje.PutAsJsonAsync(
+        using var response = await _http.PutAsJsonAsync(
             $"api/v1/orgs/{orgId}/appointments/staff/{staffUserId}/working-hours", windows, ct).ConfigureAwait(false);
         response.EnsureSuccessStatusCode();
     }
@@ -363,7 +363,7 @@ public sealed partial class CyvidexApiClient
     public async Task<IReadOnlyList<StaffScheduleExceptionDto>> GetStaffExceptionsAsync(
         Guid orgId, Guid staffUserId, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync(
+        var response = await _http.GetAsync(
             $"api/v1/orgs/{orgId}/appointments/staff/{staffUserId}/exceptions", ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
@@ -377,7 +377,7 @@ public sealed partial class CyvidexApiClient
     public async Task<StaffScheduleExceptionDto?> AddStaffExceptionAsync(
         Guid orgId, Guid staffUserId, StaffScheduleExceptionCreateDto dto, CancellationToken ct = default)
     {
-        var response = await cje.PostAsJsonAsync(
+        var response = await _http.PostAsJsonAsync(
             $"api/v1/orgs/{orgId}/appointments/staff/{staffUserId}/exceptions", dto, ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
@@ -390,7 +390,7 @@ public sealed partial class CyvidexApiClient
     public async Task DeleteStaffExceptionAsync(
         Guid orgId, Guid staffUserId, Guid exceptionId, CancellationToken ct = default)
     {
-        using var response = await cje.DeleteAsync(
+        using var response = await _http.DeleteAsync(
             $"api/v1/orgs/{orgId}/appointments/staff/{staffUserId}/exceptions/{exceptionId}", ct).ConfigureAwait(false);
         if (response.StatusCode == System.Net.HttpStatusCode.NotFound)
         {
@@ -410,7 +410,7 @@ public sealed partial class CyvidexApiClient
         CancellationToken ct = default)
     {
         var qs = BuildQueryString(("from", from.ToString("o")), ("to", to.ToString("o")));
-        var response = await cje.GetAsync(
+        var response = await _http.GetAsync(
             $"api/v1/orgs/{orgId}/appointments/staff/me/dashboard{qs}", ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
@@ -427,7 +427,7 @@ public sealed partial class CyvidexApiClient
         CancellationToken ct = default)
     {
         var qs = BuildQueryString(("from", from.ToString("o")), ("to", to.ToString("o")));
-        var response = await cje.GetAsync(
+        var response = await _http.GetAsync(
             $"api/v1/orgs/{orgId}/appointments/staff/me/schedule{qs}", ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
@@ -443,7 +443,7 @@ public sealed partial class CyvidexApiClient
     public async Task<IReadOnlyList<StaffClientSummaryDto>> GetStaffClientsAsync(
         Guid orgId, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync(
+        var response = await _http.GetAsync(
             $"api/v1/orgs/{orgId}/appointments/staff/me/clients", ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
@@ -459,7 +459,7 @@ public sealed partial class CyvidexApiClient
     public async Task<StaffClientDetailDto?> GetStaffClientAsync(
         Guid orgId, Guid clientUserId, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync(
+        var response = await _http.GetAsync(
             $"api/v1/orgs/{orgId}/appointments/staff/me/clients/{clientUserId}", ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
@@ -474,7 +474,7 @@ public sealed partial class CyvidexApiClient
     public async Task<IReadOnlyList<StaffWorkingHoursDto>> GetMyStaffWorkingHoursAsync(
         Guid orgId, CancellationToken ct = default)
     {
-        var response = await cje.GetAsync(
+        var response = await _http.GetAsync(
             $"api/v1/orgs/{orgId}/appointments/staff/me/working-hours", ct).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
@@ -491,7 +491,7 @@ public sealed partial class CyvidexApiClient
         Guid orgId, IReadOnlyList<StaffWorkingHoursDto> windows,
         CancellationToken ct = default)
     {
-        using var response = await cje.PutAsJsonAsync(
+        using var response = await _http.PutAsJsonAsync(
             $"api/v1/orgs/{orgId}/appointments/staff/me/working-hours", windows, ct).ConfigureAwait(false);
         response.EnsureSuccessStatusCode();
     }
