@@ -7,7 +7,7 @@ using Cyvidex.App.Shared.Services;
 namespace Cyvidex.App.Shared.Components;
 
 /// <summary>
-/// Gates its content on the active organization being resolved (#242): until the active gym id is known a
+/// Gates its content on the active organization being resolved: until the active gym id is known a
 /// progress bar is shown, afterwards the content renders with that id. Re-renders whenever the active gym changes.
 /// </summary>
 public partial class ActiveOrgScope : ComponentBase, IDisposable

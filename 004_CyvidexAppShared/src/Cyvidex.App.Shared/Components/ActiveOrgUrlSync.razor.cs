@@ -12,7 +12,7 @@ using Cyvidex.Shared.Dtos;
 namespace Cyvidex.App.Shared.Components;
 
 /// <summary>
-/// Keeps the active gym honest against the URL (#668). When the current route belongs to an organization
+/// Keeps the active gym honest against the URL. When the current route belongs to an organization
 /// kind that differs from the active gym's kind, the active gym is switched to the only location of that
 /// kind, or the user is asked to pick one when there are several.
 /// </summary>
@@ -26,7 +26,7 @@ public partial class ActiveOrgUrlSync : ComponentBase, IDisposable
 
     private List<OrgLocationDto> _locations = new();
 
-    // More than one location of the URL's kind → ask, never guess silently (#668 Option C).
+    // More than one location of the URL's kind → ask, never guess silently.
     private List<OrgLocationDto>? _pendingChoices;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -49,7 +49,7 @@ public partial class ActiveOrgUrlSync : ComponentBase, IDisposable
             _locations = (me?.Locations ?? []).ToList();
 
             // Await completion so the in-shell sync (subscribed after) reacts to a gym already resolved
-            // from the URL on entry (#667).
+            // from the URL on entry.
             await GymState.InitializeAsync(_locations.Select(l => l.Id).ToList()).ConfigureAwait(false);
         }
         catch

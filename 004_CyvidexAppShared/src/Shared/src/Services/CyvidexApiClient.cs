@@ -511,8 +511,7 @@ public interface ICyvidexApiClient
     /// <summary>The signed-in member's own registrations, nested with each event (§6.4 Club Operations).</summary>
     Task<IReadOnlyList<MyEventRegistrationDto>> GetMyClubEventsAsync(DateTimeOffset? from = null, DateTimeOffset? to = null, CancellationToken ct = default);
 
-    // Membership packages (§6.4 Club Operations) — the gym's product/permission assembly
-    // (Backlog #38's data half).
+    // Membership packages (§6.4 Club Operations) — the gym's product/permission assembly.
     Task<IReadOnlyList<MembershipPackageDto>> GetMembershipPackagesAsync(Guid orgId, CancellationToken ct = default);
     Task<MembershipPackageDto> CreateMembershipPackageAsync(Guid orgId, MembershipPackageCreateDto dto, CancellationToken ct = default);
     Task<MembershipPackageDto> UpdateMembershipPackageAsync(Guid orgId, Guid packageId, MembershipPackageUpdateDto dto, CancellationToken ct = default);
