@@ -218,6 +218,35 @@ public class SetupTests
             Sent<StaffWorkingHoursDto[]>(ui, $"PUT {staff}/working-hours"));
     }
 
+    [Fact]
+    public async Task Hours_that_arrive_late_for_the_staff_member_picked_first_stay_out_of_the_next_ones_week()
+    {
+        await using var ui = new UiContext();
+        var org = await AtGym(ui);
+        var (mia, noah) = (Staff("Mia"), Staff("Noah"));
+        var path = $"/api/v1/orgs/{org}/appointments/staff";
+        using var miasReply = new ManualResetEventSlim();
+        ui.Api.Json("GET " + path, new[] { mia, noah });
+        ui.Api.On($"GET {path}/{mia.UserId}/working-hours", _ =>
+        {
+            miasReply.Wait(TimeSpan.FromSeconds(5));
+            return Ok(new[] { new StaffWorkingHoursDto((int)DayOfWeek.Monday, 540, 1020) });
+        });
+        ui.Api.Json($"GET {path}/{noah.UserId}/working-hours", Array.Empty<StaffWorkingHoursDto>());
+        ui.Api.Json($"GET {path}/{mia.UserId}/exceptions", Array.Empty<StaffScheduleExceptionDto>());
+        ui.Api.Json($"GET {path}/{noah.UserId}/exceptions", Array.Empty<StaffScheduleExceptionDto>());
+        ui.Api.Latency = TimeSpan.FromMilliseconds(1);
+
+        var cut = Show<GymStaffAvailability>(ui);
+        Pick(cut, "Staff member", "Mia");
+        Pick(cut, "Staff member", "Noah");
+        cut.WaitForAssertion(() => Assert.Contains(ui.Api.Calls, c => c.Call == $"GET {path}/{noah.UserId}/exceptions"));
+        miasReply.Set();
+        await Task.Delay(300);
+
+        Assert.Equal(7, cut.FindAll(".mud-typography").Count(t => t.TextContent.Trim() == "Not working"));
+    }
+
     // ── Sell a package (/gym/appointments/packages, /gym/appointments/member-packages) ─────────────
 
     private static MembershipPackageDto Package(Guid org, string name, long cents) =>
