@@ -78,7 +78,6 @@ public class ProfileTests
         ui.Api.Json("GET /api/v1/me/exports", Array.Empty<DataExportRequestDto>());
         ui.Api.Json("GET /api/v1/me/account/deletion", new GetDeletionResponse(null));
         ui.Api.Status("POST /api/v1/me/account/deletion", HttpStatusCode.Accepted);
-        ui.Api.Latency = TimeSpan.FromMilliseconds(20);
         Providers(ui);
         var dialogs = ui.Render<MudDialogProvider>();
 
@@ -88,6 +87,7 @@ public class ProfileTests
         Assert.True(dialogs.Find("button[data-testid=account-deletion-save]").HasAttribute("disabled"));
         dialogs.Find("input[data-testid=account-deletion-name-input]").Input("DELETE");
         ui.Api.Json("GET /api/v1/me/account/deletion", new GetDeletionResponse(Pending(on)));
+        ui.Api.Latency = TimeSpan.FromMilliseconds(20);
         dialogs.Find("button[data-testid=account-deletion-save]").Click();
 
         var date = on.ToLocalTime().ToString("yyyy-MM-dd");
@@ -253,7 +253,7 @@ public class ProfileTests
         cut.WaitForElement("input[data-testid=password-new]").Input("correct horse");
         cut.Find("input[data-testid=password-confirm]").Input("correct horse");
         cut.WaitForAssertion(() => Assert.False(cut.Find("button[data-testid=password-change-submit]").HasAttribute("disabled")));
-        cut.Find("button[data-testid=password-change-submit]").Click();
+        await cut.InvokeAsync(() => cut.Find("button[data-testid=password-change-submit]").Click());
 
         toasts.WaitForAssertion(() => Assert.Contains("Your password has been changed.", toasts.Markup));
         var post = Assert.Single(ui.Api.Calls, c => c.Call == "POST /api/v1/profile/security/password");
@@ -271,7 +271,7 @@ public class ProfileTests
         var cut = ui.Render<ProfileSecurity>();
         cut.WaitForElement("input[data-testid=password-new]").Input("correct horse");
         cut.Find("input[data-testid=password-confirm]").Input("correct horsf");
-        cut.Find("button[data-testid=password-change-submit]").Click();
+        await cut.InvokeAsync(() => cut.Find("button[data-testid=password-change-submit]").Click());
 
         cut.WaitForAssertion(() => Assert.Contains("The passwords do not match.", cut.Markup));
         Assert.DoesNotContain(ui.Api.Calls, c => c.Call == "POST /api/v1/profile/security/password");
