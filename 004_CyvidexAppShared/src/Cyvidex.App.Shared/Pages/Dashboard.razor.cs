@@ -49,11 +49,9 @@ public partial class Dashboard : ComponentBase, IBrowserViewportObserver, IAsync
             }
             var bp = _viewBp;
             var layout = await Api.GetDashboardLayoutAsync(Scope, DashboardBreakpoints.Key(bp)).ConfigureAwait(false);
-            if (bp == _viewBp)
-            {
-                _layout = Heal(layout, bp);
-                _scopeCtx = DashboardScopeContextValue.From(Scope, _layout?.OrgKind);
-            }
+            if (bp != _viewBp) return;
+            _layout = Heal(layout, bp);
+            _scopeCtx = DashboardScopeContextValue.From(Scope, _layout?.OrgKind);
         }
         catch
         {
