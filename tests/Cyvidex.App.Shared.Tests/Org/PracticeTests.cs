@@ -303,6 +303,24 @@ public class PracticeTests
     }
 
     [Fact]
+    public async Task Editing_a_claim_linked_to_a_plan_does_not_offer_an_unlink_that_saving_would_drop()
+    {
+        await using var ui = new UiContext();
+        await AtPractice(ui, UserRole.PracticeAdmin);
+        var plan = Guid.NewGuid();
+        ui.Api.Json("GET /api/v1/practice/claims", new[] { Claim("Bo Berg", "CL-1", 4500) with { PatientUserId = Bo, TreatmentPlanId = plan } });
+        ui.Api.Json("GET /api/v1/practice/patients", new[] { new PracticePatientDto(Bo, "Bo Berg", "bo@example.org", DateTimeOffset.UtcNow, 1, 1) });
+        ui.Api.Json($"GET /api/v1/practice/patients/{Bo}/plans", new[] { new PracticeTreatmentPlanSummaryDto(plan, "Knee rehab", TreatmentPlanStatus.Active, DateTimeOffset.UtcNow) });
+
+        var cut = Show<PracticeBilling>(ui);
+        cut.WaitForElement("button[data-testid=claim-edit]").Click();
+        cut.WaitForElement(".mud-dialog .mud-select .mud-input-control").MouseDown();
+
+        cut.WaitForAssertion(() => Assert.Contains("Knee rehab", cut.Find(".mud-popover-open").TextContent));
+        Assert.DoesNotContain("No treatment plan", cut.Find(".mud-popover-open").TextContent);
+    }
+
+    [Fact]
     public async Task A_claim_cannot_be_filed_while_the_practice_has_no_patients()
     {
         await using var ui = new UiContext();

@@ -120,11 +120,15 @@ public class InsuranceClaimEditDialog : ComponentBase
             EventCallback.Factory.Create<Guid?>(this, value => _treatmentPlanId = value));
         builder.AddComponentParameter(16, "ChildContent", (RenderFragment)(items =>
         {
-            items.OpenComponent<MudSelectItem<Guid?>>(0);
-            items.AddComponentParameter(1, "Value", (Guid?)null);
-            items.AddComponentParameter(2, "ChildContent",
-                (RenderFragment)(text => text.AddContent(0, L["NoPlan"].Value)));
-            items.CloseComponent();
+            // An update cannot clear the link (null leaves it unchanged), so a linked claim offers no "no plan".
+            if (Claim?.TreatmentPlanId is null)
+            {
+                items.OpenComponent<MudSelectItem<Guid?>>(0);
+                items.AddComponentParameter(1, "Value", (Guid?)null);
+                items.AddComponentParameter(2, "ChildContent",
+                    (RenderFragment)(text => text.AddContent(0, L["NoPlan"].Value)));
+                items.CloseComponent();
+            }
 
             foreach (var plan in _plans)
             {
