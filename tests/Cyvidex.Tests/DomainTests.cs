@@ -1,8 +1,10 @@
+using System.Text.Json;
 using Cyvidex.DeviceHealth;
 using Cyvidex.Domain.Enums;
 using Cyvidex.Domain.FeatureFlags;
 using Cyvidex.Domain.Testing;
 using Cyvidex.HealthConnect;
+using Cyvidex.Shared.Dtos;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Cyvidex.Tests;
@@ -35,6 +37,7 @@ public class DomainTests
         Assert.Equal("Positive", CycleEntryCategory.LabelFor(CycleEntryType.OvulationTest, 2));
         Assert.Equal("Egg white", CycleEntryCategory.LabelFor(CycleEntryType.CervicalMucus, 4));
         Assert.Equal("Unknown", CycleEntryCategory.LabelFor(CycleEntryType.CervicalMucus, 9));
+        Assert.Equal(CycleEntryType.CervicalMucus, JsonSerializer.Deserialize<CycleEntryDto>("""{"type":2}""", JsonSerializerOptions.Web)!.Type);
         Assert.Equal("REM sleep", HealthActivityLabels.SleepStageLabel(6));
         Assert.Equal("Unknown", HealthActivityLabels.SleepStageLabel(42));
         Assert.Equal("patchtest-v1", SalonConsentVersions.VersionFor(SalonConsentType.PatchTest));
