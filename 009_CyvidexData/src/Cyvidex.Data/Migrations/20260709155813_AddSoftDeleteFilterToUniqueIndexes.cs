@@ -22,8 +22,6 @@ namespace Cyvidex.Data.Migrations
     /// <c>[DeletedAt] IS NULL</c> filter.
     /// </para>
     /// </remarks>
-    [DbContext(typeof(CyvidexDbContext))]
-    [Migration("20260709155813_AddSoftDeleteFilterToUniqueIndexes")]
     public partial class AddSoftDeleteFilterToUniqueIndexes : Migration
     {
         /// <summary>

@@ -7,8 +7,6 @@ using Cyvidex.Data;
 
 namespace Cyvidex.Data.Migrations
 {
-    [DbContext(typeof(CyvidexDbContext))]
-    [Migration("20260819213200_ScopeStaffScheduleExceptionUniqueIndexByOrganization")]
     public partial class ScopeStaffScheduleExceptionUniqueIndexByOrganization : Migration
     {
     }
